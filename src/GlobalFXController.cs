@@ -89,7 +89,7 @@ public class GlobalFXController : MonoBehaviour
     /// hold plain integers because they are parsed with int.Parse.
     /// </summary>
     public void PlayTrailEffect(FXTrails trailType, Vector3 fromPosition,
-            Vector3 toPosition, float trailDuration, Action onTrailFinished,
+            Vector3 toPosition, float trailDuration = 1f, Action onTrailFinished = null,
             int amountAdjusted = 0, TextMeshPro fromText = null,
             TextMeshPro toText = null, bool blockTutorialPause = false)
     {

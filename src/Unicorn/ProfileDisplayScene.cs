@@ -268,10 +268,16 @@ namespace Unicorn
 
         void AcceptMessage(Unicorn.Gateway.Api.Dto.MailboxMessage message)
         {
+            MainController.Instance.User.AcceptMailboxMessage(message);
+            _profileDisplayUI.UpdateMailboxIndicator();
+            InitMailbox();
         }
 
         void DeclineMessage(Unicorn.Gateway.Api.Dto.MailboxMessage message)
         {
+            MainController.Instance.User.DeclineMailboxMessage(message);
+            _profileDisplayUI.UpdateMailboxIndicator();
+            InitMailbox();
         }
 
         void HideMailboxUI()

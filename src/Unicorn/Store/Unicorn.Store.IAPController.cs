@@ -246,6 +246,7 @@ namespace Unicorn.Store
             }, () =>
             {
                 ShowPurchaseFailPopup();
+                if (_onPurchaseFailed != null) _onPurchaseFailed();
             });
         }
         #endregion Google Play

@@ -27,7 +27,7 @@ namespace Unicorn.Scenes.CaseHub
 			return _quantity;
 		}
 
-		public void SetQuantity(int value, bool instant)
+		public void SetQuantity(int value, bool instant = false)
 		{
 			// An unchanged value plays no effect.
 			if(_quantity != value)

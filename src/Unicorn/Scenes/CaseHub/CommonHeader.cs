@@ -1,0 +1,32 @@
+using TMPro;
+using UnityEngine;
+
+namespace Unicorn.Scenes.CaseHub
+{
+	/// <summary>
+	/// The header of the case screens: the case number and the case's star count.
+	/// </summary>
+	public class CommonHeader : MonoBehaviour
+	{
+		public enum CaseNumFormat
+		{
+			HashPadded
+		}
+
+		[SerializeField] private TextMeshPro CaseNumberText;
+		[SerializeField] private TextMeshPro StarCountText;
+
+		/// <summary>
+		/// HashPadded shows 3 as "#03".
+		/// </summary>
+		public void InitCaseNumber(int caseNumber, CaseNumFormat format)
+		{
+			CaseNumberText.text = format == CaseNumFormat.HashPadded ? "#" + caseNumber.ToString("00") : caseNumber.ToString();
+		}
+
+		public void InitStarCount(int starCount)
+		{
+			StarCountText.text = starCount.ToString();
+		}
+	}
+}

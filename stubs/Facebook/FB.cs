@@ -1,0 +1,124 @@
+// Stands in for the Facebook SDK for Unity (Facebook.Unity): sign-in, the Graph API query of the signed-in
+// user (id, name, friends who play the game) and app requests (invites, energy requests). Nobody is logged
+// in, and a login or an app request answers cancelled. Only a test's own (internal) call logs in, with a
+// user id, a name and friends. Answers come back on the next frame, as the SDK's callbacks do.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Facebook.Unity {
+	public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+	public enum HttpMethod { GET, POST }
+
+	/// <summary>What every SDK answer carries.</summary>
+	public interface IResult {
+		bool Cancelled { get; }
+		string Error { get; }
+		IDictionary<string, object> ResultDictionary { get; }
+	}
+
+	public interface ILoginResult : IResult {
+		AccessToken AccessToken { get; }
+	}
+
+	public interface IGraphResult : IResult { }
+
+	public interface IAppRequestResult : IResult { }
+
+	/// <summary>The signed-in user's token; null while logged out.</summary>
+	public class AccessToken {
+		public string UserId { get; private set; }
+
+		public static AccessToken CurrentAccessToken { get; private set; }
+
+		internal AccessToken(string userId) {
+			UserId = userId;
+		}
+
+		internal static void Set(AccessToken token) {
+			CurrentAccessToken = token;
+		}
+	}
+
+	/// <summary>The SDK's entry points.</summary>
+	public static class FB {
+		class Result : ILoginResult, IGraphResult, IAppRequestResult {
+			public bool Cancelled { get; set; }
+			public string Error { get; set; }
+			public IDictionary<string, object> ResultDictionary { get; set; }
+			public AccessToken AccessToken { get; set; }
+		}
+
+		static string _name;
+		static Dictionary<string, string> _friends = new Dictionary<string, string>();
+		static readonly Queue<Action> _replies = new Queue<Action>();
+
+		static FB() {
+			EngineLoop.Ticked += Reply;
+			EngineLoop.ResetDone += Clear;
+		}
+
+		public static bool IsInitialized { get; private set; }
+
+		public static bool IsLoggedIn {
+			get { return AccessToken.CurrentAccessToken != null; }
+		}
+
+		public static void Init(Action onInitComplete) {
+			IsInitialized = true;
+			_replies.Enqueue(() => onInitComplete?.Invoke());
+		}
+
+		/// <summary>Logged out, the login dialog is cancelled; logged in, it answers with the token.</summary>
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback) {
+			var result = new Result { Cancelled = !IsLoggedIn, AccessToken = AccessToken.CurrentAccessToken };
+			_replies.Enqueue(() => callback?.Invoke(result));
+		}
+
+		/// <summary>Answers "me?fields=..." with the user's id, name and friends ({"data": [{"id", "name"}]}).</summary>
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback) {
+			var result = new Result();
+			if (!IsLoggedIn) {
+				result.Error = "An active access token must be used to query information about the current user.";
+			} else if (!query.StartsWith("me")) {
+				result.Error = "Unsupported query " + query;
+			} else {
+				var data = _friends.Select(f => (object)new Dictionary<string, object> { { "id", f.Key }, { "name", f.Value } }).ToList();
+				result.ResultDictionary = new Dictionary<string, object> {
+					{ "id", AccessToken.CurrentAccessToken.UserId }, { "name", _name },
+					{ "friends", new Dictionary<string, object> { { "data", data } } }
+				};
+			}
+			_replies.Enqueue(() => callback?.Invoke(result));
+		}
+
+		/// <summary>The request dialog; here the user always closes it.</summary>
+		public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback) {
+			var result = new Result { Cancelled = true };
+			_replies.Enqueue(() => callback?.Invoke(result));
+		}
+
+		/// <summary>Test set-up: logs the user in, with these friends (id to name) who play the game.</summary>
+		internal static void TestLogIn(string userId, string name, IDictionary<string, string> friends) {
+			AccessToken.Set(new AccessToken(userId));
+			_name = name;
+			_friends = new Dictionary<string, string>(friends);
+		}
+
+		static void Reply(float deltaTime) {
+			for (int i = _replies.Count; i > 0; --i) {
+				_replies.Dequeue()();
+			}
+		}
+
+		static void Clear() {
+			AccessToken.Set(null);
+			IsInitialized = false;
+			_name = null;
+			_friends = new Dictionary<string, string>();
+			_replies.Clear();
+		}
+	}
+}

@@ -1,0 +1,151 @@
+// Stands in for Prime31's Google In-App Billing plug-in (GoogleIAB, the Java bridge to Google Play billing).
+// Nothing is paid here: by default billing is not supported on this device, so init returns false. Only a
+// test's own (internal) calls make billing supported, list products, leave purchases owned and set how the
+// next purchase and consume end. Answers come back through GoogleIABManager's events on the next frame.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace Prime31 {
+	/// <summary>
+	/// Google Play billing calls; the device's billing state lives here.
+	/// </summary>
+	public static class GoogleIAB {
+		static bool _supported, _initialised;
+		static List<GoogleSkuInfo> _products = new List<GoogleSkuInfo>();
+		static List<GooglePurchase> _owned = new List<GooglePurchase>();
+		static string _nextSignature;
+		static int? _nextFailure;
+		static string _nextConsumeError;
+		static int _orders;
+		static Queue<Action> _answers = new Queue<Action>();
+
+		static GoogleIAB() {
+			EngineLoop.Ticked += Answer;
+			EngineLoop.ResetDone += Clear;
+		}
+
+		/// <summary>Starts billing; false when billing is not supported here.</summary>
+		public static bool init(string publicKey) {
+			_initialised = _supported;
+			if(_supported) {
+				Later(GoogleIABManager.RaiseBillingSupported);
+			} else {
+				Later(() => GoogleIABManager.RaiseBillingNotSupported("Billing service unavailable on device"));
+			}
+			return _supported;
+		}
+
+		public static void queryInventory(string[] skus) {
+			if(!_initialised) {
+				Later(() => GoogleIABManager.RaiseQueryInventoryFailed("Billing not initialised"));
+				return;
+			}
+			var skuList = _products.Where(p => skus.Contains(p.productId)).ToList();
+			var purchases = new List<GooglePurchase>(_owned);
+			Later(() => GoogleIABManager.RaiseQueryInventorySucceeded(purchases, skuList));
+		}
+
+		public static void purchaseProduct(string sku) {
+			int response;
+			string message;
+			if(!_initialised) {
+				response = 3; message = "Billing unavailable";
+			} else if(!_products.Any(p => p.productId == sku)) {
+				response = 4; message = "Item unavailable";
+			} else if(_owned.Any(p => p.productId == sku)) {
+				response = 7; message = "Item Already Owned";
+			} else if(_nextFailure.HasValue) {
+				response = _nextFailure.Value; message = "Purchase failed";
+			} else if(_nextSignature != null) {
+				GooglePurchase purchase = Own(sku, _nextSignature);
+				_nextSignature = null;
+				Later(() => {
+					GoogleIABManager.RaisePurchaseCompleteAwaitingVerification(purchase.originalJson, purchase.signature);
+					GoogleIABManager.RaisePurchaseSucceeded(purchase);
+				});
+				return;
+			} else {
+				response = -1005; message = "User canceled";
+			}
+			_nextFailure = null;
+			Later(() => GoogleIABManager.RaisePurchaseFailed(message, response));
+		}
+
+		public static void consumeProduct(string sku) {
+			GooglePurchase purchase = _owned.FirstOrDefault(p => p.productId == sku);
+			string error = purchase == null ? "Item not owned" : _nextConsumeError;
+			_nextConsumeError = null;
+			if(error != null) {
+				Later(() => GoogleIABManager.RaiseConsumePurchaseFailed(error));
+				return;
+			}
+			_owned.Remove(purchase);
+			Later(() => GoogleIABManager.RaiseConsumePurchaseSucceeded(purchase));
+		}
+
+		/// <summary>Test set-up: billing is supported and sells these products.</summary>
+		internal static void SetBillingSupported(params GoogleSkuInfo[] products) {
+			_supported = true;
+			_products = new List<GoogleSkuInfo>(products);
+		}
+
+		/// <summary>Test set-up: a purchase of this product made earlier and never consumed.</summary>
+		internal static void AddOwnedPurchase(string productId, string signature) {
+			Own(productId, signature);
+		}
+
+		/// <summary>Test set-up: the next purchase is paid and awaits verification with this signature.</summary>
+		internal static void SetNextPurchasePaid(string signature) {
+			_nextSignature = signature;
+			_nextFailure = null;
+		}
+
+		/// <summary>Test set-up: the next purchase fails with this response code.</summary>
+		internal static void SetNextPurchaseFailed(int response) {
+			_nextFailure = response;
+			_nextSignature = null;
+		}
+
+		/// <summary>Test set-up: the next consume fails with this error.</summary>
+		internal static void SetNextConsumeFailed(string error) {
+			_nextConsumeError = error;
+		}
+
+		/// <summary>Products bought and not consumed yet.</summary>
+		internal static IEnumerable<string> OwnedProductIds {
+			get { return _owned.Select(p => p.productId); }
+		}
+
+		static GooglePurchase Own(string sku, string signature) {
+			var purchase = new GooglePurchase(sku, JsonConvert.SerializeObject(new Dictionary<string, object> {
+				{ "orderId", "GPA.0000-" + (++_orders) }, { "productId", sku },
+				{ "purchaseTime", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() }, { "purchaseState", 0 },
+				{ "purchaseToken", "token." + sku + "." + _orders } }), signature);
+			_owned.Add(purchase);
+			return purchase;
+		}
+
+		static void Later(Action answer) {
+			_answers.Enqueue(answer);
+		}
+
+		static void Answer(float deltaTime) {
+			for(int i = _answers.Count; i > 0; --i) {
+				_answers.Dequeue()();
+			}
+		}
+
+		static void Clear() {
+			_supported = _initialised = false;
+			_products.Clear();
+			_owned.Clear();
+			_nextSignature = _nextConsumeError = null;
+			_nextFailure = null;
+			_answers.Clear();
+			GoogleIABManager.Clear();
+		}
+	}
+}

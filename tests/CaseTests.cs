@@ -1,0 +1,395 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CMS;
+using Localisation;
+using Popups;
+using Scenes.CaseSelect;
+using TMPro;
+using Tutorial;
+using Unicorn;
+using Unicorn.Scenes.CaseHub;
+using Unicorn.Store;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The case select screen and its buttons, potion brewing, the potions tutorial, the scene grid and the user's case and potion rules.
+	/// </summary>
+	public class CaseTests
+	{
+		const string kTutorial = "potions_tutorial";
+		static User U => MainController.Instance.User;
+		static Case C(string id) => MainController.Instance.CMSData.CasesData[id];
+
+		static void Start(bool tutorialSeen)
+		{
+			TestSupport.NewGame();
+			MainController.Instance.StartupGameSystems(null);
+			if (tutorialSeen) {
+				U.TutorialSequenceViewed(kTutorial);
+			}
+		}
+
+		static T Get<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
+		static string Text(Component root, string path) => Get<TextMeshPro>(root, path).text;
+		static float Alpha(Component root, string path) => Get<tk2dSprite>(root, path).color.a;
+		static bool Active(Component root, string path) => root.transform.Find(path).gameObject.activeInHierarchy;
+		static void Click(Component root, string path) => Get<tk2dUIItem>(root, path).SimulateClick();
+		static Transform[] Rows() => UnityEngine.Object.FindObjectOfType<PotionBrewingPopupUi>().transform.Find("Potions").Cast<Transform>().ToArray();
+		static CaseSelectScene Scene => UnityEngine.Object.FindObjectOfType<CaseSelectScene>();
+		static string[] Quantities(Transform row) => row.GetComponentsInChildren<PotionBrewingQuantity>().Select(q => q.GetComponentInChildren<TextMeshPro>().text).ToArray();
+
+		static void OpenPotions()
+		{
+			TestSupport.LoadScene("CaseSelect");
+			Click(Scene, "PotionsButton");
+			TestSupport.Run(0.5f);
+		}
+
+		[Fact]
+		public void PotionsTutorial_ShowsElementsInTurnThenReleasesBackKey()
+		{
+			Start(false);
+			TestSupport.LoadScene("CaseSelect");
+			TutorialView view = TutorialView.Instance;
+			TestSupport.Run(1.6f);
+			Assert.Equal("tutorial_potions_open".Localise(), Text(view, "Message/Text"));
+			Assert.True(Active(view, "Highlight"));
+
+			Click(Scene, "PotionsButton");
+			Assert.False(Active(view, "Message"));
+			TestSupport.Run(1.6f);
+			Assert.Equal("tutorial_potions_brew".Localise(), Text(view, "Message/Text"));
+
+			Click(Rows()[0], "BrewButton");
+			Assert.True(U.IsTutorialSequenceViewed(kTutorial));
+			TestSupport.Run(3.6f);
+			Assert.False(Active(view, "Message"));
+			Assert.Equal("tutorial_potions_brewed".Localise(), Text(view, "Popup/Text"));
+
+			// The back key belongs to the tutorial until its last element is dismissed.
+			EngineLoop.PressBack();
+			TestSupport.Run(0.1f);
+			Assert.True(UnityEngine.Object.FindObjectOfType<PotionBrewingPopupUi>() != null);
+			Click(view, "Popup/Continue");
+			Assert.False(Active(view, "Popup"));
+			TestSupport.Run(1.1f);
+			Assert.Equal("tutorial_potions_more".Localise(), Text(view, "Popup/Text"));
+			Click(view, "Popup/Continue");
+			TestSupport.Run(1.1f);
+			Assert.False(Active(view, "Popup") || Active(view, "Message"));
+			EngineLoop.PressBack();
+			TestSupport.Run(0.1f);
+			Assert.True(UnityEngine.Object.FindObjectOfType<PotionBrewingPopupUi>() == null);
+
+			TestSupport.LoadScene("CaseSelect");
+			TestSupport.Run(2f);
+			Assert.True(TutorialView.Instance == null);
+		}
+
+		[Fact]
+		public void PotionBrewing_BrewsKnownPotionWithEveryIngredient()
+		{
+			Start(true);
+			OpenPotions();
+			Transform[] rows = Rows();
+			Assert.Equal(Potion.kAllowedPotionIds.Length, rows.Length);
+			Assert.Equal("Chronos Draught", Text(rows[0], "Name"));
+			Assert.Equal("Stops the clock for ten seconds.", Text(rows[0], "Description"));
+			Assert.Equal("0", Text(rows[0], "Owned/Wit"));
+			Assert.Equal(new[] { "x1", "x1" }, Quantities(rows[0]));
+			// An unknown potion's ingredients are ghosted, a known one's lit.
+			Assert.All(rows[1].Find("Ingredients").GetComponentsInChildren<PotionBrewingIngredientUi>(), i => Assert.Equal(0.5f, Alpha(i, "Sprite")));
+			Assert.Equal(1f, Alpha(rows[0].Find("Ingredients").GetChild(0), "Sprite"));
+
+			Click(rows[0], "BrewButton");
+			Assert.False(tk2dUIManager.Instance.enabled);
+			Assert.Equal(0.3f, Alpha(rows[2], "PotionParent/Potion"), 3);
+			TestSupport.Run(1.2f);
+			Assert.Contains(rows[0].GetComponentsInChildren<tk2dSprite>(), s => s.name == "AnimationIngredient");
+			TestSupport.Run(4f);
+			Assert.True(tk2dUIManager.Instance.enabled);
+			Assert.True(Get<Renderer>(rows[0], "PotionParent/AnimationPotion").sharedMaterial.GetFloat("_FillAmount") >= 0.95f);
+			Assert.Equal("1", Text(rows[0], "Owned/Wit"));
+			Assert.Equal(new[] { "x0", "x0" }, Quantities(rows[0]));
+			Assert.Equal(1f, Alpha(rows[2], "PotionParent/Potion") * 2f);
+			Assert.Equal(1, U.GetPotionCount("potion_freeze_time"));
+			Assert.Equal(0, U.GetIngredientCount("ingredient_frost_flower"));
+			Assert.Equal(0, U.GetIngredientCount("ingredient_moonstone"));
+			Assert.Equal(1, U.GetIngredientCount("ingredient_phoenix_feather"));
+		}
+
+		[Fact]
+		public void PotionBrewing_CallbacksLevelsInfoAndBack()
+		{
+			Start(true);
+			TestSupport.LoadScene("CaseSelect");
+			int started = 0, displayed = 0, setUp = 0;
+			Scene.SetupPotionsTutorial(() => setUp++, () => displayed++, () => started++);
+			Assert.Equal(1, setUp);
+			U.AddIngredient("ingredient_frost_flower", 1);
+			U.AddIngredient("ingredient_moonstone", 1);
+			Click(Scene, "PotionsButton");
+			Transform[] rows = Rows();
+			Click(rows[0], "BrewButton");
+			TestSupport.Run(6f);
+			Click(rows[0], "BrewButton");
+			TestSupport.Run(6f);
+			Assert.Equal(new[] { 1, 1, 2 }, new[] { displayed, started, U.GetPotionCount("potion_freeze_time") });
+
+			// Short of an ingredient: the cannot-brew prompt, whose go-to-store opens the store at its potions section.
+			Click(rows[0], "BrewButton");
+			PopupUI prompt = UnityEngine.Object.FindObjectOfType<PopupUI>();
+			Assert.Equal("potion_brewing_cannot_brew_potion".Localise(), Text(prompt, "Title"));
+			Assert.Equal("potion_brewing_go_to_store".Localise(), Text(prompt, "Confirm/Label"));
+			Click(prompt, "Confirm");
+			Assert.True(UnityEngine.Object.FindObjectOfType<StoreUI>() != null);
+			Assert.True(UnityEngine.Object.FindObjectOfType<PotionBrewingPopupUi>() == null);
+		}
+
+		[Fact]
+		public void PotionBrewing_UnknownPotionGetsAtItsLevelElseNamesIt()
+		{
+			Start(true);
+			TestSupport.LoadScene("CaseSelect");
+			var popup = PotionBrewingPopupUi.Instantiate(-5f);
+			popup.gameObject.SetActive(true);
+			var infos = Potion.kAllowedPotionIds.Select(id => MainController.Instance.CMSData.PotionsData[id]).Select(p => new PotionBrewingPopupUi.PotionInfo(
+				U.KnowsPotion(p), p, 0, p.Ingredients.Select(i => new PotionBrewingPopupUi.IngredientInfo(i, 1)).ToArray())).ToArray();
+			var got = new List<int>();
+			bool back = false;
+			popup.Init(infos, () => back = true, null, null, got.Add, true);
+			Transform[] rows = Rows();
+			Assert.Equal("potion_brewing_get_button".Localise(), Text(rows[1], "BrewButton/Label"));
+			Assert.Equal("potion_brewing_upgrade_available".Localise(), Text(rows[1], "Description"));
+			Assert.Equal("potion_brewing_upgrade_available_at_level".Localise("2"), Text(rows[2], "Description"));
+			Click(rows[1], "BrewButton");
+			Assert.False(Get<tk2dUIItem>(rows[2], "BrewButton").enabled);
+			Assert.Equal(new[] { 1 }, got);
+
+			// The info button fades the description in, then back out.
+			Click(rows[0], "InfoButton");
+			TestSupport.Run(0.6f);
+			Assert.Equal(1f, Get<TextMeshPro>(rows[0], "Description").color.a);
+			TestSupport.Run(2.6f);
+			Assert.Equal(0f, Get<TextMeshPro>(rows[0], "Description").color.a);
+			Click(popup, "Back");
+			Assert.True(back);
+		}
+
+		[Fact]
+		public void PotionBrewing_BackHidesPopup()
+		{
+			Start(true);
+			OpenPotions();
+			var popup = UnityEngine.Object.FindObjectOfType<PotionBrewingPopupUi>();
+			Click(popup, "Back");
+			Assert.False(popup.gameObject.activeSelf);
+			Click(Scene, "PotionsButton");
+			Assert.True(popup.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void CaseSelect_InitsButtonsAndCallsBackWithCase()
+		{
+			Start(true);
+			Case hippogriff = C("hippogriff_01");
+			foreach (CaseElement element in hippogriff.CaseFlow) {
+				U.CompleteCaseElement(hippogriff, element);
+			}
+			FacebookManager.Instance.ListFriends.AddRange(Enumerable.Range(0, 7).Select(i => new FacebookFriend("F" + i, new Server.FriendGameData { FacebookId = "fb" + i, BeastsIdentified = i < 6 ? 0 : 1 })));
+			TestSupport.LoadScene("CaseSelect");
+			var buttons = UnityEngine.Object.FindObjectsOfType<CaseSelectButton>().ToDictionary(b => b.name);
+			CaseSelectButton first = buttons["hippogriff_01"], open = buttons["niffler_02"], locked = buttons["thunderbird_03"];
+			Assert.Equal("case_select_name_template".Localise("2"), Text(open, "Button/Tween/Name"));
+			var display = open.GetComponentInChildren<CaseCompletionDisplay>();
+			Assert.Equal("quests_completed_out_of".Localise("0", "3"), display.CaseCompletionText.text);
+			Assert.Equal(new[] { 1f, 0.3f, 0.3f }, display.BeastIcons.GetComponentsInChildren<tk2dSprite>().Select(s => s.color.a));
+			TestSupport.Run(0.6f);
+			Assert.Equal("0%", display.BeastQuestCompletionText.text);
+			Assert.Equal("task_list_in_progress".Localise(), Text(open, "Player/PlayerName(Clone)/Name"));
+			Assert.False(Active(first, "Player"));
+			Assert.False(display.ClosedNode.activeSelf);
+
+			Assert.True(Active(locked, "LockedIcon(Clone)"));
+			Assert.False(Active(locked, "Button/Tween/Name"));
+			Assert.Equal(0.5f, Alpha(locked, "Button/Tween/Sprite"));
+
+			// The first visit discovering a beast pins up to five friends with as many beasts as the case's index; a click fans them out.
+			var markers = first.GetComponentsInChildren<FacebookFriendMarker>();
+			Assert.Equal(5, markers.Length);
+			Vector3 closed = markers[2].transform.localPosition;
+			markers[0].Button.SimulateClick();
+			TestSupport.Run(0.6f);
+			Assert.True(markers[2].transform.localPosition.x > closed.x + 0.4f);
+			markers[0].Button.SimulateClick();
+			TestSupport.Run(0.6f);
+			Assert.Equal(closed.x, markers[2].transform.localPosition.x, 3);
+			Assert.Empty(open.GetComponentsInChildren<FacebookFriendMarker>());
+
+			Click(first, "Button");
+			TestSupport.Run(0.1f);
+			Assert.Equal("CaseHub", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Same(hippogriff, MainController.Instance.CaseManager.GetCurrentCase());
+		}
+
+		static CaseSelectButton NewButton()
+		{
+			var template = Scene.transform.Find("Cases/CaseButton").GetComponent<CaseSelectButton>();
+			CaseSelectButton button = UnityEngine.Object.Instantiate(template);
+			button.gameObject.SetActive(true);
+			return button;
+		}
+
+		static bool Init(CaseSelectButton button, Case caseDef, bool downloaded, bool once) =>
+			button.Init(caseDef, 0, c => downloaded, null, true, true, null, 0f, once, false, false, null, null);
+
+		static int BeastState(CaseSelectButton b) => Get<Animator>(b, "Beast").GetCurrentAnimatorStateInfo(0).shortNameHash;
+
+		[Fact]
+		public void CaseButton_NotDownloadedCompletedAndDiscovered()
+		{
+			Start(true);
+			TestSupport.LoadScene("CaseSelect");
+			Case hippogriff = C("hippogriff_01");
+			CaseSelectButton button = NewButton();
+			Assert.False(Init(button, hippogriff, false, false));
+			TestSupport.Run(0.1f);
+			Assert.True(Active(button, "Download"));
+			Assert.Equal(0.5f, Alpha(button, "Button/Tween/Sprite"));
+			Assert.False(Get<Animator>(button, "Beast").GetBool(Animator.StringToHash("BeastFound")));
+
+			foreach (CaseElement element in hippogriff.CaseFlow) {
+				U.CompleteCaseElement(hippogriff, element);
+			}
+			Assert.True(Init(NewButton(), hippogriff, true, false));
+			Assert.Equal(1, PlayerPrefs.GetInt("IDedhippogriff_01", 0));
+			Assert.False(Init(NewButton(), hippogriff, true, false));
+			button = NewButton();
+			Init(button, hippogriff, true, true);
+			TestSupport.Run(0.1f);
+			// Closed needs the quests too, so the elements alone leave the stars showing.
+			Assert.False(button.GetComponentInChildren<CaseCompletionDisplay>().ClosedNode.activeSelf);
+			Assert.Equal(Animator.StringToHash("CaseBeastLoop"), BeastState(button));
+
+			foreach (Quest quest in hippogriff.Quests) {
+				U.CompleteQuest(hippogriff, quest);
+			}
+			button = NewButton();
+			Init(button, hippogriff, true, true);
+			TestSupport.Run(0.1f);
+			var display = button.GetComponentInChildren<CaseCompletionDisplay>();
+			Assert.True(display.ClosedNode.activeSelf && !display.StarNode.activeSelf);
+			Assert.Equal("case_select_case_completed".Localise(), display.ClosedText.text);
+			Assert.Equal(Animator.StringToHash("CaseBeastGold"), BeastState(button));
+		}
+
+		static HiddenObjectSelectionUI Grid(Case caseDef, int scenes, out List<object> picked, out List<HiddenObjectScenePopup.Params> popups)
+		{
+			var ui = (UnityEngine.Object.Instantiate(Resources.Load("UI/CaseHub/SceneSelection_1920x1080")) as GameObject).GetComponent<HiddenObjectSelectionUI>();
+			var data = MainController.Instance.CMSData;
+			var bonus = new HiddenObjectSceneEntry(null, HiddenObjectSceneEntry.Flag.IsBonus, 0f, -1, new HiddenObjectSceneEntry.BonusSceneInfo(data.HiddenObjectSceneBonusDefinitionData[caseDef.Id + "_bonus_1"]));
+			var entries = Enumerable.Range(1, scenes).Select(i => new HiddenObjectSceneEntry(data.HiddenObjectSceneDefinitionsData[caseDef.Id + "_scene_" + i], HiddenObjectSceneEntry.Flag.IsNew, 0.5f, 1200, null)).ToArray();
+			var p = picked = new List<object>();
+			var q = popups = new List<HiddenObjectScenePopup.Params>();
+			ui.Init(entries, new[] { bonus, bonus, bonus }, p.Add, p.Add, q.Add, null, ui.transform.Find("Thumbnails").GetComponent<tk2dSpriteCollectionData>(), 1 + Array.IndexOf(data.CasesData.Keys.ToArray(), caseDef.Id), 9);
+			return ui;
+		}
+
+		[Fact]
+		public void SceneGrid_LaysOutPanelsAndHandsBackEntries()
+		{
+			Start(true);
+			Case niffler = C("niffler_02");
+			foreach (CaseElement element in C("hippogriff_01").CaseFlow) {
+				U.CompleteCaseElement(C("hippogriff_01"), element);
+			}
+			HiddenObjectSelectionUI ui = Grid(niffler, 2, out var picked, out var popups);
+			var panels = ui.transform.Find("Grid").GetComponentsInChildren<HiddenObjectSelectionPanelUI>();
+			Assert.Equal(9, panels.Length);
+			Vector3 origin = ui.transform.Find("Grid/Panel").position;
+			Assert.Equal(new Vector3(origin.x + 3.6f, origin.y - 2.4f, origin.z), panels[3].transform.position);
+			Assert.Equal(origin.x + 7.2f + 0.8f, panels[6].transform.position.x, 3);
+			Assert.Equal(origin.y - 4.8f, panels[8].transform.position.y, 3);
+			Assert.True(Active(panels[1], "New") && !Active(panels[1], "Locked"));
+			Assert.True(Active(panels[2], "Locked") && !Active(panels[2], "Thumbnail"));
+			Assert.Equal("niffler_02_scene_2", Get<tk2dSprite>(panels[1], "Thumbnail").CurrentSprite.name);
+			Assert.Equal(3, ui.transform.Find("Grid").Cast<Transform>().Count(t => t.name.StartsWith("RowBackground")));
+			Assert.Equal("The Niffler", Text(ui, "Title"));
+			Assert.Equal("#02", Text(ui, "Header/CaseNumber"));
+			Assert.Equal("9", Text(ui, "Header/StarCount"));
+			Assert.Equal("0", Text(ui, "Header/Seals"));
+			U.CompleteQuest(niffler, niffler.Quests[0]);
+			Assert.Equal("1", Text(ui, "Header/Seals"));
+
+			panels[6].GetComponent<tk2dUIItem>().SimulateClick();
+			panels[0].GetComponent<tk2dUIItem>().SimulateClick();
+			Assert.True(popups[0].Entry.IsSet(HiddenObjectSceneEntry.Flag.IsBonus));
+			popups[0].OnPlay(popups[0].Entry);
+			popups[1].OnPlay(popups[1].Entry);
+			Assert.Equal(new object[] { popups[0].Entry.BonusScene.BonusSceneDefinition, popups[1].Entry.Definition }, picked);
+		}
+
+		[Fact]
+		public void SceneGrid_HippogriffGetsTwoScenesAndOneBonus()
+		{
+			Start(true);
+			HiddenObjectSelectionUI ui = Grid(C("hippogriff_01"), 2, out var picked, out var popups);
+			Assert.Equal(3, ui.transform.Find("Grid").GetComponentsInChildren<HiddenObjectSelectionPanelUI>().Length);
+			Assert.Equal("#01", Text(ui, "Header/CaseNumber"));
+		}
+
+		[Fact]
+		public void User_CaseProgressQuestTiersAndStars()
+		{
+			Start(false);
+			Case hippogriff = C("hippogriff_01");
+			Assert.Same(hippogriff, U.GetCurrentOpenCase());
+			Assert.Equal(Quest.QuestTier.Bronze, U.GetActiveQuestTier(hippogriff));
+			var stars = new List<string>();
+			U.OnStarTotalChange += (id, n) => stars.Add(id + n);
+			U.CompleteQuest(hippogriff, hippogriff.Quests[0]);
+			U.CompleteQuest(hippogriff, hippogriff.Quests[0]);
+			Assert.Equal(new[] { "hippogriff_011" }, stars);
+			Assert.Equal(Quest.QuestTier.Silver, U.GetActiveQuestTier(hippogriff));
+			Assert.Equal(100, U.GetQuestCompletionPercentageByTier(hippogriff, Quest.QuestTier.Bronze));
+			Assert.Equal(33, U.GetQuestCompletionPercentageByTier(hippogriff, Quest.QuestTier.Complete));
+			Assert.Equal(0, U.GetQuestCompletionPercentageByTier(hippogriff, Quest.QuestTier.None));
+
+			Assert.False(U.IsBeastIdentified(hippogriff));
+			foreach (CaseElement element in hippogriff.CaseFlow) {
+				U.CompleteCaseElement(hippogriff, element);
+			}
+			Assert.True(U.IsBeastIdentified(hippogriff) && U.AllCaseElementsComplete(hippogriff));
+			Assert.Same(C("niffler_02"), U.GetCurrentOpenCase());
+			Assert.Equal(1, U.GetStarsForCase("hippogriff_01"));
+			Assert.Equal(0, U.GetStarsForCase("niffler_02"));
+		}
+
+		[Fact]
+		public void User_PotionRecipesLevelsAndBrewing()
+		{
+			Start(false);
+			var potions = MainController.Instance.CMSData.PotionsData;
+			Assert.Equal(new[] { 0, 1, 2 }, Potion.kAllowedPotionIds.Select(U.GetLevelRequiredForPotionUnlock));
+			Assert.Equal(new[] { true, true, false }, Potion.kAllowedPotionIds.Select(U.AtLevelRequiredForPotionUnlock));
+			Assert.True(U.KnowsPotion(potions["potion_freeze_time"]));
+			Assert.False(U.KnowsPotion(potions["potion_max_out_multiplier"]));
+			U.AddIngredient("ingredient_phoenix_feather", 3);
+			Assert.False(U.CanUserBrewThisPotion("potion_max_out_multiplier"));
+			Assert.False(U.BrewPotion("potion_max_out_multiplier"));
+			Assert.Equal(4, U.GetIngredientCount("ingredient_phoenix_feather"));
+
+			Assert.True(U.BrewPotion("potion_freeze_time"));
+			Assert.False(U.CanUserBrewThisPotion("potion_freeze_time"));
+			U.AddIngredient("ingredient_moonstone", 1);
+			U.AddIngredient("ingredient_frost_flower", 1);
+			U.AddPotion("potion_freeze_time", -5);
+			Assert.True(U.CanUserBrewThisPotion("potion_freeze_time"));
+			Assert.Equal(0, U.GetPotionCount("potion_freeze_time"));
+		}
+	}
+}

@@ -1,0 +1,383 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Facebook.Unity;
+using Newtonsoft.Json;
+using Server;
+using TMPro;
+using Unicorn;
+using Unicorn.Mailbox;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Spell tracing, the own and the friend's profile, the mailbox and the leaderboard.
+	/// </summary>
+	public class ProfileTests : IDisposable
+	{
+		readonly StringWriter _log = new StringWriter();
+		readonly TextWriter _console = Console.Out;
+
+		public ProfileTests()
+		{
+			TestSupport.NewGame();
+			Console.SetOut(_log);
+		}
+
+		public void Dispose()
+		{
+			Console.SetOut(_console);
+		}
+
+		#region Helpers
+		static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+		static T Find<T>(string pathEnd) where T : Component =>
+			UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy && PathOf(c.transform).EndsWith(pathEnd));
+
+		static string Text(string pathEnd) => Find<TextMeshPro>(pathEnd).text;
+
+		static void Click(string pathEnd)
+		{
+			Find<tk2dUIItem>(pathEnd).SimulateClick();
+			TestSupport.Run(TestSupport.kFrame);
+		}
+
+		static Vector2 Px(Vector3 world) => new Vector2(Screen.width / 2f + world.x * 100f, Screen.height / 2f + world.y * 100f);
+
+		static List<Vector3> Waypoints()
+		{
+			Transform waypoints = Resources.Load<GameObject>("SpellTemplates/veraverto").transform.Find("Waypoints");
+			return Enumerable.Range(0, waypoints.childCount).Select(i => waypoints.GetChild(i).position).ToList();
+		}
+
+		static void Drag(Vector3 from, Vector3 to, int steps = 8)
+		{
+			for (int i = 1; i <= steps; i++) {
+				EngineLoop.TouchMove(Px(from + (to - from) * (i / (float)steps)));
+				EngineLoop.Step(TestSupport.kFrame);
+			}
+		}
+
+		static AudioSource TracingSound() => UnityEngine.Object.FindObjectsOfType<AudioSource>().Single(s => s.clip != null && s.clip.name == "sfx_projectunicorn_tracing_spell_loop");
+
+		static float LineCutoff() => UnityEngine.Object.FindObjectOfType<SpellLine>().GetComponent<Renderer>().material.GetFloat("_Cutoff");
+
+		static void WriteUser(object user)
+		{
+			File.WriteAllText(Path.Combine(Application.persistentDataPath, "user.json"), JsonConvert.SerializeObject(user));
+		}
+
+		static object Message(string template, string sender, double daysOld, int energy = 0) => new {
+			Id = Guid.NewGuid().ToString(), TemplateId = template, SenderUserId = sender, Timestamp = DateTime.UtcNow.AddDays(-daysOld),
+			Gift = energy > 0 ? new { Type = "ENERGY", Amount = energy } : null
+		};
+
+		static FriendGameData Newt() => new FriendGameData {
+			UserId = "u_newt", FacebookId = "fb_newt", Level = 12, BeastsIdentified = 2, TotalSceneObjectsFound = 4321,
+			SceneScores = { { "hippogriff_01_scene_1", 50000 }, { "hippogriff_01_bonus_1", 61000 } },
+			BeastQuestsCompleted = new List<string> { "hippogriff_01_quest_bronze", "niffler_02_quest_bronze", "hippogriff_01_quest_gold", "no_such_quest" }
+		};
+
+		/// <summary>Signs in with Newt and Tina as friends who play, and lets the game fetch them.</summary>
+		static void SignInWithFriends(params FriendGameData[] more)
+		{
+			FB.TestLogIn("fb_me", "Me", new Dictionary<string, string> { { "fb_newt", "Newt Scamander" }, { "fb_tina", "Tina Goldstein" }, { "fb_jacob", "Jacob Kowalski" } });
+			FriendsService.SetFriendsData(new[] { Newt() }.Concat(more).ToArray());
+			Assert.NotNull(FacebookManager.Instance);
+			TestSupport.Run(0.2f);
+		}
+
+		static void ClickRow(int row, string button)
+		{
+			UnityEngine.Object.FindObjectsOfType<MailboxUI>().Single().transform.Find("Rows").Cast<Transform>().Where(t => t.gameObject.activeSelf)
+				.OrderByDescending(t => t.position.y).ElementAt(row).Find(button).GetComponent<tk2dUIItem>().SimulateClick();
+			TestSupport.Run(TestSupport.kFrame);
+		}
+		#endregion
+
+		#region Spell tracing
+		[Fact]
+		public void TracingTheSpellAlongItsWaypointsCompletesIt()
+		{
+			TestSupport.LoadScene("SpellCasting");
+			var points = Waypoints();
+			Assert.Equal((points.Count - 1) * 8 + 1, UnityEngine.Object.FindObjectOfType<SpellTemplate>().GetSplinePositions().Length);
+			Assert.Equal(2 * UnityEngine.Object.FindObjectOfType<SpellTemplate>().GetSplinePositions().Length, UnityEngine.Object.FindObjectsOfType<MeshFilter>().First(f => f.name == "Shadow").mesh.vertexCount);
+			Assert.False(TracingSound().isPlaying);
+
+			EngineLoop.TouchDown(Px(points[0]));
+			TestSupport.Run(TestSupport.kFrame);
+			Assert.True(TracingSound().isPlaying);
+			Assert.Equal(1f, TracingSound().volume);
+
+			for (int i = 0; i < points.Count / 2; i++) {
+				Drag(points[i], points[i + 1]);
+			}
+			Assert.InRange(LineCutoff(), 0.2f, 0.8f);
+			Assert.Null(Find<TextMeshPro>("SpellCompleteText"));
+
+			for (int i = points.Count / 2; i < points.Count - 1; i++) {
+				Drag(points[i], points[i + 1]);
+			}
+			Assert.Equal("Veraverto", Text("SpellCompleteText"));
+			Assert.Contains("sfx_projectunicorn_casting_spell", _log.ToString());
+			Assert.Contains("sfx_projectunicorn_spell_transition_to_minigame", _log.ToString());
+			Assert.DoesNotContain("The spell is complete great", _log.ToString());
+
+			TestSupport.Run(2.1f);
+			Assert.Contains("The spell is complete great", _log.ToString());
+		}
+
+		[Fact]
+		public void LeavingThePathCancelsTheCastAndShowsTryAgain()
+		{
+			TestSupport.LoadScene("SpellCasting");
+			var points = Waypoints();
+			TextMeshPro tryAgain = Find<TextMeshPro>("TryAgain");
+
+			// 2.5 units from the first point is outside 1.5 x the 1.5 threshold: nothing starts.
+			EngineLoop.TouchDown(Px(points[0] + new Vector3(2.5f, 0f, 0f)));
+			TestSupport.Run(TestSupport.kFrame);
+			Assert.False(TracingSound().isPlaying);
+
+			EngineLoop.TouchDown(Px(points[0] + new Vector3(2f, 0f, 0f)));
+			TestSupport.Run(TestSupport.kFrame);
+			Assert.True(TracingSound().isPlaying);
+			Drag(points[0], points[1]);
+			Drag(points[1], points[2]);
+			float drawn = LineCutoff();
+			Assert.True(drawn > 0.1f);
+			Assert.Equal(0f, tryAgain.color.a);
+
+			EngineLoop.TouchMove(Px(points[2] + new Vector3(0f, -3f, 0f)));
+			TestSupport.Run(0.5f);
+			Assert.Contains("sfx_projectunicorn_spell_tracing_off_path", _log.ToString());
+			Assert.False(TracingSound().isPlaying);
+			Assert.True(LineCutoff() < drawn);
+			Assert.True(tryAgain.color.a > 0.9f);
+
+			// Further drags do nothing until a new touch on the start.
+			Drag(points[2], points[3]);
+			Assert.True(LineCutoff() <= 0f);
+			TestSupport.Run(2.5f);
+			Assert.True(tryAgain.color.a < 0.05f);
+			Assert.Null(Find<TextMeshPro>("SpellCompleteText"));
+		}
+
+		[Fact]
+		public void OnALowEndDeviceTheTrailIsDestroyedAndTheSpellStillCompletes()
+		{
+			MainController.Instance.StartupGameSystems(null);
+			typeof(CMS.MiscSettings).GetProperty("LowEndMaxProcessorCount").SetValue(MainController.Instance.CMSData.MiscSettings, int.MaxValue);
+			TestSupport.LoadScene("SpellCasting");
+			TestSupport.Run(TestSupport.kFrame);
+			Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "Trail");
+
+			var points = Waypoints();
+			EngineLoop.TouchDown(Px(points[0]));
+			for (int i = 0; i < points.Count - 1; i++) {
+				Drag(points[i], points[i + 1]);
+			}
+			EngineLoop.TouchUp(Px(points[points.Count - 1]));
+			TestSupport.Run(2.1f);
+			Assert.Contains("The spell is complete great", _log.ToString());
+		}
+		#endregion
+
+		#region Profile
+		static object OwnUser(params object[] messages) => new {
+			_identity = new { FirstName = "Luna", LastName = "Lovegood", IdentityType = "Witch" },
+			_level = 7, _energy = 96, _totalSceneObjectsFound = 12345,
+			_highScores = new Dictionary<string, Dictionary<string, int>> { { "hippogriff_01", new Dictionary<string, int> { { "hippogriff_01_scene_1", 30000 }, { "hippogriff_01_bonus_1", 48200 } } } },
+			_completedQuests = new Dictionary<string, string[]> { { "hippogriff_01", new[] { "hippogriff_01_quest_bronze", "hippogriff_01_quest_silver" } }, { "niffler_02", new[] { "niffler_02_quest_bronze" } } },
+			_completedCaseElements = new Dictionary<string, string[]> { { "hippogriff_01", new[] { "hippogriff_01_scene_1", "hippogriff_01_scene_2", "hippogriff_01_identify" } } },
+			_mailboxMessages = messages
+		};
+
+		[Fact]
+		public void OwnProfileShowsTheUsersStatsAndBackGoesWhereItCameFromOnce()
+		{
+			WriteUser(OwnUser(Message("admin_message", null, 1), Message("daily_bonus", null, 0.5), Message("energy_gift", "u_stranger", 1), Message("admin_message", null, 8)));
+			SessionState.Instance.WasProfileSetupFromProfileButton = true;
+			TestSupport.LoadScene("ProfileDisplay");
+
+			Assert.Equal("Luna Lovegood", Text("PlayerName"));
+			Assert.Equal("7", Text("Level/Value"));
+			Assert.Equal("1", Text("BeastsEncountered/Value"));
+			Assert.Equal((12345).ToString("N0", Localisation.Locale.Culture), Text("ObjectsFound/Value"));
+			Assert.Equal((48200).ToString("N0", Localisation.Locale.Culture), Text("HighScore/Value"));
+			Assert.Equal("The Stable Yard", Text("HighScore/Scene"));
+			Assert.Equal(new[] { "2", "1", "0" }, new[] { Text("Quests/Bronze"), Text("Quests/Silver"), Text("Quests/Gold") });
+			// The stranger's gift and the 8-day-old message expire; the daily bonus is not counted.
+			Assert.Equal("1", Text("MailButton/Count/Text"));
+			Assert.Equal(2, MainController.Instance.User.GetMailboxMessages().Count);
+			Assert.NotNull(Find<tk2dUIItem>("FacebookLoginButton"));
+			Assert.Null(Find<Renderer>("Facebook/Picture"));
+
+			Click("TrophyButton");
+			Assert.NotNull(UnityEngine.Object.FindObjectsOfType<TextMeshPro>().FirstOrDefault(t => t.text == "Device Only"));
+
+			Click("FacebookLoginButton");
+			TestSupport.Run(0.2f);
+			Assert.NotNull(Find<tk2dUIItem>("FacebookLoginButton"));
+			Assert.Empty(FriendsService.Events);
+			// Once signed in, a login succeeds: the sign-up event goes to the server and the picture shows.
+			FB.TestLogIn("fb_me", "Me", new Dictionary<string, string>());
+			Click("FacebookLoginButton");
+			TestSupport.Run(0.2f);
+			Assert.Equal("fb_signup(source=profile_display, facebook_id=fb_me)", FriendsService.Events.Single());
+			Assert.Null(Find<tk2dUIItem>("FacebookLoginButton"));
+			Assert.NotNull(Find<Renderer>("Facebook/Picture"));
+
+			Click("/BackButton");
+			Assert.Contains("Sound: Cancel", _log.ToString());
+			Assert.Equal("CaseSelect", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+			Unicorn.SceneManager.LoadScene(Unicorn.SceneManager.SceneName.CaseHub);
+			TestSupport.Run(TestSupport.kFrame);
+			Unicorn.SceneManager.LoadScene(Unicorn.SceneManager.SceneName.ProfileDisplay);
+			TestSupport.Run(TestSupport.kFrame);
+			Click("/BackButton");
+			Assert.Equal("CaseHub", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		}
+
+		[Fact]
+		public void FriendProfileShowsTheFriendsStatsWithMailAndTrophiesDisabled()
+		{
+			WriteUser(OwnUser());
+			SessionState.Instance.FacebookFriendForProfile = new FacebookFriend("Newt Scamander", Newt());
+			TestSupport.LoadScene("ProfileDisplay");
+
+			Assert.Equal("Newt Scamander", Text("PlayerName"));
+			Assert.Equal("Newt Scamander", Text("Facebook/Name"));
+			Assert.Equal("12", Text("Level/Value"));
+			Assert.Equal("2", Text("BeastsEncountered/Value"));
+			Assert.Equal((4321).ToString("N0", Localisation.Locale.Culture), Text("ObjectsFound/Value"));
+			Assert.Equal((61000).ToString("N0", Localisation.Locale.Culture), Text("HighScore/Value"));
+			Assert.Equal("The Stable Yard", Text("HighScore/Scene"));
+			Assert.Equal(new[] { "2", "0", "1" }, new[] { Text("Quests/Bronze"), Text("Quests/Silver"), Text("Quests/Gold") });
+			foreach (string button in new[] { "MailButton", "TrophyButton" }) {
+				Assert.False(Find<tk2dUIItem>(button).enabled);
+				Assert.False(Find<tk2dUIItem>(button).GetComponent<BoxCollider>().enabled);
+				Assert.Equal(0.5f, Find<tk2dSprite>(button + "/Icon").color.a);
+			}
+			Assert.Null(Find<Transform>("MailButton/Count"));
+
+			Click("/BackButton");
+			Assert.Equal("CaseHub", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Unicorn.SceneManager.LoadScene(Unicorn.SceneManager.SceneName.ProfileDisplay);
+			TestSupport.Run(TestSupport.kFrame);
+			Assert.Equal("Luna Lovegood", Text("PlayerName"));
+		}
+		#endregion
+
+		#region Mailbox
+		[Fact]
+		public void MailboxListsAcceptsAndDeclinesMessages()
+		{
+			WriteUser(OwnUser(Message("admin_message", null, 1, 5), Message("friend_request", "u_newt", 2, 3), Message("energy_gift", "u_newt", 1, 1)));
+			SignInWithFriends();
+			SessionState.Instance.WasProfileSetupFromProfileButton = true;
+			TestSupport.LoadScene("ProfileDisplay");
+			Assert.Equal("3", Text("MailButton/Count/Text"));
+			Assert.Null(Find<MailboxUI>(""));
+
+			Click("MailButton");
+			Assert.NotNull(Find<MailboxUI>(""));
+			Func<string[]> names = () => UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Where(t => t.gameObject.activeInHierarchy && PathOf(t.transform).Contains("Rows/"))
+				.OrderByDescending(t => t.transform.position.y).Select(t => t.text).Where(t => t.Length > 0 && t != "Accept" && t != "Decline").ToArray();
+			Assert.Equal(new[] { "The Ministry", "Newt Scamander", "Newt Scamander" }, names());
+
+			// The system message's 5 energy is capped at 99, after which the friend's energy request cannot be accepted.
+			ClickRow(0, "Accept");
+			TestSupport.Run(TestSupport.kFrame);
+			Assert.Equal(99, MainController.Instance.User.CurrentEnergy);
+			Assert.Equal(new[] { "Newt Scamander", "Newt Scamander" }, names());
+			Assert.Equal(1, UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Count(b => b.gameObject.activeInHierarchy && b.name == "Accept"));
+			Assert.Equal("2", Text("MailButton/Count/Text"));
+
+			ClickRow(0, "Decline");
+			TestSupport.Run(TestSupport.kFrame);
+			Assert.Single(names());
+			Assert.Equal("1", Text("MailButton/Count/Text"));
+
+			EngineLoop.PressBack();
+			TestSupport.Run(0.1f);
+			Assert.Null(Find<MailboxUI>(""));
+			EngineLoop.PressBack();
+			TestSupport.Run(0.1f);
+			Assert.Equal("CaseSelect", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		}
+
+		[Fact]
+		public void ExpiryDeclinesOldMessagesStrangersAndAllButTheNewestGiftPerSender()
+		{
+			WriteUser(OwnUser(Message("admin_message", null, 7.9), Message("admin_message", null, 8.1), Message("invitation", "u_stranger", 1),
+				Message("admin_message", "u_stranger", 1), Message("energy_gift", "u_newt", 3), Message("energy_gift", "u_newt", 1), Message("energy_gift", "u_newt", 2)));
+			SignInWithFriends();
+			MainController.Instance.StartupGameSystems(null);
+			var messages = MainController.Instance.User.GetMailboxMessages();
+			var kept = new[] { messages[0], messages[3], messages[5] };
+
+			MailboxUtils.HandleMailboxExpiration();
+			Assert.Equal(kept, messages);
+		}
+		#endregion
+
+		#region Leaderboard
+		static LeaderboardUI NewLeaderboard(string layout = "UI_Leaderboard") =>
+			(UnityEngine.Object.Instantiate(Resources.Load("UI/Leaderboard/" + layout)) as GameObject).GetComponent<LeaderboardUI>();
+
+		static string[] Rows(string column) => Enumerable.Range(1, 5).Select(i => Find<TextMeshPro>("P" + i + "/Row(Clone)/" + column)?.text).ToArray();
+
+		[Fact]
+		public void LeaderboardRanksThePlayerAmongFriendsAndOpensAFriendsProfile()
+		{
+			WriteUser(OwnUser());
+			SignInWithFriends(new FriendGameData { UserId = "u_tina", FacebookId = "fb_tina", SceneScores = { { "hippogriff_01_scene_1", 20000 } } },
+				new FriendGameData { UserId = "u_jacob", FacebookId = "fb_jacob", SceneScores = { { "hippogriff_01_scene_1", 10000 } } });
+			MainController.Instance.StartupGameSystems(null);
+			var cms = MainController.Instance.CMSData;
+			var board = NewLeaderboard();
+			TestSupport.Run(TestSupport.kFrame);
+
+			// 25,000 this round is below the stored best of 30,000, which is shown.
+			board.SetLeaderboards(cms.CasesData["hippogriff_01"], cms.HiddenObjectSceneDefinitionsData["hippogriff_01_scene_1"], null, 25000);
+			Assert.Equal(new[] { "Newt Scamander", "Luna Lovegood", "Tina Goldstein", "Jacob Kowalski", "" }, Rows("Name"));
+			Assert.Equal((30000).ToString("N0", Localisation.Locale.Culture), Text("PlayerPlace/Row(Clone)/Score"));
+			Assert.NotNull(Find<tk2dSprite>("PlayerPlace/Row(Clone)/Silver"));
+			Assert.NotNull(Find<tk2dSprite>("P1/Row(Clone)/Gold"));
+			Assert.NotNull(Find<tk2dSprite>("P3/Row(Clone)/Bronze"));
+			Assert.Equal(new[] { null, null, null, "4", "" }, Rows("Place"));
+
+			// The tutorial case is done, so a friend's row opens that friend's profile.
+			Click("P1/Row(Clone)");
+			TestSupport.Run(TestSupport.kFrame);
+			Assert.Equal("ProfileDisplay", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("Newt Scamander", Text("PlayerName"));
+		}
+
+		[Fact]
+		public void LeaderboardWithoutFacebookShowsThePlayerWithTheIdentityIcon()
+		{
+			WriteUser(new { _identity = new { FirstName = "", LastName = "", IdentityType = "Wizard" } });
+			MainController.Instance.StartupGameSystems(null);
+			var cms = MainController.Instance.CMSData;
+			foreach (var layout in new[] { "UI_Leaderboard", "UI_Leaderboard_Dark" }) {
+				var board = NewLeaderboard(layout);
+				TestSupport.Run(TestSupport.kFrame);
+				board.SetLeaderboards(cms.CasesData["hippogriff_01"], cms.HiddenObjectSceneBonusDefinitionData["hippogriff_01_bonus_1"], null);
+				string player = PathOf(board.transform) + "/Places/P1/Row(Clone)/";
+				Assert.Equal(Localisation.Localiser.Localise("leaderboards_name_player_default"), Text(player + "Name"));
+				Assert.Equal(layout.EndsWith("Dark") ? "wizard_png_dark" : "wizard_png", Find<tk2dSprite>(player + "Icon").CurrentSprite.name);
+				Assert.False(Find<tk2dUIItem>(player.TrimEnd('/')).enabled);
+				UnityEngine.Object.Destroy(board.gameObject);
+			}
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,345 @@
+using System;
+using System.IO;
+using System.Linq;
+using Popups;
+using Prime31;
+using Server;
+using TMPro;
+using Unicorn;
+using Unicorn.Scenes.CaseHub;
+using Unicorn.Store;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+	public class StoreTests
+	{
+		const string kFailed = "Cannot connect to the store.\nYour purchase could not be completed. You have not been charged.";
+		const string kUnverified = "Your purchase could not be verified. Please try again later.";
+
+		static MainController Main { get { return MainController.Instance; } }
+		static User U { get { return Main.User; } }
+
+		/// <summary>Starts the game systems after the set-up (stand-ins, a saved user) is done.</summary>
+		static void StartGame(Action setUp = null, string savedUser = null)
+		{
+			TestSupport.NewGame();
+			if (savedUser != null) {
+				File.WriteAllText(Path.Combine(Application.persistentDataPath, "user.json"), savedUser);
+			}
+			if (setUp != null) {
+				setUp();
+			}
+			Main.StartupGameSystems(null);
+			TestSupport.Run(0.1f);
+		}
+
+		/// <summary>Billing supported, selling every external offer at £n.99.</summary>
+		static void Billing()
+		{
+			GoogleIAB.SetBillingSupported(new[] { "gems_01", "gems_02", "gems_03", "gems_04", "gems_05", "gems_offer_01" }
+				.Select((id, i) => new GoogleSkuInfo(id, "£" + (i + 1) + ".99", "GBP")).ToArray());
+		}
+
+		static StoreUI OpenStore(bool tutorial = false, Action clicked = null, Action confirmed = null)
+		{
+			Main.StoreManager.Open(StoreManager.Sections.Potions, null, -10f, clicked, confirmed, null, tutorial);
+			TestSupport.Run(0.1f);
+			return Object.FindObjectOfType<StoreUI>();
+		}
+
+		static string[] Texts(Component root)
+		{
+			return root.GetComponentsInChildren<TextMeshPro>().Select(t => t.text).ToArray();
+		}
+
+		/// <summary>The active store button of type T showing the text.</summary>
+		static T Button<T>(string text) where T : ShopItemButton
+		{
+			return Object.FindObjectsOfType<T>().First(b => Texts(b).Contains(text));
+		}
+
+		static void Press(Component item)
+		{
+			item.GetComponent<tk2dUIItem>().SimulateClick();
+			TestSupport.Run(0.1f);
+		}
+
+		static PopupUI Prompt { get { return Object.FindObjectOfType<PopupUI>(); } }
+
+		static string PromptText(string label = "Text")
+		{
+			return Prompt.transform.Find(label).GetComponent<TextMeshPro>().text;
+		}
+
+		static void PressPrompt(string button = "Confirm")
+		{
+			Press(Prompt.transform.Find(button));
+		}
+
+		static bool Plays(string trail)
+		{
+			return Main.transform.Find(trail + "(Clone)").GetComponent<ParticleSystem>().isPlaying;
+		}
+
+		static bool Clickable(Component button)
+		{
+			return button.GetComponent<Collider>().enabled;
+		}
+
+		[Fact]
+		public void StoreOpenedFromPotionPopupShowsThreePanelsAndGemPressEndsInPurchaseFailed()
+		{
+			StartGame();
+			U.TutorialSequenceViewed("potions_tutorial");
+			TestSupport.LoadScene("CaseSelect");
+			TestSupport.Run(0.2f);
+			Press(Object.FindObjectsOfType<tk2dUIItem>().First(i => i.name == "PotionsButton"));
+			var row = Object.FindObjectsOfType<PotionBrewingPotionUi>().First(p => p.PotionDef.Id == "potion_freeze_time");
+			Press(row.transform.Find("BrewButton"));
+			PressPrompt();
+
+			var store = Object.FindObjectOfType<StoreUI>();
+			Assert.NotNull(store.GetComponentInChildren<EnergyPanel>());
+			Assert.NotNull(store.GetComponentInChildren<GemsPanel>());
+			Assert.NotNull(store.GetComponentInChildren<OffersPanel>());
+
+			var gems = Button<GemButton>("HANDFUL OF GEMS");
+			gems.GetComponent<tk2dUIItem>().SimulateClick();
+			Assert.False(Clickable(gems));
+			TestSupport.Run(0.1f);
+			Assert.Equal(kFailed, PromptText());
+			Assert.True(Clickable(gems));
+			Assert.False(Main.transform.Find("Spinner(Clone)").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void EnergyOfferBoughtSpendsGemsGrantsEnergyPlaysTrailAndRefreshesStatBar()
+		{
+			StartGame();
+			OpenStore();
+			Assert.Equal(3, Object.FindObjectOfType<EnergyPanel>().GetComponentsInChildren<ShopItemButton>().Count(b => b.name != "Facebook"));
+			var button = Button<ShopItemButton>("ENERGY BOOST");
+			Assert.Contains("10", Texts(button));
+			Assert.Contains("8", Texts(button));
+
+			Press(button);
+			Assert.Equal("Energy Boost", PromptText("Title"));
+			Assert.Equal("Buy for 8 gems", PromptText("Confirm/Label"));
+			Assert.Equal(50, U.GetHardCurrency());
+			PressPrompt();
+			Assert.Equal(42, U.GetHardCurrency());
+			Assert.Equal(40, U.CurrentEnergy);
+			Assert.True(Plays("EnergyTrail"));
+			Assert.Contains("40", Texts(Main.GetUserStatUI()));
+		}
+
+		[Fact]
+		public void EnergyPanelChecksGemsAndCapShowsCooldownAndRoutesFacebook()
+		{
+			StartGame();
+			var cooldown = OpenStore().transform.Find("Panels/Energy/Cooldown").gameObject;
+			Assert.False(cooldown.activeSelf);
+			U.AddEnergy(-5);
+			TestSupport.Run(0.1f);
+			Assert.Equal("Free energy in 5:00", cooldown.GetComponent<TextMeshPro>().text);
+
+			U.AddHardCurrency(-45);
+			Press(Button<ShopItemButton>("ENERGY BOOST"));
+			Assert.Equal("Not enough gems", PromptText("Title"));
+			PressPrompt("Cancel");
+
+			U.AddHardCurrency(100);
+			U.AddEnergy(70);
+			Press(Button<ShopItemButton>("ENERGY BOOST"));
+			Assert.Equal("Your energy cannot go above 99.", PromptText());
+			PressPrompt();
+
+			var facebook = Button<ShopItemButton>("Connect");
+			Press(facebook);
+			Assert.False(FacebookManager.Instance.IsFacebookLinked());
+			Assert.Contains("Connect to Facebook for free energy!", Texts(facebook));
+			Assert.False(FacebookFriendsList.IsOpen());
+		}
+
+		[Fact]
+		public void LinkedWithoutFriendsTheFacebookButtonInvites()
+		{
+			StartGame(() => Facebook.Unity.FB.TestLogIn("me", "Me", new System.Collections.Generic.Dictionary<string, string>()));
+			FacebookManager.Instance.Login(null, true);
+			TestSupport.Run(0.2f);
+			OpenStore();
+			Press(Button<ShopItemButton>("Invite"));
+			Assert.True(FacebookFriendsList.IsOpen());
+		}
+
+		[Fact]
+		public void StoreTutorialEnergyPurchaseIsFreeAndRunsTheHooks()
+		{
+			StartGame();
+			U.AddHardCurrency(-50);
+			U.AddEnergy(-20);
+			int clicked = 0, confirmed = 0;
+			OpenStore(true, () => clicked++, () => confirmed++);
+			Press(Button<ShopItemButton>("ENERGY BOOST"));
+			Assert.Equal(1, clicked);
+			Assert.Equal("Free", PromptText("Confirm/Label"));
+			PressPrompt();
+			Assert.Equal(1, confirmed);
+			Assert.Equal(30, U.CurrentEnergy);
+			Assert.Equal(0, U.GetHardCurrency());
+		}
+
+		[Fact]
+		public void GemsPanelListsOffersWithBestDealOnTwoLinesAndPricesFromTheInventory()
+		{
+			StartGame();
+			OpenStore();
+			Assert.Equal(5, Object.FindObjectOfType<GemsPanel>().GetComponentsInChildren<GemButton>().Length);
+			var best = Button<GemButton>("BEST DEAL");
+			Assert.Contains("TREASURE", Texts(best));
+			Assert.Contains("CHEST", Texts(best));
+			Assert.All(Object.FindObjectOfType<GemsPanel>().GetComponentsInChildren<GemButton>(), b => Assert.Contains("Unavailable", Texts(b)));
+
+			StartGame(Billing);
+			OpenStore();
+			Assert.Contains("£1.99", Texts(Button<GemButton>("HANDFUL OF GEMS")));
+			Assert.Contains("£6.99", Texts(Button<GemButton>("200")));
+		}
+
+		[Fact]
+		public void OffersPanelStatesOfThePotionBundleAndTheSkillTree()
+		{
+			StartGame();
+			OpenStore();
+			var bundle = Button<PotionButton>("BUNDLE");
+			Assert.Equal(3, Object.FindObjectsOfType<PotionButton>().Length);
+			Assert.Contains("GEMS", Texts(Object.FindObjectOfType<OffersPanel>().GetComponentInChildren<GemButton>()));
+			Assert.Equal(PotionButton.State.readyToUnlock, bundle.CurrentState);
+
+			Press(bundle);
+			var tree = Object.FindObjectOfType<SkillTreeUI>();
+			Assert.Contains("Level 1", Texts(tree));
+			Assert.Contains("Felix Tonic recipe", Texts(tree));
+			U.TutorialSequenceViewed("upgrades_tutorial");
+			Press(tree.transform.Find("Close"));
+			Assert.Null(Object.FindObjectOfType<SkillTreeUI>());
+			Assert.Equal(PotionButton.State.locked, bundle.CurrentState);
+			Assert.Contains("Unlocks at level 2", Texts(bundle));
+
+			Press(bundle);
+			Assert.Null(Prompt);
+		}
+
+		[Fact]
+		public void UnlockedBundleAndItemOffersGrantEveryItem()
+		{
+			StartGame(null, "{ \"_level\": 2, \"_hardCurrency\": 100, \"_energy\": 30, \"_tutorialsViewed\": [\"upgrades_tutorial\"], " +
+				"\"_upgradesPurchased\": [\"recipe_max_out_multiplier\", \"upgrade_xp_boost_1\", \"recipe_max_out_hints\", \"upgrade_energy_cap_1\"] }");
+			OpenStore();
+			var bundle = Button<PotionButton>("BUNDLE");
+			Assert.Equal(PotionButton.State.unlocked, bundle.CurrentState);
+			Press(bundle);
+			Assert.Equal("Potion Bundle", PromptText("Title"));
+			PressPrompt();
+			Assert.Equal(60, U.GetHardCurrency());
+			Assert.Equal(3, U.GetPotionCount("potion_max_out_hints"));
+
+			Press(Button<PotionButton>("EXPLORER"));
+			PressPrompt();
+			Assert.Equal(30, U.GetHardCurrency());
+			Assert.Equal(1500, U.GetSoftCurrency());
+			Assert.Equal(50, U.CurrentEnergy);
+			Assert.Equal(2, U.GetIngredientCount("ingredient_moonstone"));
+			Assert.True(Plays("SoftCurrencyTrail"));
+
+			U.AddEnergy(40);
+			Press(Button<PotionButton>("STARTER"));
+			Assert.Equal("Your energy cannot go above 99.", PromptText());
+		}
+
+		static GemButton BuyGems()
+		{
+			OpenStore();
+			var button = Button<GemButton>("HANDFUL OF GEMS");
+			Press(button);
+			Assert.Equal("Buy Handful of Gems for £1.99?", PromptText());
+			PressPrompt();
+			TestSupport.Run(0.1f);
+			return button;
+		}
+
+		[Fact]
+		public void VerifiedPurchaseIsRedeemedGrantedAndConsumed()
+		{
+			StartGame(() => { Billing(); GoogleIAB.SetNextPurchasePaid("signed"); PurchaseService.SetRedeemStatus(200); });
+			var button = BuyGems();
+			Assert.True(Main.GetComponents<AudioSource>().Single(s => s.clip.name == "IAPPurchaseSuccess").isPlaying);
+			Assert.Equal("Handful of Gems has been added to your account.", PromptText());
+			Assert.Equal(110, U.GetHardCurrency());
+			Assert.Empty(GoogleIAB.OwnedProductIds);
+			Assert.Contains(PurchaseService.Events, e => e.StartsWith("iap(product_id=gems_01"));
+			PressPrompt();
+			Assert.True(Plays("HardCurrencyTrail"));
+			TestSupport.Run(0.3f);
+			Assert.True(Clickable(button));
+		}
+
+		[Fact]
+		public void RedeemErrorsConsumeOrOfferRetry()
+		{
+			StartGame(() => { Billing(); GoogleIAB.SetNextPurchasePaid("signed"); PurchaseService.SetRedeemStatus(461); });
+			BuyGems();
+			Assert.Null(Prompt);
+			Assert.Empty(GoogleIAB.OwnedProductIds);
+			Assert.Equal(50, U.GetHardCurrency());
+
+			StartGame(() => { Billing(); GoogleIAB.SetNextPurchasePaid("signed"); });
+			BuyGems();
+			Assert.Equal(kUnverified, PromptText());
+			PressPrompt("Cancel");
+			Assert.Equal("The purchase cannot be completed.", PromptText());
+			Assert.Single(GoogleIAB.OwnedProductIds);
+
+			StartGame(() => { Billing(); GoogleIAB.SetNextPurchasePaid("signed"); });
+			BuyGems();
+			PurchaseService.SetRedeemStatus(200);
+			PressPrompt();
+			TestSupport.Run(0.1f);
+			Assert.Equal(110, U.GetHardCurrency());
+			Assert.Empty(GoogleIAB.OwnedProductIds);
+		}
+
+		[Fact]
+		public void FailedPurchasesShowTheirPopups()
+		{
+			StartGame(() => { Billing(); GoogleIAB.SetNextPurchaseFailed(-1002); PurchaseService.SetRedeemStatus(200); });
+			BuyGems();
+			Assert.Equal(kUnverified, PromptText());
+			GoogleIAB.AddOwnedPurchase("gems_01", "signed");
+			PressPrompt();
+			TestSupport.Run(0.1f);
+			Assert.Equal(110, U.GetHardCurrency());
+			Assert.Empty(GoogleIAB.OwnedProductIds);
+
+			StartGame(() => { Billing(); GoogleIAB.SetNextPurchaseFailed(7); });
+			BuyGems();
+			Assert.Equal("You already own this item.", PromptText());
+
+			StartGame(Billing);
+			BuyGems();
+			Assert.Equal(kFailed, PromptText());
+		}
+
+		[Fact]
+		public void PurchasesOwnedAtStartUpAreRedeemedAndConsumed()
+		{
+			StartGame(() => { Billing(); GoogleIAB.AddOwnedPurchase("gems_02", "signed"); PurchaseService.SetRedeemStatus(200); });
+			TestSupport.Run(0.1f);
+			Assert.Equal(190, U.GetHardCurrency());
+			Assert.Empty(GoogleIAB.OwnedProductIds);
+		}
+	}
+}

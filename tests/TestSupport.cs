@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Starts each test on a fresh engine (no objects, no static engine state, an empty save folder) and runs frames.
+	/// </summary>
+	internal static class TestSupport
+	{
+		public const float kFrame = 1f / 30;
+
+		public static void NewGame()
+		{
+			EngineLoop.Reset();
+			EngineLoop.ResourcesPath = Path.Combine(Path.GetDirectoryName(Assembly.Load("Game").Location), "Resources");
+			var dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			EngineLoop.PersistentDataPath = dir;
+		}
+
+		/// <summary>Steps frames of 1/30 s covering the given time.</summary>
+		public static void Run(float seconds)
+		{
+			for (int i = Math.Max(1, (int)Math.Round(seconds / kFrame)); i > 0; i--) {
+				EngineLoop.Step(kFrame);
+			}
+		}
+
+		/// <summary>Loads a scene and steps the frame in which it is built.</summary>
+		public static void LoadScene(string name)
+		{
+			SceneManager.LoadScene(name);
+			EngineLoop.Step(kFrame);
+		}
+	}
+}
