@@ -7,8 +7,7 @@ using UnityEngine;
 /// Gives its Alpha (set by its animation) to every sprite and text of the objects added to it,
 /// each scaled by its own alpha as it was when added.
 /// </summary>
-public class AlphaFader : MonoBehaviour
-{
+public class AlphaFader : MonoBehaviour {
 	[SerializeField] float Alpha = 1f;
 
 	private readonly List<tk2dBaseSprite> _sprites = new List<tk2dBaseSprite>();
@@ -16,8 +15,7 @@ public class AlphaFader : MonoBehaviour
 	private readonly List<float> _spriteAlphas = new List<float>();
 	private readonly List<float> _textAlphas = new List<float>();
 
-	public void Add(GameObject target)
-	{
+	public void Add(GameObject target) {
 		foreach (tk2dBaseSprite sprite in target.GetComponentsInChildren<tk2dBaseSprite>(true)) {
 			_sprites.Add(sprite);
 			_spriteAlphas.Add(sprite.color.a);
@@ -29,13 +27,11 @@ public class AlphaFader : MonoBehaviour
 		ApplyAlpha();
 	}
 
-	private void Update()
-	{
+	private void Update() {
 		ApplyAlpha();
 	}
 
-	private void ApplyAlpha()
-	{
+	private void ApplyAlpha() {
 		for (int i = 0; i < _sprites.Count; i++) {
 			if (_sprites[i] != null) {
 				_sprites[i].color = _sprites[i].color.WithA(_spriteAlphas[i] * Alpha);

@@ -5,23 +5,19 @@ using UnityEngine;
 /// <summary>
 /// Plays sound effects on a pool of audio sources, reusing those that have stopped.
 /// </summary>
-public class AudioLib : MonoBehaviourSingleton<AudioLib>
-{
-	public void PlayOneShotSFX(AudioClip clip)
-	{
+public class AudioLib : MonoBehaviourSingleton<AudioLib> {
+	public void PlayOneShotSFX(AudioClip clip) {
 		Play(clip, false, 1f);
 	}
 
 	/// <summary>
 	/// The caller stops the returned source.
 	/// </summary>
-	public AudioSource PlayLoopingSFX(AudioClip clip, float volume = 1f)
-	{
+	public AudioSource PlayLoopingSFX(AudioClip clip, float volume = 1f) {
 		return Play(clip, true, volume);
 	}
 
-	private AudioSource Play(AudioClip clip, bool loop, float volume)
-	{
+	private AudioSource Play(AudioClip clip, bool loop, float volume) {
 		AudioSource source = Array.Find(GetComponents<AudioSource>(), s => !s.isPlaying) ?? gameObject.AddComponent<AudioSource>();
 		source.clip = clip;
 		source.loop = loop;

@@ -3,7 +3,6 @@ using Rennelor;
 /// <summary>
 /// Debug switches for testing the game.
 /// </summary>
-public class Cheats : MonoBehaviourSingleton<Cheats>
-{
+public class Cheats : MonoBehaviourSingleton<Cheats> {
 	public bool DisableTutorial { get; set; }
 }

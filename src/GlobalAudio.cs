@@ -5,8 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Plays the game's interface sounds, each from its clip Resources/Sounds/&lt;SoundType&gt;.
 /// </summary>
-public class GlobalAudio : MonoBehaviourSingleton<GlobalAudio>
-{
+public class GlobalAudio : MonoBehaviourSingleton<GlobalAudio> {
 	public enum SoundType { Click, Cancel, LevelUpSound, IAPPurchaseSuccess }
 
 	private const string kSoundsPath = "Sounds/";
@@ -16,8 +15,7 @@ public class GlobalAudio : MonoBehaviourSingleton<GlobalAudio>
 	/// <summary>
 	/// A sound played again restarts.
 	/// </summary>
-	public void PlayGlobalSound(SoundType sound)
-	{
+	public void PlayGlobalSound(SoundType sound) {
 		AudioSource source;
 		if (!_sources.TryGetValue(sound, out source)) {
 			source = gameObject.AddComponent<AudioSource>();

@@ -6,8 +6,7 @@ using UnityEngine;
 /// Root of the game's systems, kept across scenes: loads the content and the user and creates the
 /// controllers the scenes reach through it.
 /// </summary>
-public class MainController : MonoBehaviourSingleton<MainController>
-{
+public class MainController : MonoBehaviourSingleton<MainController> {
 	private const string kUserStatUIPath = "UI/UserStatBar/UI_1920x1080";
 
 	private UserStatUI _userStatUI;
@@ -24,16 +23,14 @@ public class MainController : MonoBehaviourSingleton<MainController>
 	public Achievements Achievements { get; private set; }
 	public RateAppController RateAppController { get; private set; }
 
-	public UserStatUI GetUserStatUI()
-	{
+	public UserStatUI GetUserStatUI() {
 		return _userStatUI;
 	}
 
 	/// <summary>
 	/// Runs once; a later call (the start-up scene entered again) only calls back.
 	/// </summary>
-	public void StartupGameSystems(Action onComplete)
-	{
+	public void StartupGameSystems(Action onComplete) {
 		if (!IsStarted) {
 			CMSData = CMS.CMSData.Load();
 			User = Unicorn.User.LoadOrCreate(CMSData.UserInitialSettings);
@@ -48,6 +45,7 @@ public class MainController : MonoBehaviourSingleton<MainController>
 			RateAppController = new RateAppController();
 
 			_userStatUI = (Instantiate(Resources.Load(kUserStatUIPath)) as GameObject).GetComponent<UserStatUI>();
+			_userStatUI.name = "UserStatBar";
 			_userStatUI.transform.parent = transform;
 			_userStatUI.SetActive(true);
 

@@ -4,8 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Plays the music, from Resources/Music/&lt;MusicType&gt;, fading it in.
 /// </summary>
-public class MusicPlayer : MonoBehaviourSingleton<MusicPlayer>
-{
+public class MusicPlayer : MonoBehaviourSingleton<MusicPlayer> {
 	public enum MusicType { BrowsingMenus, Undefined }
 
 	private const string kMusicPath = "Music/";
@@ -18,8 +17,7 @@ public class MusicPlayer : MonoBehaviourSingleton<MusicPlayer>
 	/// Music already playing goes on. With a next music, this one plays once and the next then
 	/// loops; with Undefined it loops itself.
 	/// </summary>
-	public void PlayMusic(MusicType music, float fadeInTime, MusicType nextMusic)
-	{
+	public void PlayMusic(MusicType music, float fadeInTime, MusicType nextMusic) {
 		if (_source == null) {
 			_source = gameObject.AddComponent<AudioSource>();
 		}
@@ -38,8 +36,7 @@ public class MusicPlayer : MonoBehaviourSingleton<MusicPlayer>
 		LeanTween.value(gameObject, 0f, 1f, fadeInTime).setOnUpdate((float volume) => _source.volume = volume);
 	}
 
-	private void Update()
-	{
+	private void Update() {
 		if (_next != MusicType.Undefined && !_source.isPlaying) {
 			PlayMusic(_next, 0f, MusicType.Undefined);
 		}

@@ -5,21 +5,18 @@ using UnityEngine;
 /// <summary>
 /// Shows the waiting spinner and, through Game, the game's prompts: one prompt at a time.
 /// </summary>
-public class PopupController : MonoBehaviour
-{
+public class PopupController : MonoBehaviour {
 	private const string kSpinnerPath = "UI/Spinner/UI_1920x1080";
 
 	private GameObject _spinner;
 
 	public GamePrompts Game { get; private set; }
 
-	private void Awake()
-	{
+	private void Awake() {
 		Game = new GamePrompts();
 	}
 
-	public void ShowSpinner()
-	{
+	public void ShowSpinner() {
 		if (_spinner == null) {
 			_spinner = Instantiate(Resources.Load(kSpinnerPath)) as GameObject;
 			_spinner.transform.parent = transform;
@@ -27,8 +24,7 @@ public class PopupController : MonoBehaviour
 		_spinner.SetActive(true);
 	}
 
-	public void HideSpinner()
-	{
+	public void HideSpinner() {
 		if (_spinner != null) {
 			_spinner.SetActive(false);
 		}
@@ -37,29 +33,25 @@ public class PopupController : MonoBehaviour
 	/// <summary>
 	/// Builds prompts from PromptData and keeps the one shown.
 	/// </summary>
-	public class GamePrompts
-	{
+	public class GamePrompts {
 		private PopupUI _current;
 
 		/// <summary>
 		/// Without labels the popup shows only its close button; onBackButton is run by the device
 		/// back key while the prompt is shown.
 		/// </summary>
-		public void ShowPrompt(string title, string text, string confirmLabel = null, Action onConfirm = null, string cancelLabel = null, Action onCancel = null, Action onBackButton = null)
-		{
+		public void ShowPrompt(string title, string text, string confirmLabel = null, Action onConfirm = null, string cancelLabel = null, Action onCancel = null, Action onBackButton = null) {
 			Show(new PromptData(title, text, confirmLabel, cancelLabel, onConfirm, onCancel, onBackButton, true, null, null, null));
 		}
 
 		/// <summary>
 		/// Hands the new, still hidden popup to onInstantiate, which sets it up and shows it.
 		/// </summary>
-		public void ShowPrompt(Action<PopupUI> onInstantiate, string popupAddress)
-		{
+		public void ShowPrompt(Action<PopupUI> onInstantiate, string popupAddress) {
 			Show(new PromptData(onInstantiate, popupAddress));
 		}
 
-		public void ShowPrompt(PopupUI popup)
-		{
+		public void ShowPrompt(PopupUI popup) {
 			if (_current != null && _current != popup) {
 				UnityEngine.Object.Destroy(_current.gameObject);
 			}
@@ -67,16 +59,14 @@ public class PopupController : MonoBehaviour
 			popup.gameObject.SetActive(true);
 		}
 
-		public void HidePrompt()
-		{
+		public void HidePrompt() {
 			if (_current != null) {
 				UnityEngine.Object.Destroy(_current.gameObject);
 				_current = null;
 			}
 		}
 
-		private void Show(PromptData data)
-		{
+		private void Show(PromptData data) {
 			var popup = (UnityEngine.Object.Instantiate(Resources.Load(data.PopupAddress)) as GameObject).GetComponent<PopupUI>();
 			popup.gameObject.SetActive(false);
 			popup.OnClosed += () => {

@@ -6,8 +6,7 @@ using UnityEngine;
 /// The bar showing the user's energy and currencies; its icons are where reward trails land.
 /// Labels change only when told to, so a trail can arrive before the new value shows.
 /// </summary>
-public class UserStatUI : MonoBehaviour
-{
+public class UserStatUI : MonoBehaviour {
 	private const float kSettingsFadeTime = 0.3f;
 	private const float kGlowTime = 0.25f;
 
@@ -35,45 +34,38 @@ public class UserStatUI : MonoBehaviour
 	/// <summary>
 	/// Shown with the current values.
 	/// </summary>
-	public void SetActive(bool active)
-	{
+	public void SetActive(bool active) {
 		gameObject.SetActive(active);
 		if (active) {
 			ForceUpdate();
 		}
 	}
 
-	public void ForceUpdate()
-	{
+	public void ForceUpdate() {
 		ForceUpdateEnergy();
 		ForceUpdateHardCurrency();
 		ForceUpdateSoftCurrency();
 	}
 
-	public void ForceUpdateEnergy()
-	{
+	public void ForceUpdateEnergy() {
 		EnergyLabel.text = MainController.Instance.User.CurrentEnergy.ToString();
 	}
 
-	public void ForceUpdateHardCurrency()
-	{
+	public void ForceUpdateHardCurrency() {
 		HardCurrencyLabel.text = MainController.Instance.User.GetHardCurrency().ToString();
 	}
 
-	public void ForceUpdateSoftCurrency()
-	{
+	public void ForceUpdateSoftCurrency() {
 		SoftCurrencyLabel.text = MainController.Instance.User.GetSoftCurrency().ToString();
 	}
 
-	public void SetSettingsIconActive(bool active)
-	{
+	public void SetSettingsIconActive(bool active) {
 		LeanTween.cancel(SettingsIcon.gameObject);
 		SettingsIcon.color = SettingsIcon.color.WithA(1f);
 		SettingsIcon.gameObject.SetActive(active);
 	}
 
-	public void FadeSettingsIcon(bool fadeIn)
-	{
+	public void FadeSettingsIcon(bool fadeIn) {
 		LeanTween.cancel(SettingsIcon.gameObject);
 		LeanTween.value(SettingsIcon.gameObject, SettingsIcon.color.a, fadeIn ? 1f : 0f, kSettingsFadeTime)
 			.setOnUpdate((float alpha) => SettingsIcon.color = SettingsIcon.color.WithA(alpha));
@@ -82,8 +74,7 @@ public class UserStatUI : MonoBehaviour
 	/// <summary>
 	/// The glow brightens and dims once.
 	/// </summary>
-	public void PlayEnergyBarGlow()
-	{
+	public void PlayEnergyBarGlow() {
 		LeanTween.cancel(EnergyBarGlow.gameObject);
 		LeanTween.value(EnergyBarGlow.gameObject, 0f, 1f, kGlowTime).setLoopPingPong(1)
 			.setOnUpdate((float alpha) => EnergyBarGlow.color = EnergyBarGlow.color.WithA(alpha));

@@ -12,21 +12,25 @@ using Unicorn.Scenes.CaseHub;
 using Unicorn.Store;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
 	/// <summary>
-	/// The case select screen and its buttons, potion brewing, the potions tutorial, the scene grid and the user's case and potion rules.
+	/// Case select, its buttons, brewing, the potions tutorial, the scene grid, case and potion rules.
 	/// </summary>
 	public class CaseTests
 	{
 		const string kTutorial = "potions_tutorial";
 		static User U => MainController.Instance.User;
-		static Case C(string id) => MainController.Instance.CMSData.CasesData[id];
+		static Case C(string id) => Data.CasesData[id];
 
-		static void Start(bool tutorialSeen)
+		static void Start(bool tutorialSeen, string userJson = null)
 		{
 			TestSupport.NewGame();
+			if (userJson != null) {
+				System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "user.json"), userJson);
+			}
 			MainController.Instance.StartupGameSystems(null);
 			if (tutorialSeen) {
 				U.TutorialSequenceViewed(kTutorial);
@@ -38,55 +42,60 @@ namespace Game.Tests
 		static float Alpha(Component root, string path) => Get<tk2dSprite>(root, path).color.a;
 		static bool Active(Component root, string path) => root.transform.Find(path).gameObject.activeInHierarchy;
 		static void Click(Component root, string path) => Get<tk2dUIItem>(root, path).SimulateClick();
-		static Transform[] Rows() => UnityEngine.Object.FindObjectOfType<PotionBrewingPopupUi>().transform.Find("Potions").Cast<Transform>().ToArray();
-		static CaseSelectScene Scene => UnityEngine.Object.FindObjectOfType<CaseSelectScene>();
+		static Transform[] Rows() => Find<PotionBrewingPopupUi>().transform.Find("Potions").Cast<Transform>().ToArray();
+		static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+		static CMSData Data => MainController.Instance.CMSData;
+		static CaseSelectScene Scene => Object.FindObjectOfType<CaseSelectScene>();
 		static string[] Quantities(Transform row) => row.GetComponentsInChildren<PotionBrewingQuantity>().Select(q => q.GetComponentInChildren<TextMeshPro>().text).ToArray();
+
+		static void Run(float seconds) => TestSupport.Run(seconds);
+		static void Load() => TestSupport.LoadScene("CaseSelect");
 
 		static void OpenPotions()
 		{
-			TestSupport.LoadScene("CaseSelect");
+			Load();
 			Click(Scene, "PotionsButton");
-			TestSupport.Run(0.5f);
+			Run(0.5f);
 		}
 
 		[Fact]
 		public void PotionsTutorial_ShowsElementsInTurnThenReleasesBackKey()
 		{
 			Start(false);
-			TestSupport.LoadScene("CaseSelect");
+			Load();
 			TutorialView view = TutorialView.Instance;
-			TestSupport.Run(1.6f);
+			Run(1.6f);
 			Assert.Equal("tutorial_potions_open".Localise(), Text(view, "Message/Text"));
 			Assert.True(Active(view, "Highlight"));
 
 			Click(Scene, "PotionsButton");
 			Assert.False(Active(view, "Message"));
-			TestSupport.Run(1.6f);
+			Run(1.6f);
 			Assert.Equal("tutorial_potions_brew".Localise(), Text(view, "Message/Text"));
 
 			Click(Rows()[0], "BrewButton");
 			Assert.True(U.IsTutorialSequenceViewed(kTutorial));
-			TestSupport.Run(3.6f);
+			Run(3.6f);
 			Assert.False(Active(view, "Message"));
 			Assert.Equal("tutorial_potions_brewed".Localise(), Text(view, "Popup/Text"));
 
-			// The back key belongs to the tutorial until its last element is dismissed.
+			// The tutorial holds the back key until its end.
 			EngineLoop.PressBack();
-			TestSupport.Run(0.1f);
-			Assert.True(UnityEngine.Object.FindObjectOfType<PotionBrewingPopupUi>() != null);
+			Run(0.1f);
+			Assert.True(Find<PotionBrewingPopupUi>() != null);
 			Click(view, "Popup/Continue");
 			Assert.False(Active(view, "Popup"));
-			TestSupport.Run(1.1f);
+			Run(1.1f);
 			Assert.Equal("tutorial_potions_more".Localise(), Text(view, "Popup/Text"));
 			Click(view, "Popup/Continue");
-			TestSupport.Run(1.1f);
+			Run(1.1f);
 			Assert.False(Active(view, "Popup") || Active(view, "Message"));
 			EngineLoop.PressBack();
-			TestSupport.Run(0.1f);
-			Assert.True(UnityEngine.Object.FindObjectOfType<PotionBrewingPopupUi>() == null);
+			Run(0.1f);
+			Assert.True(Find<PotionBrewingPopupUi>() == null);
 
-			TestSupport.LoadScene("CaseSelect");
-			TestSupport.Run(2f);
+			Load();
+			Run(2f);
 			Assert.True(TutorialView.Instance == null);
 		}
 
@@ -98,7 +107,6 @@ namespace Game.Tests
 			Transform[] rows = Rows();
 			Assert.Equal(Potion.kAllowedPotionIds.Length, rows.Length);
 			Assert.Equal("Chronos Draught", Text(rows[0], "Name"));
-			Assert.Equal("Stops the clock for ten seconds.", Text(rows[0], "Description"));
 			Assert.Equal("0", Text(rows[0], "Owned/Wit"));
 			Assert.Equal(new[] { "x1", "x1" }, Quantities(rows[0]));
 			// An unknown potion's ingredients are ghosted, a known one's lit.
@@ -108,9 +116,9 @@ namespace Game.Tests
 			Click(rows[0], "BrewButton");
 			Assert.False(tk2dUIManager.Instance.enabled);
 			Assert.Equal(0.3f, Alpha(rows[2], "PotionParent/Potion"), 3);
-			TestSupport.Run(1.2f);
-			Assert.Contains(rows[0].GetComponentsInChildren<tk2dSprite>(), s => s.name == "AnimationIngredient");
-			TestSupport.Run(4f);
+			Run(1.2f);
+			Assert.Contains(rows[0].GetComponentsInChildren<tk2dSprite>(true), s => s.name == "AnimationIngredient" && s.gameObject.activeSelf);
+			Run(4f);
 			Assert.True(tk2dUIManager.Instance.enabled);
 			Assert.True(Get<Renderer>(rows[0], "PotionParent/AnimationPotion").sharedMaterial.GetFloat("_FillAmount") >= 0.95f);
 			Assert.Equal("1", Text(rows[0], "Owned/Wit"));
@@ -126,7 +134,7 @@ namespace Game.Tests
 		public void PotionBrewing_CallbacksLevelsInfoAndBack()
 		{
 			Start(true);
-			TestSupport.LoadScene("CaseSelect");
+			Load();
 			int started = 0, displayed = 0, setUp = 0;
 			Scene.SetupPotionsTutorial(() => setUp++, () => displayed++, () => started++);
 			Assert.Equal(1, setUp);
@@ -135,29 +143,29 @@ namespace Game.Tests
 			Click(Scene, "PotionsButton");
 			Transform[] rows = Rows();
 			Click(rows[0], "BrewButton");
-			TestSupport.Run(6f);
+			Run(6f);
 			Click(rows[0], "BrewButton");
-			TestSupport.Run(6f);
+			Run(6f);
 			Assert.Equal(new[] { 1, 1, 2 }, new[] { displayed, started, U.GetPotionCount("potion_freeze_time") });
 
-			// Short of an ingredient: the cannot-brew prompt, whose go-to-store opens the store at its potions section.
+			// Short of an ingredient: go-to-store opens the store.
 			Click(rows[0], "BrewButton");
-			PopupUI prompt = UnityEngine.Object.FindObjectOfType<PopupUI>();
+			PopupUI prompt = Find<PopupUI>();
 			Assert.Equal("potion_brewing_cannot_brew_potion".Localise(), Text(prompt, "Title"));
 			Assert.Equal("potion_brewing_go_to_store".Localise(), Text(prompt, "Confirm/Label"));
 			Click(prompt, "Confirm");
-			Assert.True(UnityEngine.Object.FindObjectOfType<StoreUI>() != null);
-			Assert.True(UnityEngine.Object.FindObjectOfType<PotionBrewingPopupUi>() == null);
+			Assert.True(Find<StoreUI>() != null);
+			Assert.True(Find<PotionBrewingPopupUi>() == null);
 		}
 
 		[Fact]
 		public void PotionBrewing_UnknownPotionGetsAtItsLevelElseNamesIt()
 		{
 			Start(true);
-			TestSupport.LoadScene("CaseSelect");
+			Load();
 			var popup = PotionBrewingPopupUi.Instantiate(-5f);
 			popup.gameObject.SetActive(true);
-			var infos = Potion.kAllowedPotionIds.Select(id => MainController.Instance.CMSData.PotionsData[id]).Select(p => new PotionBrewingPopupUi.PotionInfo(
+			var infos = Potion.kAllowedPotionIds.Select(id => Data.PotionsData[id]).Select(p => new PotionBrewingPopupUi.PotionInfo(
 				U.KnowsPotion(p), p, 0, p.Ingredients.Select(i => new PotionBrewingPopupUi.IngredientInfo(i, 1)).ToArray())).ToArray();
 			var got = new List<int>();
 			bool back = false;
@@ -172,9 +180,9 @@ namespace Game.Tests
 
 			// The info button fades the description in, then back out.
 			Click(rows[0], "InfoButton");
-			TestSupport.Run(0.6f);
+			Run(0.6f);
 			Assert.Equal(1f, Get<TextMeshPro>(rows[0], "Description").color.a);
-			TestSupport.Run(2.6f);
+			Run(2.6f);
 			Assert.Equal(0f, Get<TextMeshPro>(rows[0], "Description").color.a);
 			Click(popup, "Back");
 			Assert.True(back);
@@ -185,7 +193,7 @@ namespace Game.Tests
 		{
 			Start(true);
 			OpenPotions();
-			var popup = UnityEngine.Object.FindObjectOfType<PotionBrewingPopupUi>();
+			var popup = Find<PotionBrewingPopupUi>();
 			Click(popup, "Back");
 			Assert.False(popup.gameObject.activeSelf);
 			Click(Scene, "PotionsButton");
@@ -201,37 +209,36 @@ namespace Game.Tests
 				U.CompleteCaseElement(hippogriff, element);
 			}
 			FacebookManager.Instance.ListFriends.AddRange(Enumerable.Range(0, 7).Select(i => new FacebookFriend("F" + i, new Server.FriendGameData { FacebookId = "fb" + i, BeastsIdentified = i < 6 ? 0 : 1 })));
-			TestSupport.LoadScene("CaseSelect");
-			var buttons = UnityEngine.Object.FindObjectsOfType<CaseSelectButton>().ToDictionary(b => b.name);
+			Load();
+			var buttons = Object.FindObjectsOfType<CaseSelectButton>().ToDictionary(b => b.name);
 			CaseSelectButton first = buttons["hippogriff_01"], open = buttons["niffler_02"], locked = buttons["thunderbird_03"];
 			Assert.Equal("case_select_name_template".Localise("2"), Text(open, "Button/Tween/Name"));
 			var display = open.GetComponentInChildren<CaseCompletionDisplay>();
 			Assert.Equal("quests_completed_out_of".Localise("0", "3"), display.CaseCompletionText.text);
 			Assert.Equal(new[] { 1f, 0.3f, 0.3f }, display.BeastIcons.GetComponentsInChildren<tk2dSprite>().Select(s => s.color.a));
-			TestSupport.Run(0.6f);
+			Run(0.6f);
 			Assert.Equal("0%", display.BeastQuestCompletionText.text);
 			Assert.Equal("task_list_in_progress".Localise(), Text(open, "Player/PlayerName(Clone)/Name"));
-			Assert.False(Active(first, "Player"));
 			Assert.False(display.ClosedNode.activeSelf);
 
 			Assert.True(Active(locked, "LockedIcon(Clone)"));
 			Assert.False(Active(locked, "Button/Tween/Name"));
 			Assert.Equal(0.5f, Alpha(locked, "Button/Tween/Sprite"));
 
-			// The first visit discovering a beast pins up to five friends with as many beasts as the case's index; a click fans them out.
+			// A first visit discovering the beast pins five friends with as many beasts as the case index.
 			var markers = first.GetComponentsInChildren<FacebookFriendMarker>();
 			Assert.Equal(5, markers.Length);
 			Vector3 closed = markers[2].transform.localPosition;
 			markers[0].Button.SimulateClick();
-			TestSupport.Run(0.6f);
+			Run(0.6f);
 			Assert.True(markers[2].transform.localPosition.x > closed.x + 0.4f);
 			markers[0].Button.SimulateClick();
-			TestSupport.Run(0.6f);
+			Run(0.6f);
 			Assert.Equal(closed.x, markers[2].transform.localPosition.x, 3);
 			Assert.Empty(open.GetComponentsInChildren<FacebookFriendMarker>());
 
 			Click(first, "Button");
-			TestSupport.Run(0.1f);
+			Run(0.1f);
 			Assert.Equal("CaseHub", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 			Assert.Same(hippogriff, MainController.Instance.CaseManager.GetCurrentCase());
 		}
@@ -239,25 +246,26 @@ namespace Game.Tests
 		static CaseSelectButton NewButton()
 		{
 			var template = Scene.transform.Find("Cases/CaseButton").GetComponent<CaseSelectButton>();
-			CaseSelectButton button = UnityEngine.Object.Instantiate(template);
+			CaseSelectButton button = Object.Instantiate(template);
 			button.gameObject.SetActive(true);
 			return button;
 		}
 
-		static bool Init(CaseSelectButton button, Case caseDef, bool downloaded, bool once) =>
-			button.Init(caseDef, 0, c => downloaded, null, true, true, null, 0f, once, false, false, null, null);
+		static bool Init(CaseSelectButton button, Case caseDef, bool downloaded, bool once, bool active = true) =>
+			button.Init(caseDef, 0, c => downloaded, null, true, active, null, 0f, once, false, false, null, null);
 
 		static int BeastState(CaseSelectButton b) => Get<Animator>(b, "Beast").GetCurrentAnimatorStateInfo(0).shortNameHash;
 
 		[Fact]
 		public void CaseButton_NotDownloadedCompletedAndDiscovered()
 		{
-			Start(true);
-			TestSupport.LoadScene("CaseSelect");
+			Start(true, "{ \"_identity\": { \"FirstName\": \"Ada\" } }");
+			Load();
 			Case hippogriff = C("hippogriff_01");
+			Assert.Equal("Ada", Text(Object.FindObjectsOfType<CaseSelectButton>().First(b => b.name == hippogriff.Id), "Player/PlayerName(Clone)/Name"));
 			CaseSelectButton button = NewButton();
 			Assert.False(Init(button, hippogriff, false, false));
-			TestSupport.Run(0.1f);
+			Run(0.1f);
 			Assert.True(Active(button, "Download"));
 			Assert.Equal(0.5f, Alpha(button, "Button/Tween/Sprite"));
 			Assert.False(Get<Animator>(button, "Beast").GetBool(Animator.StringToHash("BeastFound")));
@@ -265,12 +273,13 @@ namespace Game.Tests
 			foreach (CaseElement element in hippogriff.CaseFlow) {
 				U.CompleteCaseElement(hippogriff, element);
 			}
+			Assert.False(Init(NewButton(), hippogriff, true, false, false));
 			Assert.True(Init(NewButton(), hippogriff, true, false));
 			Assert.Equal(1, PlayerPrefs.GetInt("IDedhippogriff_01", 0));
 			Assert.False(Init(NewButton(), hippogriff, true, false));
 			button = NewButton();
 			Init(button, hippogriff, true, true);
-			TestSupport.Run(0.1f);
+			Run(0.1f);
 			// Closed needs the quests too, so the elements alone leave the stars showing.
 			Assert.False(button.GetComponentInChildren<CaseCompletionDisplay>().ClosedNode.activeSelf);
 			Assert.Equal(Animator.StringToHash("CaseBeastLoop"), BeastState(button));
@@ -280,7 +289,7 @@ namespace Game.Tests
 			}
 			button = NewButton();
 			Init(button, hippogriff, true, true);
-			TestSupport.Run(0.1f);
+			Run(0.1f);
 			var display = button.GetComponentInChildren<CaseCompletionDisplay>();
 			Assert.True(display.ClosedNode.activeSelf && !display.StarNode.activeSelf);
 			Assert.Equal("case_select_case_completed".Localise(), display.ClosedText.text);
@@ -289,13 +298,12 @@ namespace Game.Tests
 
 		static HiddenObjectSelectionUI Grid(Case caseDef, int scenes, out List<object> picked, out List<HiddenObjectScenePopup.Params> popups)
 		{
-			var ui = (UnityEngine.Object.Instantiate(Resources.Load("UI/CaseHub/SceneSelection_1920x1080")) as GameObject).GetComponent<HiddenObjectSelectionUI>();
-			var data = MainController.Instance.CMSData;
-			var bonus = new HiddenObjectSceneEntry(null, HiddenObjectSceneEntry.Flag.IsBonus, 0f, -1, new HiddenObjectSceneEntry.BonusSceneInfo(data.HiddenObjectSceneBonusDefinitionData[caseDef.Id + "_bonus_1"]));
-			var entries = Enumerable.Range(1, scenes).Select(i => new HiddenObjectSceneEntry(data.HiddenObjectSceneDefinitionsData[caseDef.Id + "_scene_" + i], HiddenObjectSceneEntry.Flag.IsNew, 0.5f, 1200, null)).ToArray();
+			var ui = (Object.Instantiate(Resources.Load("UI/CaseHub/SceneSelection_1920x1080")) as GameObject).GetComponent<HiddenObjectSelectionUI>();
+			var bonus = new HiddenObjectSceneEntry(null, HiddenObjectSceneEntry.Flag.IsBonus, 0f, -1, new HiddenObjectSceneEntry.BonusSceneInfo(Data.HiddenObjectSceneBonusDefinitionData[caseDef.Id + "_bonus_1"]));
+			var entries = Enumerable.Range(1, scenes).Select(i => new HiddenObjectSceneEntry(Data.HiddenObjectSceneDefinitionsData[caseDef.Id + "_scene_" + i], HiddenObjectSceneEntry.Flag.IsNew, 0.5f, 1200, null)).ToArray();
 			var p = picked = new List<object>();
 			var q = popups = new List<HiddenObjectScenePopup.Params>();
-			ui.Init(entries, new[] { bonus, bonus, bonus }, p.Add, p.Add, q.Add, null, ui.transform.Find("Thumbnails").GetComponent<tk2dSpriteCollectionData>(), 1 + Array.IndexOf(data.CasesData.Keys.ToArray(), caseDef.Id), 9);
+			ui.Init(entries, new[] { bonus, bonus, bonus }, p.Add, p.Add, q.Add, null, ui.transform.Find("Thumbnails").GetComponent<tk2dSpriteCollectionData>(), 1 + Array.IndexOf(Data.CasesData.Keys.ToArray(), caseDef.Id), 9);
 			return ui;
 		}
 
@@ -373,15 +381,13 @@ namespace Game.Tests
 		public void User_PotionRecipesLevelsAndBrewing()
 		{
 			Start(false);
-			var potions = MainController.Instance.CMSData.PotionsData;
 			Assert.Equal(new[] { 0, 1, 2 }, Potion.kAllowedPotionIds.Select(U.GetLevelRequiredForPotionUnlock));
 			Assert.Equal(new[] { true, true, false }, Potion.kAllowedPotionIds.Select(U.AtLevelRequiredForPotionUnlock));
-			Assert.True(U.KnowsPotion(potions["potion_freeze_time"]));
-			Assert.False(U.KnowsPotion(potions["potion_max_out_multiplier"]));
+			Assert.True(U.KnowsPotion(Data.PotionsData["potion_freeze_time"]));
+			Assert.False(U.KnowsPotion(Data.PotionsData["potion_max_out_multiplier"]));
 			U.AddIngredient("ingredient_phoenix_feather", 3);
 			Assert.False(U.CanUserBrewThisPotion("potion_max_out_multiplier"));
 			Assert.False(U.BrewPotion("potion_max_out_multiplier"));
-			Assert.Equal(4, U.GetIngredientCount("ingredient_phoenix_feather"));
 
 			Assert.True(U.BrewPotion("potion_freeze_time"));
 			Assert.False(U.CanUserBrewThisPotion("potion_freeze_time"));

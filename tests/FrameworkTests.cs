@@ -191,6 +191,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void StatBar_ShowsUserValuesWhenToldAndFades()
+		{
+			MainController main = Start();
+			UserStatUI bar = main.GetUserStatUI();
+			Transform hard = bar.transform.Find("HardCurrency");
+			main.User.AddHardCurrency(5);
+			Assert.Equal((main.User.GetHardCurrency() - 5).ToString(), Text(hard, "Value"));
+			bar.ForceUpdate();
+			Assert.Equal(main.User.GetHardCurrency().ToString(), Text(hard, "Value"));
+			Assert.Equal(hard.Find("Icon").position, bar.HardCurrencyEffectPoint);
+
+			tk2dSprite settings = Child<tk2dSprite>(bar, "Settings"), glow = Child<tk2dSprite>(bar, "Glow");
+			bar.FadeSettingsIcon(false);
+			bar.PlayEnergyBarGlow();
+			TestSupport.Run(0.25f);
+			Assert.True(glow.color.a > 0.9f);
+			TestSupport.Run(0.3f);
+			Assert.Equal(new[] { 0f, 0f }, new[] { settings.color.a, glow.color.a });
+			bar.SetSettingsIconActive(true);
+			Assert.Equal(1f, settings.color.a);
+		}
+
+		[Fact]
 		public void BackKey_RunsHeldActionUnlessBlocked()
 		{
 			MainController main = Start();
@@ -235,6 +258,16 @@ namespace Game.Tests
 				main.PopupController.Game.HidePrompt();
 				TestSupport.Run(0.1f);
 			}
+
+			// Below the trigger level nothing is asked.
+			Start("{ \"_level\": " + (level - 1) + " }");
+			var below = Spawn<LevelUpPopupUi>("UI/LevelUpPopup/UI_1920x1080");
+			below.Init(() => continued++);
+			TestSupport.Run(0.5f);
+			Child<tk2dUIItem>(below, "Continue").SimulateClick();
+			TestSupport.Run(0.5f);
+			Assert.Equal(3, continued);
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<PopupUI>());
 		}
 
 		[Fact]
@@ -323,7 +356,7 @@ namespace Game.Tests
 		public void NameWheel_DragsSettlesSpinsAndRandomizes()
 		{
 			Start();
-			var wheel = Spawn<ContainerScroll>("UI/NameWheel/UI_1920x1080").GetComponentInChildren<ContainerScroll>();
+			var wheel = Spawn<ContainerScroll>("UI/NameWheel/UI_1920x1080");
 			Transform content = wheel.transform.Find("Content"), glow = wheel.transform.Find("NameGlow");
 			wheel.Init(1f);
 			Assert.Equal(6, wheel.GetIndexChosenName());
@@ -350,10 +383,18 @@ namespace Game.Tests
 			Assert.NotEqual(chosen, wheel.GetIndexChosenName());
 			Assert.True(wheel.IsNameChosen());
 
-			chosen = wheel.GetIndexChosenName();
+			// 12 names: the target is 3 entries on; the wheel speeds up until it reaches the glow.
+			Transform target = content.GetChild((wheel.GetIndexChosenName() + 3) % 12);
 			wheel.RandomizeName(true);
+			float closest = float.MaxValue;
+			for (int i = 0; i < 60; i++) {
+				TestSupport.Run(1 / 30f);
+				closest = Math.Min(closest, Math.Abs(target.position.y - glow.position.y));
+			}
+			Assert.True(closest < 0.5f);
 			TestSupport.Run(6f);
-			Assert.Equal((chosen + 3) % 12, wheel.GetIndexChosenName());
+			Assert.True(wheel.IsNameChosen());
+			Assert.InRange(content.GetChild(wheel.GetIndexChosenName()).position.y, glow.position.y - 0.5f, glow.position.y + 0.1f);
 		}
 
 		[Fact]

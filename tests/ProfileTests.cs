@@ -354,6 +354,7 @@ namespace Game.Tests
 			Assert.NotNull(Find<tk2dSprite>("P3/Row(Clone)/Bronze"));
 			Assert.Equal(new[] { null, null, null, "4", "" }, Rows("Place"));
 
+			Assert.False(Find<tk2dUIItem>("P2/Row(Clone)").enabled);
 			// The tutorial case is done, so a friend's row opens that friend's profile.
 			Click("P1/Row(Clone)");
 			TestSupport.Run(TestSupport.kFrame);

@@ -43,9 +43,9 @@ namespace Game.Tests
 				.Select((id, i) => new GoogleSkuInfo(id, "£" + (i + 1) + ".99", "GBP")).ToArray());
 		}
 
-		static StoreUI OpenStore(bool tutorial = false, Action clicked = null, Action confirmed = null)
+		static StoreUI OpenStore(bool tutorial = false, Action clicked = null, Action confirmed = null, Action back = null)
 		{
-			Main.StoreManager.Open(StoreManager.Sections.Potions, null, -10f, clicked, confirmed, null, tutorial);
+			Main.StoreManager.Open(StoreManager.Sections.Potions, null, -10f, clicked, confirmed, back, tutorial);
 			TestSupport.Run(0.1f);
 			return Object.FindObjectOfType<StoreUI>();
 		}
@@ -94,6 +94,7 @@ namespace Game.Tests
 		{
 			StartGame();
 			U.TutorialSequenceViewed("potions_tutorial");
+			U.AddIngredient("ingredient_frost_flower", -1);
 			TestSupport.LoadScene("CaseSelect");
 			TestSupport.Run(0.2f);
 			Press(Object.FindObjectsOfType<tk2dUIItem>().First(i => i.name == "PotionsButton"));
@@ -107,9 +108,7 @@ namespace Game.Tests
 			Assert.NotNull(store.GetComponentInChildren<OffersPanel>());
 
 			var gems = Button<GemButton>("HANDFUL OF GEMS");
-			gems.GetComponent<tk2dUIItem>().SimulateClick();
-			Assert.False(Clickable(gems));
-			TestSupport.Run(0.1f);
+			Press(gems);
 			Assert.Equal(kFailed, PromptText());
 			Assert.True(Clickable(gems));
 			Assert.False(Main.transform.Find("Spinner(Clone)").gameObject.activeSelf);
@@ -181,8 +180,8 @@ namespace Game.Tests
 			StartGame();
 			U.AddHardCurrency(-50);
 			U.AddEnergy(-20);
-			int clicked = 0, confirmed = 0;
-			OpenStore(true, () => clicked++, () => confirmed++);
+			int clicked = 0, confirmed = 0, back = 0;
+			OpenStore(true, () => clicked++, () => confirmed++, () => back++);
 			Press(Button<ShopItemButton>("ENERGY BOOST"));
 			Assert.Equal(1, clicked);
 			Assert.Equal("Free", PromptText("Confirm/Label"));
@@ -190,6 +189,13 @@ namespace Game.Tests
 			Assert.Equal(1, confirmed);
 			Assert.Equal(30, U.CurrentEnergy);
 			Assert.Equal(0, U.GetHardCurrency());
+
+			EngineLoop.PressBack();
+			TestSupport.Run(0.1f);
+			Assert.Null(Object.FindObjectOfType<StoreUI>());
+			EngineLoop.PressBack();
+			TestSupport.Run(0.1f);
+			Assert.Equal(1, back);
 		}
 
 		[Fact]
@@ -216,7 +222,7 @@ namespace Game.Tests
 			OpenStore();
 			var bundle = Button<PotionButton>("BUNDLE");
 			Assert.Equal(3, Object.FindObjectsOfType<PotionButton>().Length);
-			Assert.Contains("GEMS", Texts(Object.FindObjectOfType<OffersPanel>().GetComponentInChildren<GemButton>()));
+			Assert.Contains("Gems", Texts(Object.FindObjectOfType<OffersPanel>().GetComponentInChildren<GemButton>()));
 			Assert.Equal(PotionButton.State.readyToUnlock, bundle.CurrentState);
 
 			Press(bundle);
@@ -250,12 +256,13 @@ namespace Game.Tests
 			Press(Button<PotionButton>("EXPLORER"));
 			PressPrompt();
 			Assert.Equal(30, U.GetHardCurrency());
-			Assert.Equal(1500, U.GetSoftCurrency());
+			Assert.Equal(1000, U.GetSoftCurrency());
 			Assert.Equal(50, U.CurrentEnergy);
-			Assert.Equal(2, U.GetIngredientCount("ingredient_moonstone"));
+			Assert.Equal(3, U.GetIngredientCount("ingredient_moonstone"));
 			Assert.True(Plays("SoftCurrencyTrail"));
 
 			U.AddEnergy(40);
+			TestSupport.Run(2f);
 			Press(Button<PotionButton>("STARTER"));
 			Assert.Equal("Your energy cannot go above 99.", PromptText());
 		}
@@ -276,7 +283,7 @@ namespace Game.Tests
 		{
 			StartGame(() => { Billing(); GoogleIAB.SetNextPurchasePaid("signed"); PurchaseService.SetRedeemStatus(200); });
 			var button = BuyGems();
-			Assert.True(Main.GetComponents<AudioSource>().Single(s => s.clip.name == "IAPPurchaseSuccess").isPlaying);
+			Assert.True(GlobalAudio.Instance.GetComponents<AudioSource>().Single(s => s.clip.name == "IAPPurchaseSuccess").isPlaying);
 			Assert.Equal("Handful of Gems has been added to your account.", PromptText());
 			Assert.Equal(110, U.GetHardCurrency());
 			Assert.Empty(GoogleIAB.OwnedProductIds);

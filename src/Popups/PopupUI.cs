@@ -2,14 +2,12 @@ using System;
 using TMPro;
 using UnityEngine;
 
-namespace Popups
-{
+namespace Popups {
 	/// <summary>
 	/// The generic prompt: a title, a text and up to three buttons. Confirm, cancel and close run
 	/// their actions and close the popup.
 	/// </summary>
-	public class PopupUI : MonoBehaviour
-	{
+	public class PopupUI : MonoBehaviour {
 		[SerializeField] TextMeshPro Title;
 		[SerializeField] TextMeshPro Text;
 		[SerializeField] tk2dUIItem ConfirmButton;
@@ -25,8 +23,7 @@ namespace Popups
 		/// <summary>
 		/// A button whose label is null is hidden; the close button counts as cancel.
 		/// </summary>
-		public void Init(string title, string text, string confirm, string cancel = null, bool showCloseButton = true)
-		{
+		public void Init(string title, string text, string confirm, string cancel = null, bool showCloseButton = true) {
 			Title.text = title;
 			Text.text = text;
 			SetButton(ConfirmButton, ConfirmLabel, confirm);
@@ -38,22 +35,19 @@ namespace Popups
 			CloseButton.OnClick += () => Close(OnCancel);
 		}
 
-		private void SetButton(tk2dUIItem button, TextMeshPro label, string text)
-		{
+		private void SetButton(tk2dUIItem button, TextMeshPro label, string text) {
 			button.gameObject.SetActive(text != null);
 			label.text = text;
 		}
 
-		private void Close(Action action)
-		{
+		private void Close(Action action) {
 			if (action != null) {
 				action();
 			}
 			Destroy(gameObject);
 		}
 
-		private void OnDestroy()
-		{
+		private void OnDestroy() {
 			if (OnClosed != null) {
 				OnClosed();
 			}

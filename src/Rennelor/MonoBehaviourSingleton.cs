@@ -1,13 +1,11 @@
 using UnityEngine;
 
-namespace Rennelor
-{
+namespace Rennelor {
 	/// <summary>
 	/// A component that exists once: the first Instance creates a GameObject holding it, kept across
 	/// scene loads, and creates it again if that object has been destroyed.
 	/// </summary>
-	public class MonoBehaviourSingleton<T> : MonoBehaviour where T : MonoBehaviour
-	{
+	public class MonoBehaviourSingleton<T> : MonoBehaviour where T : MonoBehaviour {
 		private static T _instance;
 
 		public static T Instance {

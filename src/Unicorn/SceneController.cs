@@ -1,15 +1,12 @@
 using UnityEngine;
 
-namespace Unicorn
-{
+namespace Unicorn {
 	/// <summary>
 	/// Base of the scene controllers: starts the game systems when this scene is the first one run,
 	/// then initialises the scene.
 	/// </summary>
-	public class SceneController : MonoBehaviour
-	{
-		protected virtual void Awake()
-		{
+	public class SceneController : MonoBehaviour {
+		protected virtual void Awake() {
 			MainController main = MainController.Instance;
 			if (main.IsStarted) {
 				Init();
@@ -22,8 +19,7 @@ namespace Unicorn
 		/// The previous scene's back action points at destroyed objects, so each scene starts without
 		/// one and sets its own.
 		/// </summary>
-		protected virtual void Init()
-		{
+		protected virtual void Init() {
 			MainController.Instance.AndroidBackButton.SetBackButton(null);
 		}
 	}

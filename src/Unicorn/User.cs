@@ -4,18 +4,15 @@ using System.IO;
 using Newtonsoft.Json;
 using UnityEngine;
 
-namespace Unicorn
-{
+namespace Unicorn {
 	/// <summary>
 	/// The player's saved state; every change is written at once to user.json under the persistent
 	/// data path. This part holds saving, level, tutorials seen, energy and currencies.
 	/// </summary>
-	public partial class User
-	{
+	public partial class User {
 		private const string kFileName = "user.json";
 
 		private static readonly JsonSerializerSettings _jsonSettings = new JsonSerializerSettings {
-			ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
 			ObjectCreationHandling = ObjectCreationHandling.Replace
 		};
 
@@ -28,10 +25,6 @@ namespace Unicorn
 		[JsonProperty] private DateTime _rechargeStart = DateTime.UtcNow;
 		[JsonProperty] private List<string> _tutorialsViewed = new List<string>();
 
-		private User()
-		{
-		}
-
 		private static string FilePath {
 			get { return Path.Combine(Application.persistentDataPath, kFileName); }
 		}
@@ -39,8 +32,7 @@ namespace Unicorn
 		/// <summary>
 		/// Reads the saved user, or makes a new one from the initial settings and saves it.
 		/// </summary>
-		public static User LoadOrCreate(CMS.UserInitialSettings initialSettings)
-		{
+		public static User LoadOrCreate(CMS.UserInitialSettings initialSettings) {
 			if (File.Exists(FilePath)) {
 				return JsonConvert.DeserializeObject<User>(File.ReadAllText(FilePath), _jsonSettings);
 			}
@@ -55,25 +47,21 @@ namespace Unicorn
 			return user;
 		}
 
-		public void Save()
-		{
+		public void Save() {
 			Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
 			File.WriteAllText(FilePath, JsonConvert.SerializeObject(this, Formatting.Indented, _jsonSettings));
 		}
 
-		public int GetLevel()
-		{
+		public int GetLevel() {
 			return _level;
 		}
 
 		#region Tutorials
-		public bool IsTutorialSequenceViewed(string tutorialId)
-		{
+		public bool IsTutorialSequenceViewed(string tutorialId) {
 			return _tutorialsViewed.Contains(tutorialId);
 		}
 
-		public void TutorialSequenceViewed(string tutorialId)
-		{
+		public void TutorialSequenceViewed(string tutorialId) {
 			if (!_tutorialsViewed.Contains(tutorialId)) {
 				_tutorialsViewed.Add(tutorialId);
 				Save();
@@ -108,8 +96,7 @@ namespace Unicorn
 		/// <summary>
 		/// 0 while the energy is at or above its maximum.
 		/// </summary>
-		public int CalculateSecondsUntilNextRecharge()
-		{
+		public int CalculateSecondsUntilNextRecharge() {
 			Recharge();
 			if (_energy >= MaximumEnergy) {
 				return 0;
@@ -118,8 +105,7 @@ namespace Unicorn
 			return Math.Max(0, (int)Math.Ceiling(EnergySettings.RechargeSeconds - elapsed));
 		}
 
-		public void AddEnergy(int amount)
-		{
+		public void AddEnergy(int amount) {
 			Recharge();
 			bool wasFull = _energy >= MaximumEnergy;
 			_energy = Math.Max(0, _energy + amount);
@@ -132,30 +118,25 @@ namespace Unicorn
 		/// <summary>
 		/// A negative amount spends.
 		/// </summary>
-		public void AddHardCurrency(int amount)
-		{
+		public void AddHardCurrency(int amount) {
 			_hardCurrency = Math.Max(0, _hardCurrency + amount);
 			Save();
 		}
 
-		public void AddSoftCurrency(int amount)
-		{
+		public void AddSoftCurrency(int amount) {
 			_softCurrency = Math.Max(0, _softCurrency + amount);
 			Save();
 		}
 
-		public int GetHardCurrency()
-		{
+		public int GetHardCurrency() {
 			return _hardCurrency;
 		}
 
-		public int GetSoftCurrency()
-		{
+		public int GetSoftCurrency() {
 			return _softCurrency;
 		}
 
-		private void Recharge()
-		{
+		private void Recharge() {
 			int interval = EnergySettings.RechargeSeconds;
 			if (_energy >= MaximumEnergy || interval <= 0) {
 				return;

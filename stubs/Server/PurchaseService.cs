@@ -16,7 +16,6 @@ namespace Server {
 
 		static int? _redeemStatus;
 		static readonly List<string> _events = new List<string>();
-		static readonly List<string> _redeemed = new List<string>();
 		static readonly Queue<Action> _replies = new Queue<Action>();
 
 		static PurchaseService() {
@@ -29,9 +28,6 @@ namespace Server {
 		/// </summary>
 		public static void Redeem(string receipt, string payload, string currencyCode, string price, Action onSuccess, Action<int> onError) {
 			int status = _redeemStatus ?? kNoResponse;
-			if(status == 200) {
-				_redeemed.Add(receipt);
-			}
 			_replies.Enqueue(() => {
 				if(status == 200) {
 					onSuccess();
@@ -55,9 +51,6 @@ namespace Server {
 			_redeemStatus = status;
 		}
 
-		/// <summary>Receipts the server accepted.</summary>
-		internal static IList<string> Redeemed { get { return _redeemed; } }
-
 		/// <summary>Events received, as "name(key=value, ...)".</summary>
 		internal static IList<string> Events { get { return _events; } }
 
@@ -70,7 +63,6 @@ namespace Server {
 		static void Clear() {
 			_redeemStatus = null;
 			_events.Clear();
-			_redeemed.Clear();
 			_replies.Clear();
 		}
 	}

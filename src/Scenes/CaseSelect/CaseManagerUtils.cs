@@ -7,6 +7,9 @@ namespace Scenes.CaseSelect
 	/// </summary>
 	public static class CaseManagerUtils
 	{
+		/// <summary>
+		/// Stars earned in a case, and how many it has.
+		/// </summary>
 		public struct CaseStarStats
 		{
 			public int EarnedStars;

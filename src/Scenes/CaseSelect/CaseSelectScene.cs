@@ -104,6 +104,10 @@ namespace Scenes.CaseSelect
 
 		private void ShowPotionBrewingPopup()
 		{
+			if (_potionPopup != null && _potionPopup.gameObject.activeSelf)
+			{
+				return;
+			}
 			GlobalAudio.Instance.PlayGlobalSound(GlobalAudio.SoundType.Click);
 			if (_potionPopup == null)
 			{

@@ -35,7 +35,6 @@ namespace Unicorn.Store {
 			}
 			GameObject store = (GameObject)Instantiate(Resources.Load(kStoreLayout));
 			store.transform.position = new Vector3(store.transform.position.x, store.transform.position.y, z);
-			store.SetActive(true);
 			_storeUI = store.GetComponent<StoreUI>();
 
 			Action close = () => Close(back);

@@ -1,5 +1,4 @@
 namespace Unicorn.Store {
-	using CMS;
 	using Localisation;
 	using Popups;
 	using System;
@@ -127,7 +126,6 @@ namespace Unicorn.Store {
 		public void OpenSkillsPopup(string buttonId, Action<SkillTreeUI> onOpened, Action onClosed) {
 			GameObject popup = (GameObject)Instantiate(Resources.Load(kSkillTreeLayout));
 			popup.transform.position = new Vector3(popup.transform.position.x, popup.transform.position.y, transform.position.z - 5f);
-			popup.SetActive(true);
 			SkillTreeUI skillTree = popup.GetComponent<SkillTreeUI>();
 			skillTree.Init(MainController.Instance.CMSData.ShopInGameOfferData[buttonId].Name, onClosed);
 			onOpened(skillTree);

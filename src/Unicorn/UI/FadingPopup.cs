@@ -3,14 +3,12 @@ using Rennelor.Tools.Extensions;
 using TMPro;
 using UnityEngine;
 
-namespace Unicorn.UI
-{
+namespace Unicorn.UI {
 	/// <summary>
 	/// Popup whose sprites and texts fade in and out together, over an abstract background that
 	/// fades to _abstractBGTargetAlpha.
 	/// </summary>
-	public class FadingPopup : MonoBehaviour
-	{
+	public class FadingPopup : MonoBehaviour {
 		private const float kFadeTime = 0.3f;
 		private const float kBackgroundDepth = 2f;
 
@@ -26,21 +24,18 @@ namespace Unicorn.UI
 		/// <summary>
 		/// Records each sprite's and text's own alpha, which a full fade-in returns to.
 		/// </summary>
-		protected void SetDefaultAlphaRanges()
-		{
+		protected void SetDefaultAlphaRanges() {
 			_sprites = GetComponentsInChildren<tk2dBaseSprite>(true);
 			_texts = GetComponentsInChildren<TextMeshPro>(true);
 			_spriteAlphas = Array.ConvertAll(_sprites, sprite => sprite.color.a);
 			_textAlphas = Array.ConvertAll(_texts, text => text.color.a);
 		}
 
-		protected void SetAlphaToZero()
-		{
+		protected void SetAlphaToZero() {
 			SetFraction(0f);
 		}
 
-		protected void StartFadeIn()
-		{
+		protected void StartFadeIn() {
 			if (_background == null) {
 				_background = MainController.Instance.BackgroundController.CreateInstanceOfAbstractBackground(transform.position.z + kBackgroundDepth);
 			}
@@ -51,8 +46,7 @@ namespace Unicorn.UI
 		/// <summary>
 		/// The background is destroyed once faded out; onComplete runs when the popup is invisible.
 		/// </summary>
-		protected void StartFadeOut(Action onComplete)
-		{
+		protected void StartFadeOut(Action onComplete) {
 			AbstractBackground background = _background;
 			_background = null;
 			if (background != null) {
@@ -61,8 +55,7 @@ namespace Unicorn.UI
 			FadeTo(0f, onComplete);
 		}
 
-		private void FadeTo(float fraction, Action onComplete)
-		{
+		private void FadeTo(float fraction, Action onComplete) {
 			LeanTween.cancel(gameObject);
 			LeanTween.value(gameObject, _fraction, fraction, kFadeTime).setOnUpdate(SetFraction).setOnComplete(() => {
 				SetFraction(fraction);
@@ -72,8 +65,7 @@ namespace Unicorn.UI
 			});
 		}
 
-		private void SetFraction(float fraction)
-		{
+		private void SetFraction(float fraction) {
 			_fraction = fraction;
 			for (int i = 0; i < _sprites.Length; i++) {
 				_sprites[i].color = _sprites[i].color.WithA(_spriteAlphas[i] * fraction);

@@ -1,5 +1,8 @@
 namespace Unicorn.Gateway.Api.Dto
 {
+	/// <summary>
+	/// Whether the player plays a witch or a wizard.
+	/// </summary>
 	public enum IdentityType
 	{
 		Witch,
@@ -8,6 +11,9 @@ namespace Unicorn.Gateway.Api.Dto
 		None
 	}
 
+	/// <summary>
+	/// What a mailbox template is for.
+	/// </summary>
 	public enum MailboxMessageType
 	{
 		ADMIN,
@@ -16,6 +22,9 @@ namespace Unicorn.Gateway.Api.Dto
 		FRIENDREQUEST
 	}
 
+	/// <summary>
+	/// What a message's gift gives.
+	/// </summary>
 	public enum GiftType
 	{
 		ENERGY
