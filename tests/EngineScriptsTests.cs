@@ -285,35 +285,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SpringFloat_ReachesItsTargetWithoutPassingItWhenRetargetedEachFrame()
+		public void SpringFloat_ReachesAFixedTargetWithoutPassingIt()
 		{
-			// As the potion fill does: the target is set again before every update.
-			var spring = new CriticallyDampedSpringFloat { SmoothTime = 0.2f };
+			var spring = new CriticallyDampedSpringFloat { SmoothTime = 0.2f, Target = 1f };
 			float previous = spring.Current;
 			for (int i = 0; i < 60; i++) {
-				spring.Target = 1f;
 				spring.Update(TestSupport.kFrame);
 				Assert.InRange(spring.Current, previous, 1f);
 				previous = spring.Current;
 			}
 			Near(1f, spring.Current);
-
-			// Set only once, the spring measures from where it started and stalls short of the target.
-			var once = new CriticallyDampedSpringFloat { SmoothTime = 0.2f, Target = 1f };
-			for (int i = 0; i < 60; i++) {
-				once.Update(TestSupport.kFrame);
-			}
-			Assert.InRange(once.Current, 0f, 0.5f);
 		}
 
 		[Fact]
-		public void SpringVector_ReachesItsTargetOnEveryAxisWithoutPassingIt()
+		public void SpringVector_ReachesAFixedTargetOnEveryAxisWithoutPassingIt()
 		{
-			var spring = new CriticallyDampedSpringVector { Current = new Vector3(1f, 1f, 1f) };
 			var target = new Vector3(4f, -2f, 1f);
+			var spring = new CriticallyDampedSpringVector { Current = new Vector3(1f, 1f, 1f), Target = target };
 			for (int i = 0; i < 200; i++) {
 				Vector3 before = spring.Current;
-				spring.Target = target;
 				spring.Update(16f);
 				Assert.InRange(spring.Current.x, before.x, target.x);
 				Assert.InRange(spring.Current.y, target.y, before.y);

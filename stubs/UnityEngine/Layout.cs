@@ -36,7 +36,7 @@ namespace UnityEngine {
 					if (p.Value is JObject fields && fields.HasValues) wired.Add((c, fields));
 				}
 			if (node["children"] is JArray children)
-				foreach (JObject child in children) Create(child, t, wired);
+				foreach (JObject child in children) Create(child, go.transform, wired);
 			return go;
 		}
 

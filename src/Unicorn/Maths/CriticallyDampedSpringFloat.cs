@@ -50,9 +50,7 @@ namespace Unicorn.Maths
 			// Example: frac = 1 gives 1/(1 + 1 + 0.48 + 0.235) ≈ 0.368, close to exp(-1).
 			float divCriticallyDamped = 1.0f / (1.0f + frac + kQuadraticCoef * frac * frac + kCubicCoef * frac * frac * frac);
 
-			// The difference is taken from the value at the time Target was set, not from Current,
-			// so the spring is only right while Target stays the same.
-			invDelta = mValFrom - mValTo; // calculate diff
+			invDelta = Current - mValTo; // calculate diff
 			change = (SpringVelocity + invDelta * angularFrequency) * frameTime; // the velocity of spring may be changed by updating the elapsed time of a frame
 			SpringVelocity = (SpringVelocity - change * angularFrequency) * divCriticallyDamped; // Also, A decay of the velocity of spring is given on each update.
 			Current = mValTo + (invDelta + change) * divCriticallyDamped; // now the value may be changed and the Springified value is calculated.

@@ -46,9 +46,7 @@ namespace Unicorn.Maths
 			// Example: frac = 1 gives ≈ 0.368. The value is shared across all three axes.
 			float divCriticallyDamped = 1.0f / (1.0f + frac + kQuadraticCoef * frac * frac + kCubicCoef * frac * frac * frac);
 
-			// Measured from the value held when Target was last set, so the spring is only right
-			// while Target stays the same.
-			invDelta = mValFrom - mValTo; // calculate diff
+			invDelta = Current - mValTo; // calculate diff
 			change = (SpringVelocity + invDelta * angularFrequency) * frameTime; // the velocity of spring may be changed by updating the elapsed time of a frame
 			SpringVelocity = (SpringVelocity - change * angularFrequency) * divCriticallyDamped; // Also, A decay of the velocity of spring is given on each update.
 			Current = mValTo + (invDelta + change) * divCriticallyDamped; // now the value may be changed and the Springified value is calculated.
