@@ -41,7 +41,6 @@ static class Player {
 			}
 			EngineLoop.Step(kFrame);
 		}
-		PlayerPrefs.Save();
 		return 0;
 	}
 

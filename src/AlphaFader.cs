@@ -4,8 +4,8 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// Gives its Alpha (set by its animation) to every sprite and text of the objects added to it,
-/// each scaled by its own alpha as it was when added.
+/// Gives its Alpha (set by its animation, or SetAlpha) to every sprite and text of the objects added
+/// to it, each scaled by its own alpha as it was when added.
 /// </summary>
 public class AlphaFader : MonoBehaviour {
 	[SerializeField] float Alpha = 1f;
@@ -24,6 +24,11 @@ public class AlphaFader : MonoBehaviour {
 			_texts.Add(text);
 			_textAlphas.Add(text.color.a);
 		}
+		ApplyAlpha();
+	}
+
+	public void SetAlpha(float alpha) {
+		Alpha = alpha;
 		ApplyAlpha();
 	}
 

@@ -3,7 +3,8 @@ using Rennelor;
 using UnityEngine;
 
 /// <summary>
-/// Plays sound effects on a pool of audio sources, reusing those that have stopped.
+/// Plays sound effects on a pool of audio sources, reusing stopped one-shot ones; a looping source
+/// stays its caller's.
 /// </summary>
 public class AudioLib : MonoBehaviourSingleton<AudioLib> {
 	public void PlayOneShotSFX(AudioClip clip) {
@@ -18,7 +19,7 @@ public class AudioLib : MonoBehaviourSingleton<AudioLib> {
 	}
 
 	private AudioSource Play(AudioClip clip, bool loop, float volume) {
-		AudioSource source = Array.Find(GetComponents<AudioSource>(), s => !s.isPlaying) ?? gameObject.AddComponent<AudioSource>();
+		AudioSource source = Array.Find(GetComponents<AudioSource>(), s => !s.loop && !s.isPlaying) ?? gameObject.AddComponent<AudioSource>();
 		source.clip = clip;
 		source.loop = loop;
 		source.volume = volume;

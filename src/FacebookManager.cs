@@ -11,6 +11,7 @@ using UnityEngine;
 /// </summary>
 public class FacebookManager : MonoBehaviourSingleton<FacebookManager> {
 	private const string kPictureUrl = "https://graph.facebook.com/{0}/picture?type=square";
+	private const int kErrorTextureWidth = 8;
 	private const string kProfileQuery = "me?fields=id,name,friends";
 	private static readonly string[] kReadPermissions = { "public_profile", "user_friends" };
 
@@ -25,6 +26,21 @@ public class FacebookManager : MonoBehaviourSingleton<FacebookManager> {
 
 	public static string GetPictureUrl(string facebookId) {
 		return string.Format(kPictureUrl, facebookId);
+	}
+
+	/// <summary>
+	/// Once the picture has loaded, shows it on the renderer (not the engine's failed-download
+	/// texture, kErrorTextureWidth wide) and answers true; false while it loads.
+	/// </summary>
+	public static bool ShowPictureWhenLoaded(WWW picture, Renderer target) {
+		if (!picture.isDone) {
+			return false;
+		}
+		if (picture.texture.width != kErrorTextureWidth) {
+			target.material.mainTexture = picture.texture;
+			target.gameObject.SetActive(true);
+		}
+		return true;
 	}
 
 	void Awake() {

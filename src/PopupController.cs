@@ -1,4 +1,5 @@
 using System;
+using Localisation;
 using Popups;
 using UnityEngine;
 
@@ -41,14 +42,14 @@ public class PopupController : MonoBehaviour {
 		/// back key while the prompt is shown.
 		/// </summary>
 		public void ShowPrompt(string title, string text, string confirmLabel = null, Action onConfirm = null, string cancelLabel = null, Action onCancel = null, Action onBackButton = null) {
-			Show(new PromptData(title, text, confirmLabel, cancelLabel, onConfirm, onCancel, onBackButton, true, null, null, null));
+			ShowPrompt(new PromptData(title, text, confirmLabel, cancelLabel, onConfirm, onCancel, onBackButton, true, null, null, null));
 		}
 
 		/// <summary>
 		/// Hands the new, still hidden popup to onInstantiate, which sets it up and shows it.
 		/// </summary>
 		public void ShowPrompt(Action<PopupUI> onInstantiate, string popupAddress) {
-			Show(new PromptData(onInstantiate, popupAddress));
+			ShowPrompt(new PromptData(onInstantiate, popupAddress));
 		}
 
 		public void ShowPrompt(PopupUI popup) {
@@ -66,7 +67,10 @@ public class PopupController : MonoBehaviour {
 			}
 		}
 
-		private void Show(PromptData data) {
+		/// <summary>
+		/// A purchase prompt's confirm label shows its cost, or that it is free.
+		/// </summary>
+		public void ShowPrompt(PromptData data) {
 			var popup = (UnityEngine.Object.Instantiate(Resources.Load(data.PopupAddress)) as GameObject).GetComponent<PopupUI>();
 			popup.gameObject.SetActive(false);
 			popup.OnClosed += () => {
@@ -79,7 +83,9 @@ public class PopupController : MonoBehaviour {
 				return;
 			}
 
-			popup.Init(data.Title, data.Text, data.ConfirmLabel, data.CancelLabel, data.ConfirmLabel == null && data.CancelLabel == null);
+			string confirmLabel = !data.IsPurchasePrompt ? data.ConfirmLabel
+				: data.PurchaseCost == 0 ? Localiser.Localise("shop_free") : Localiser.Localise("shop_buy_for_gems", data.PurchaseCost.ToString("N0", Locale.Culture));
+			popup.Init(data.Title, data.Text, confirmLabel, data.CancelLabel, confirmLabel == null && data.CancelLabel == null);
 			popup.OnConfirm += data.OnConfirm;
 			popup.OnCancel += data.OnCancel;
 			if (data.OnBackButton != null) {

@@ -8,20 +8,17 @@ public class RateAppController {
 	private const string kShownKey = "RateAppShown";
 
 	/// <summary>
-	/// Appropriate when the settings ask for it at the user's level (exactly, or at or above it
-	/// when so set) and the prompt has never been shown.
+	/// The level-up popup calls this when rate_app_settings trigger at the user's level; the prompt
+	/// shows only if it never has.
 	/// </summary>
 	public void ShowRatingsAppIfAppropriate() {
-		CMS.RateAppSettings settings = MainController.Instance.CMSData.RateAppSettings;
-		int level = MainController.Instance.User.GetLevel();
-		bool atLevel = level == settings.TriggerLevel || (settings.TriggerForGreaterThanOrEqualLevel && level >= settings.TriggerLevel);
-		if (!atLevel || PlayerPrefs.GetInt(kShownKey, 0) == 1) {
+		if (PlayerPrefs.GetInt(kShownKey, 0) == 1) {
 			return;
 		}
 
 		PlayerPrefs.SetInt(kShownKey, 1);
 		MainController.Instance.PopupController.Game.ShowPrompt(Localiser.Localise("rate_app_title"), Localiser.Localise("rate_app_message"),
-			Localiser.Localise("rate_app_rate"), () => Application.OpenURL(settings.StoreUrl),
+			Localiser.Localise("rate_app_rate"), () => Application.OpenURL(MainController.Instance.CMSData.RateAppSettings.StoreUrl),
 			Localiser.Localise("rate_app_later"), null);
 	}
 }

@@ -5,7 +5,6 @@ public class RubScene
 {
 	public enum RubSfxType
 	{
-		Dry,
-		Wet
+		Dry
 	}
 }

@@ -25,16 +25,13 @@ namespace Game.Tests
 		static User U => MainController.Instance.User;
 		static Case C(string id) => Data.CasesData[id];
 
-		static void Start(bool tutorialSeen, string userJson = null)
+		const string kHippogriffDone = "\"_completedCaseElements\": { \"hippogriff_01\": [\"hippogriff_01_scene_1\", \"hippogriff_01_scene_2\", \"hippogriff_01_identify\"] }";
+
+		/// <summary>Starts with a saved user holding these fields (and the potions tutorial seen, if so).</summary>
+		static void Start(bool tutorialSeen, string userFields = null)
 		{
-			TestSupport.NewGame();
-			if (userJson != null) {
-				System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "user.json"), userJson);
-			}
-			MainController.Instance.StartupGameSystems(null);
-			if (tutorialSeen) {
-				U.TutorialSequenceViewed(kTutorial);
-			}
+			var fields = new[] { tutorialSeen ? "\"_tutorialsViewed\": [\"" + kTutorial + "\"]" : null, userFields }.Where(f => f != null);
+			TestSupport.StartSystems("{ " + string.Join(", ", fields) + " }");
 		}
 
 		static T Get<T>(Component root, string path) where T : Component => root.transform.Find(path).GetComponent<T>();
@@ -128,10 +125,17 @@ namespace Game.Tests
 			Assert.Equal(0, U.GetIngredientCount("ingredient_frost_flower"));
 			Assert.Equal(0, U.GetIngredientCount("ingredient_moonstone"));
 			Assert.Equal(1, U.GetIngredientCount("ingredient_phoenix_feather"));
+
+			// Back hides the popup; the potions button shows it again.
+			var popup = Find<PotionBrewingPopupUi>();
+			Click(popup, "Back");
+			Assert.False(popup.gameObject.activeSelf);
+			Click(Scene, "PotionsButton");
+			Assert.True(popup.gameObject.activeSelf);
 		}
 
 		[Fact]
-		public void PotionBrewing_CallbacksLevelsInfoAndBack()
+		public void PotionBrewing_CallbacksRunOnceAndShortBrewGoesToStore()
 		{
 			Start(true);
 			Load();
@@ -189,25 +193,10 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PotionBrewing_BackHidesPopup()
-		{
-			Start(true);
-			OpenPotions();
-			var popup = Find<PotionBrewingPopupUi>();
-			Click(popup, "Back");
-			Assert.False(popup.gameObject.activeSelf);
-			Click(Scene, "PotionsButton");
-			Assert.True(popup.gameObject.activeSelf);
-		}
-
-		[Fact]
 		public void CaseSelect_InitsButtonsAndCallsBackWithCase()
 		{
-			Start(true);
+			Start(true, kHippogriffDone);
 			Case hippogriff = C("hippogriff_01");
-			foreach (CaseElement element in hippogriff.CaseFlow) {
-				U.CompleteCaseElement(hippogriff, element);
-			}
 			FacebookManager.Instance.ListFriends.AddRange(Enumerable.Range(0, 7).Select(i => new FacebookFriend("F" + i, new Server.FriendGameData { FacebookId = "fb" + i, BeastsIdentified = i < 6 ? 0 : 1 })));
 			Load();
 			var buttons = Object.FindObjectsOfType<CaseSelectButton>().ToDictionary(b => b.name);
@@ -259,10 +248,10 @@ namespace Game.Tests
 		[Fact]
 		public void CaseButton_NotDownloadedCompletedAndDiscovered()
 		{
-			Start(true, "{ \"_identity\": { \"FirstName\": \"Ada\" } }");
+			Start(true, "\"_identity\": { \"FirstName\": \"Ada\" }, " + kHippogriffDone);
 			Load();
 			Case hippogriff = C("hippogriff_01");
-			Assert.Equal("Ada", Text(Object.FindObjectsOfType<CaseSelectButton>().First(b => b.name == hippogriff.Id), "Player/PlayerName(Clone)/Name"));
+			Assert.Equal("Ada", Text(Object.FindObjectsOfType<CaseSelectButton>().First(b => b.name == "niffler_02"), "Player/PlayerName(Clone)/Name"));
 			CaseSelectButton button = NewButton();
 			Assert.False(Init(button, hippogriff, false, false));
 			Run(0.1f);
@@ -270,9 +259,8 @@ namespace Game.Tests
 			Assert.Equal(0.5f, Alpha(button, "Button/Tween/Sprite"));
 			Assert.False(Get<Animator>(button, "Beast").GetBool(Animator.StringToHash("BeastFound")));
 
-			foreach (CaseElement element in hippogriff.CaseFlow) {
-				U.CompleteCaseElement(hippogriff, element);
-			}
+			// The scene's own button has played the discovery: forget it.
+			PlayerPrefs.SetInt("IDedhippogriff_01", 0);
 			Assert.False(Init(NewButton(), hippogriff, true, false, false));
 			Assert.True(Init(NewButton(), hippogriff, true, false));
 			Assert.Equal(1, PlayerPrefs.GetInt("IDedhippogriff_01", 0));
@@ -312,9 +300,7 @@ namespace Game.Tests
 		{
 			Start(true);
 			Case niffler = C("niffler_02");
-			foreach (CaseElement element in C("hippogriff_01").CaseFlow) {
-				U.CompleteCaseElement(C("hippogriff_01"), element);
-			}
+			MainController.Instance.CaseManager.SetCurrentCase(niffler);
 			HiddenObjectSelectionUI ui = Grid(niffler, 2, out var picked, out var popups);
 			var panels = ui.transform.Find("Grid").GetComponentsInChildren<HiddenObjectSelectionPanelUI>();
 			Assert.Equal(9, panels.Length);
@@ -353,9 +339,10 @@ namespace Game.Tests
 		[Fact]
 		public void User_CaseProgressQuestTiersAndStars()
 		{
-			Start(false);
+			Start(false, kHippogriffDone);
 			Case hippogriff = C("hippogriff_01");
-			Assert.Same(hippogriff, U.GetCurrentOpenCase());
+			Assert.Same(C("niffler_02"), U.GetCurrentOpenCase());
+			Assert.True(U.IsBeastIdentified(hippogriff) && U.AllCaseElementsComplete(hippogriff) && !U.IsBeastIdentified(C("niffler_02")));
 			Assert.Equal(Quest.QuestTier.Bronze, U.GetActiveQuestTier(hippogriff));
 			var stars = new List<string>();
 			U.OnStarTotalChange += (id, n) => stars.Add(id + n);
@@ -366,13 +353,6 @@ namespace Game.Tests
 			Assert.Equal(100, U.GetQuestCompletionPercentageByTier(hippogriff, Quest.QuestTier.Bronze));
 			Assert.Equal(33, U.GetQuestCompletionPercentageByTier(hippogriff, Quest.QuestTier.Complete));
 			Assert.Equal(0, U.GetQuestCompletionPercentageByTier(hippogriff, Quest.QuestTier.None));
-
-			Assert.False(U.IsBeastIdentified(hippogriff));
-			foreach (CaseElement element in hippogriff.CaseFlow) {
-				U.CompleteCaseElement(hippogriff, element);
-			}
-			Assert.True(U.IsBeastIdentified(hippogriff) && U.AllCaseElementsComplete(hippogriff));
-			Assert.Same(C("niffler_02"), U.GetCurrentOpenCase());
 			Assert.Equal(1, U.GetStarsForCase("hippogriff_01"));
 			Assert.Equal(0, U.GetStarsForCase("niffler_02"));
 		}

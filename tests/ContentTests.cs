@@ -58,28 +58,23 @@ namespace Game.Tests
 			}
 		}";
 
-		static User StartGame()
-		{
-			TestSupport.NewGame();
-			MainController.Instance.StartupGameSystems(null);
-			return MainController.Instance.User;
-		}
-
 		[Fact]
 		public void GameContentLoadsAtStartup()
 		{
-			StartGame();
+			TestSupport.StartSystems();
 			CMSData content = MainController.Instance.CMSData;
 
 			Assert.True(content.UserInitialSettings.Energy > 0);
 			Assert.True(content.EnergySettings.HardCap >= content.EnergySettings.MaximumEnergy);
 			Assert.NotNull(content.RateAppSettings);
 			Assert.False(MiscSettingsUtils.IsLowEndDevice(content.MiscSettings));
-			Assert.Equal(content.TipData.Count, content.TipData.GetTips().Count);
-			Assert.Contains(content.TipData["tip_hints"].Tip, content.TipData.GetTips());
 
-			// A rub scene without a bundle of its own is drawn from the rubbing placeholder.
-			RubSceneDefinition rubScene = content.RubSceneDefinitionData["rub_library_desk"];
+			// Tips list every tip; a rub scene without a bundle of its own is drawn from the game's rubbing placeholder.
+			CMSData own = CMSData.Load(@"{ 'tips': { 'a': { 'tip': 'A' }, 'b': { 'tip': 'B' } }, 'rub_scene_definition': { 'desk': {
+				'rub_type': 'On', 'pixel_reduction_factor': 4, 'paintbrush_texture_name': 'p', 'rub_spell_follow_finger_fx_name': 'f',
+				'substance_clean_follow_finger_fx_name': 'f', 'substance_blast_fx_name': 'f', 'swipe_opacity_percentage': 60 } } }");
+			Assert.Equal(new[] { "A", "B" }, own.TipData.GetTips());
+			RubSceneDefinition rubScene = own.RubSceneDefinitionData["desk"];
 			Assert.Null(rubScene.AssetBundleUri);
 			Assert.Equal(RubScene.RubSfxType.Dry, rubScene.SubstanceRubSoundFXType);
 			Assert.Equal(content.PlaceholderBundlesData["placeholder_rubbing"].AssetBundleUri, rubScene.GetAssetBundleUri());
@@ -144,6 +139,7 @@ namespace Game.Tests
 		[Theory]
 		[InlineData("{ 'tips': { 'tip_1': { } } }", "tips/tip_1.tip")]
 		[InlineData("{ 'quests': { 'q': { 'tier': 'Platinum' } } }", "Platinum")]
+		[InlineData("{ 'quests': { 'q': { 'tier': '1' } } }", "'1' is not a QuestTier")]
 		[InlineData("{ 'cases': { 'c': { 'display_name': 'C', 'case_flow': ['el_nowhere'], 'quests': [] } } }", "el_nowhere")]
 		[InlineData("{ 'mailbox_settings': { 'a': { 'message_expiry_days': 1 }, 'b': { 'message_expiry_days': 2 } } }", "one entry")]
 		public void FaultyContentIsRejected(string json, string message)
@@ -228,7 +224,7 @@ namespace Game.Tests
 		[Fact]
 		public void CurrentTutorialFollowsParentsAndRepeats()
 		{
-			User user = StartGame();
+			User user = TestSupport.StartSystems().User;
 			TutorialData tutorials = CMSData.Load(kTutorials).TutorialData;
 			Func<SceneManager.SceneName, CMS.Tutorial> current = scene => TutorialUtils.GetCurrentTutorial(tutorials, scene, user, null);
 
@@ -257,16 +253,15 @@ namespace Game.Tests
 		[Fact]
 		public void CaseTutorialShowsBetweenItsElementAndTheNextThenEnds()
 		{
-			User user = StartGame();
 			CMSData content = CMSData.Load(kTutorials);
 			Case caseDef = content.CasesData["case_1"];
-			Func<CMS.Tutorial> current = () => TutorialUtils.GetCurrentTutorial(content.TutorialData, SceneManager.SceneName.CaseHub, user, caseDef);
+			User user = null;
+			Func<string, CMS.Tutorial> current = done => TutorialUtils.GetCurrentTutorial(content.TutorialData, SceneManager.SceneName.CaseHub,
+				user = TestSupport.StartSystems("{ '_completedCaseElements': { 'case_1': [" + done + "] } }").User, caseDef);
 
-			Assert.Null(current());
-			user.CompleteCaseElement(caseDef, caseDef.CaseFlow[0]);
-			Assert.Equal("t_case", current().Id);
-			user.CompleteCaseElement(caseDef, caseDef.CaseFlow[1]);
-			Assert.Null(current());
+			Assert.Null(current(""));
+			Assert.Equal("t_case", current("'el_a'").Id);
+			Assert.Null(current("'el_a', 'el_b'"));
 
 			// Finishing el_b ends both tutorials it ends, and the user saves it.
 			Assert.False(user.IsTutorialSequenceViewed("t_case"));

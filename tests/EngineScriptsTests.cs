@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using Rennelor.Tools.ContentPipeline;
 using Unicorn.Graphics;
@@ -14,18 +13,12 @@ namespace Game.Tests
 	/// The small engine-side scripts: glow, dissolve, button glow, page marker, connecting line, spell line, template
 	/// markers, springs and the retry delay.
 	/// </summary>
-	public class EngineScriptsTests : IDisposable
+	public class EngineScriptsTests
 	{
-		readonly StringWriter _log = new StringWriter();
-		readonly TextWriter _console = Console.Out;
-
 		public EngineScriptsTests()
 		{
 			TestSupport.NewGame();
-			Console.SetOut(_log);
 		}
-
-		public void Dispose() => Console.SetOut(_console);
 
 		/// <summary>Sets a serialized field, as the prefab does before the object wakes.</summary>
 		static void Set(object target, string field, object value) =>
@@ -271,15 +264,16 @@ namespace Game.Tests
 		[Fact]
 		public void TemplateMarkers_LogTheirErrorWhenTheirObjectBecomesActive()
 		{
-			GameObject template = Inactive("Template");
-			template.AddComponent<MT_UITemplateRoot>();
-			var layer = new GameObject("Layer");
-			layer.transform.SetParent(template.transform, false);
-			layer.AddComponent<MT_UITemplateMarkup>();
-			Assert.DoesNotContain("UI Template", _log.ToString());
+			GameObject template = null;
+			Assert.Empty(TestSupport.Logged(() => {
+				template = Inactive("Template");
+				template.AddComponent<MT_UITemplateRoot>();
+				var layer = new GameObject("Layer");
+				layer.transform.SetParent(template.transform, false);
+				layer.AddComponent<MT_UITemplateMarkup>();
+			}));
 
-			template.SetActive(true);
-			string log = _log.ToString();
+			string log = TestSupport.Logged(() => template.SetActive(true));
 			Assert.Equal(2, log.Split("Looks like you are using a UI Template in your game scene!").Length - 1);
 			Assert.Contains("(Layer)", log);
 		}

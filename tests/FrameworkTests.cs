@@ -13,16 +13,6 @@ namespace Game.Tests
 	/// </summary>
 	public class FrameworkTests
 	{
-		static MainController Start(string userJson = null)
-		{
-			TestSupport.NewGame();
-			if (userJson != null) {
-				File.WriteAllText(Path.Combine(Application.persistentDataPath, "user.json"), userJson);
-			}
-			MainController.Instance.StartupGameSystems(null);
-			return MainController.Instance;
-		}
-
 		static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
 		static T Child<T>(Component root, string name) where T : Component =>
@@ -70,45 +60,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Startup_LoadsSavedUser()
-		{
-			MainController main = Start("{ \"_hardCurrency\": 7, \"_softCurrency\": 8, \"_level\": 3, \"_tutorialsViewed\": [\"intro\"] }");
-			Assert.Equal(7, main.User.GetHardCurrency());
-			Assert.Equal(8, main.User.GetSoftCurrency());
-			Assert.Equal(3, main.User.GetLevel());
-			Assert.True(main.User.IsTutorialSequenceViewed("intro"));
-			Assert.False(main.User.IsTutorialSequenceViewed("potions"));
-		}
-
-		[Fact]
 		public void User_ChangesAreSavedAndReloaded()
 		{
-			MainController main = Start();
+			MainController main = TestSupport.StartSystems();
 			main.User.AddHardCurrency(-5);
 			main.User.AddSoftCurrency(20);
 			main.User.TutorialSequenceViewed("potions");
-			int hard = main.User.GetHardCurrency(), soft = main.User.GetSoftCurrency();
 
 			var reloaded = Unicorn.User.LoadOrCreate(main.CMSData.UserInitialSettings);
 			Assert.Equal(main.CMSData.UserInitialSettings.HardCurrency - 5, reloaded.GetHardCurrency());
-			Assert.Equal(hard, reloaded.GetHardCurrency());
-			Assert.Equal(soft, reloaded.GetSoftCurrency());
+			Assert.Equal(main.CMSData.UserInitialSettings.SoftCurrency + 20, reloaded.GetSoftCurrency());
 			Assert.True(reloaded.IsTutorialSequenceViewed("potions"));
 		}
 
 		[Fact]
 		public void Energy_RechargesOnePointPerIntervalUpToMaximum()
 		{
-			MainController probe = Start();
+			MainController probe = TestSupport.StartSystems();
 			CMS.EnergySettings settings = probe.CMSData.EnergySettings;
 			int max = settings.MaximumEnergy, interval = settings.RechargeSeconds;
 			string started = DateTime.UtcNow.AddSeconds(-2.5 * interval).ToString("o");
 
-			MainController main = Start("{ \"_energy\": " + (max - 3) + ", \"_rechargeStart\": \"" + started + "\" }");
+			MainController main = TestSupport.StartSystems("{ \"_energy\": " + (max - 3) + ", \"_rechargeStart\": \"" + started + "\" }");
 			Assert.Equal(max - 1, main.User.CurrentEnergy);
 			Assert.InRange(main.User.CalculateSecondsUntilNextRecharge(), interval / 2 - 2, interval / 2 + 1);
 
-			main = Start("{ \"_energy\": " + (max - 1) + ", \"_rechargeStart\": \"" + DateTime.UtcNow.AddSeconds(-10 * interval).ToString("o") + "\" }");
+			main = TestSupport.StartSystems("{ \"_energy\": " + (max - 1) + ", \"_rechargeStart\": \"" + DateTime.UtcNow.AddSeconds(-10 * interval).ToString("o") + "\" }");
 			Assert.Equal(max, main.User.CurrentEnergy);
 			Assert.Equal(0, main.User.CalculateSecondsUntilNextRecharge());
 
@@ -123,7 +100,7 @@ namespace Game.Tests
 		[Fact]
 		public void Outro_HidesStatBarPlaysMusicAndFinishesToIntro()
 		{
-			MainController main = Start();
+			MainController main = TestSupport.StartSystems();
 			TestSupport.LoadScene("Outro");
 			Assert.False(main.GetUserStatUI().gameObject.activeSelf);
 			Assert.True(Playing(MusicPlayer.Instance, "BrowsingMenus"));
@@ -137,7 +114,7 @@ namespace Game.Tests
 		[Fact]
 		public void Prompts_ShowRunActionsAndHide()
 		{
-			MainController main = Start();
+			MainController main = TestSupport.StartSystems();
 			int confirmed = 0, cancelled = 0;
 			main.PopupController.Game.ShowPrompt("Title", "Body", "Yes", () => confirmed++, "No", () => cancelled++);
 			TestSupport.Run(0.1f);
@@ -182,7 +159,7 @@ namespace Game.Tests
 		[Fact]
 		public void Spinner_ShowsAndHides()
 		{
-			MainController main = Start();
+			MainController main = TestSupport.StartSystems();
 			main.PopupController.ShowSpinner();
 			GlowRotation spinner = UnityEngine.Object.FindObjectOfType<GlowRotation>();
 			Assert.True(spinner.gameObject.activeInHierarchy);
@@ -193,7 +170,7 @@ namespace Game.Tests
 		[Fact]
 		public void StatBar_ShowsUserValuesWhenToldAndFades()
 		{
-			MainController main = Start();
+			MainController main = TestSupport.StartSystems();
 			UserStatUI bar = main.GetUserStatUI();
 			Transform hard = bar.transform.Find("HardCurrency");
 			main.User.AddHardCurrency(5);
@@ -216,7 +193,7 @@ namespace Game.Tests
 		[Fact]
 		public void BackKey_RunsHeldActionUnlessBlocked()
 		{
-			MainController main = Start();
+			MainController main = TestSupport.StartSystems();
 			int backs = 0;
 			main.AndroidBackButton.SetBackButton(() => backs++);
 			EngineLoop.PressBack();
@@ -234,10 +211,40 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void Scenes_RememberThePreviousOneUntilTheGameEnds()
+		{
+			TestSupport.NewGame();
+			Unicorn.SceneManager.LoadScene(Unicorn.SceneManager.SceneName.CaseHub);
+			TestSupport.Run(0.1f);
+			TestSupport.LoadScene("RubGame");
+			Assert.Equal(Unicorn.SceneManager.SceneName.CaseHub, Unicorn.SceneManager.DetermineCurrentScene());
+			Unicorn.SceneManager.LoadScene(Unicorn.SceneManager.SceneName.Intro);
+			TestSupport.Run(0.1f);
+			Assert.Equal(Unicorn.SceneManager.SceneName.CaseHub, Unicorn.SceneManager.GetPreviousScene());
+
+			TestSupport.NewGame();
+			Assert.Equal(Unicorn.SceneManager.SceneName.Logo, Unicorn.SceneManager.GetPreviousScene());
+		}
+
+		[Fact]
+		public void AudioLib_ReusesStoppedOneShotSourcesButNotLoopingOnes()
+		{
+			TestSupport.NewGame();
+			AudioClip loopClip = Resources.Load<AudioClip>("sfx_projectunicorn_tracing_spell_loop"), shot = Resources.Load<AudioClip>("sfx_projectunicorn_casting_spell");
+			AudioSource loop = AudioLib.Instance.PlayLoopingSFX(loopClip, 1);
+			loop.Stop();
+			AudioLib.Instance.PlayOneShotSFX(shot);
+			TestSupport.Run(1.1f);
+			AudioLib.Instance.PlayOneShotSFX(shot);
+			Assert.Equal(2, AudioLib.Instance.GetComponents<AudioSource>().Length);
+			Assert.True(loop.loop && loop.clip == loopClip && !loop.isPlaying);
+		}
+
+		[Fact]
 		public void LevelUp_ShowsFadesContinuesAndAsksForRatingOnce()
 		{
-			int level = Start().CMSData.RateAppSettings.TriggerLevel;
-			MainController main = Start("{ \"_level\": " + level + " }");
+			int level = TestSupport.StartSystems().CMSData.RateAppSettings.TriggerLevel;
+			MainController main = TestSupport.StartSystems("{ \"_level\": " + level + " }");
 			int continued = 0;
 			for (int round = 0; round < 2; round++) {
 				var popup = Spawn<LevelUpPopupUi>("UI/LevelUpPopup/UI_1920x1080");
@@ -260,7 +267,7 @@ namespace Game.Tests
 			}
 
 			// Below the trigger level nothing is asked.
-			Start("{ \"_level\": " + (level - 1) + " }");
+			TestSupport.StartSystems("{ \"_level\": " + (level - 1) + " }");
 			var below = Spawn<LevelUpPopupUi>("UI/LevelUpPopup/UI_1920x1080");
 			below.Init(() => continued++);
 			TestSupport.Run(0.5f);
@@ -273,7 +280,7 @@ namespace Game.Tests
 		[Fact]
 		public void RewardTrail_FliesCountsBlocksInputThenCallsBack()
 		{
-			MainController main = Start();
+			MainController main = TestSupport.StartSystems();
 			TextMeshPro fromText = new GameObject("From").AddComponent<TextMeshPro>(), toText = new GameObject("To").AddComponent<TextMeshPro>();
 			fromText.text = "100";
 			toText.text = "20";
@@ -295,13 +302,13 @@ namespace Game.Tests
 			TestSupport.Run(0.9f);
 			Assert.True(done);
 			Assert.True(tk2dUIManager.Instance.enabled);
-			Assert.All(trail.GetComponentsInChildren<ParticleSystem>(true), p => Assert.False(p.isPlaying));
+			Assert.All(trail.GetComponentsInChildren<ParticleSystem>(true), p => Assert.False(p.IsAlive()));
 		}
 
 		[Fact]
 		public void MinigameResults_CountsUpFliesEnergyAndContinues()
 		{
-			MainController main = Start();
+			MainController main = TestSupport.StartSystems();
 			var results = Spawn<MinigameResultsUI>("UI/MinigameResults/UI_1920x1080");
 			int continued = 0;
 			results.Init(() => continued++);
@@ -330,7 +337,7 @@ namespace Game.Tests
 		[Fact]
 		public void DownloadingPopup_ShowsIconsConfirmsAndTearsDown()
 		{
-			Start();
+			TestSupport.StartSystems();
 			foreach (bool destroy in new[] { true, false }) {
 				var popup = Spawn<DownloadingPopup>("UI/DownloadingPopup/UI_1920x1080");
 				int confirmed = 0;
@@ -355,7 +362,7 @@ namespace Game.Tests
 		[Fact]
 		public void NameWheel_DragsSettlesSpinsAndRandomizes()
 		{
-			Start();
+			TestSupport.StartSystems();
 			var wheel = Spawn<ContainerScroll>("UI/NameWheel/UI_1920x1080");
 			Transform content = wheel.transform.Find("Content"), glow = wheel.transform.Find("NameGlow");
 			wheel.Init(1f);
@@ -400,7 +407,7 @@ namespace Game.Tests
 		[Fact]
 		public void BeastIcon_ShowsSpriteAndNameAndKeepsIndex()
 		{
-			Start();
+			TestSupport.StartSystems();
 			var beast = Spawn<BeastUI>("UI/BeastIcon/UI_1920x1080");
 			tk2dSpriteCollectionData beasts = beast.GetComponentInChildren<tk2dSpriteCollectionData>(true);
 			beast.Init(beasts, "kelpie", "Kelpie", 2);

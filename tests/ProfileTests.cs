@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Facebook.Unity;
 using Newtonsoft.Json;
@@ -16,20 +15,11 @@ namespace Game.Tests
 	/// <summary>
 	/// Spell tracing, the own and the friend's profile, the mailbox and the leaderboard.
 	/// </summary>
-	public class ProfileTests : IDisposable
+	public class ProfileTests
 	{
-		readonly StringWriter _log = new StringWriter();
-		readonly TextWriter _console = Console.Out;
-
 		public ProfileTests()
 		{
 			TestSupport.NewGame();
-			Console.SetOut(_log);
-		}
-
-		public void Dispose()
-		{
-			Console.SetOut(_console);
 		}
 
 		#region Helpers
@@ -66,10 +56,8 @@ namespace Game.Tests
 
 		static float LineCutoff() => UnityEngine.Object.FindObjectOfType<SpellLine>().GetComponent<Renderer>().material.GetFloat("_Cutoff");
 
-		static void WriteUser(object user)
-		{
-			File.WriteAllText(Path.Combine(Application.persistentDataPath, "user.json"), JsonConvert.SerializeObject(user));
-		}
+		/// <summary>Starts the game with this saved user; setUp runs just before.</summary>
+		static void Start(object user, Action setUp = null) => TestSupport.StartSystems(JsonConvert.SerializeObject(user), setUp);
 
 		static object Message(string template, string sender, double daysOld, int energy = 0) => new {
 			Id = Guid.NewGuid().ToString(), TemplateId = template, SenderUserId = sender, Timestamp = DateTime.UtcNow.AddDays(-daysOld),
@@ -120,16 +108,16 @@ namespace Game.Tests
 			Assert.InRange(LineCutoff(), 0.2f, 0.8f);
 			Assert.Null(Find<TextMeshPro>("SpellCompleteText"));
 
-			for (int i = points.Count / 2; i < points.Count - 1; i++) {
-				Drag(points[i], points[i + 1]);
-			}
+			string log = TestSupport.Logged(() => {
+				for (int i = points.Count / 2; i < points.Count - 1; i++) {
+					Drag(points[i], points[i + 1]);
+				}
+			});
 			Assert.Equal("Veraverto", Text("SpellCompleteText"));
-			Assert.Contains("sfx_projectunicorn_casting_spell", _log.ToString());
-			Assert.Contains("sfx_projectunicorn_spell_transition_to_minigame", _log.ToString());
-			Assert.DoesNotContain("The spell is complete great", _log.ToString());
-
-			TestSupport.Run(2.1f);
-			Assert.Contains("The spell is complete great", _log.ToString());
+			Assert.Contains("sfx_projectunicorn_casting_spell", log);
+			Assert.Contains("sfx_projectunicorn_spell_transition_to_minigame", log);
+			Assert.DoesNotContain("The spell is complete great", log);
+			Assert.Contains("The spell is complete great", TestSupport.Logged(() => TestSupport.Run(2.1f)));
 		}
 
 		[Fact]
@@ -154,8 +142,7 @@ namespace Game.Tests
 			Assert.Equal(0f, tryAgain.color.a);
 
 			EngineLoop.TouchMove(Px(points[2] + new Vector3(0f, -3f, 0f)));
-			TestSupport.Run(0.5f);
-			Assert.Contains("sfx_projectunicorn_spell_tracing_off_path", _log.ToString());
+			Assert.Contains("sfx_projectunicorn_spell_tracing_off_path", TestSupport.Logged(() => TestSupport.Run(0.5f)));
 			Assert.False(TracingSound().isPlaying);
 			Assert.True(LineCutoff() < drawn);
 			Assert.True(tryAgain.color.a > 0.9f);
@@ -171,7 +158,7 @@ namespace Game.Tests
 		[Fact]
 		public void OnALowEndDeviceTheTrailIsDestroyedAndTheSpellStillCompletes()
 		{
-			MainController.Instance.StartupGameSystems(null);
+			TestSupport.StartSystems();
 			typeof(CMS.MiscSettings).GetProperty("LowEndMaxProcessorCount").SetValue(MainController.Instance.CMSData.MiscSettings, int.MaxValue);
 			TestSupport.LoadScene("SpellCasting");
 			TestSupport.Run(TestSupport.kFrame);
@@ -183,8 +170,7 @@ namespace Game.Tests
 				Drag(points[i], points[i + 1]);
 			}
 			EngineLoop.TouchUp(Px(points[points.Count - 1]));
-			TestSupport.Run(2.1f);
-			Assert.Contains("The spell is complete great", _log.ToString());
+			Assert.Contains("The spell is complete great", TestSupport.Logged(() => TestSupport.Run(2.1f)));
 		}
 		#endregion
 
@@ -201,7 +187,7 @@ namespace Game.Tests
 		[Fact]
 		public void OwnProfileShowsTheUsersStatsAndBackGoesWhereItCameFromOnce()
 		{
-			WriteUser(OwnUser(Message("admin_message", null, 1), Message("daily_bonus", null, 0.5), Message("energy_gift", "u_stranger", 1), Message("admin_message", null, 8)));
+			Start(OwnUser(Message("admin_message", null, 1), Message("daily_bonus", null, 0.5), Message("energy_gift", "u_stranger", 1), Message("admin_message", null, 8)));
 			SessionState.Instance.WasProfileSetupFromProfileButton = true;
 			TestSupport.LoadScene("ProfileDisplay");
 
@@ -233,8 +219,7 @@ namespace Game.Tests
 			Assert.Null(Find<tk2dUIItem>("FacebookLoginButton"));
 			Assert.NotNull(Find<Renderer>("Facebook/Picture"));
 
-			Click("/BackButton");
-			Assert.Contains("Sound: Cancel", _log.ToString());
+			Assert.Contains("Sound: Cancel", TestSupport.Logged(() => Click("/BackButton")));
 			Assert.Equal("CaseSelect", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 
 			Unicorn.SceneManager.LoadScene(Unicorn.SceneManager.SceneName.CaseHub);
@@ -248,7 +233,7 @@ namespace Game.Tests
 		[Fact]
 		public void FriendProfileShowsTheFriendsStatsWithMailAndTrophiesDisabled()
 		{
-			WriteUser(OwnUser());
+			Start(OwnUser());
 			SessionState.Instance.FacebookFriendForProfile = new FacebookFriend("Newt Scamander", Newt());
 			TestSupport.LoadScene("ProfileDisplay");
 
@@ -279,8 +264,7 @@ namespace Game.Tests
 		[Fact]
 		public void MailboxListsAcceptsAndDeclinesMessages()
 		{
-			WriteUser(OwnUser(Message("admin_message", null, 1, 5), Message("friend_request", "u_newt", 2, 3), Message("energy_gift", "u_newt", 1, 1)));
-			SignInWithFriends();
+			Start(OwnUser(Message("admin_message", null, 1, 5), Message("friend_request", "u_newt", 2, 3), Message("energy_gift", "u_newt", 1, 1)), () => SignInWithFriends());
 			SessionState.Instance.WasProfileSetupFromProfileButton = true;
 			TestSupport.LoadScene("ProfileDisplay");
 			Assert.Equal("3", Text("MailButton/Count/Text"));
@@ -316,10 +300,9 @@ namespace Game.Tests
 		[Fact]
 		public void ExpiryDeclinesOldMessagesStrangersAndAllButTheNewestGiftPerSender()
 		{
-			WriteUser(OwnUser(Message("admin_message", null, 7.9), Message("admin_message", null, 8.1), Message("invitation", "u_stranger", 1),
-				Message("admin_message", "u_stranger", 1), Message("energy_gift", "u_newt", 3), Message("energy_gift", "u_newt", 1), Message("energy_gift", "u_newt", 2)));
-			SignInWithFriends();
-			MainController.Instance.StartupGameSystems(null);
+			Start(OwnUser(Message("admin_message", null, 7.9), Message("admin_message", null, 8.1), Message("invitation", "u_stranger", 1),
+				Message("admin_message", "u_stranger", 1), Message("energy_gift", "u_newt", 3), Message("energy_gift", "u_newt", 1), Message("energy_gift", "u_newt", 2)),
+				() => SignInWithFriends());
 			var messages = MainController.Instance.User.GetMailboxMessages();
 			var kept = new[] { messages[0], messages[3], messages[5] };
 
@@ -337,10 +320,8 @@ namespace Game.Tests
 		[Fact]
 		public void LeaderboardRanksThePlayerAmongFriendsAndOpensAFriendsProfile()
 		{
-			WriteUser(OwnUser());
-			SignInWithFriends(new FriendGameData { UserId = "u_tina", FacebookId = "fb_tina", SceneScores = { { "hippogriff_01_scene_1", 20000 } } },
-				new FriendGameData { UserId = "u_jacob", FacebookId = "fb_jacob", SceneScores = { { "hippogriff_01_scene_1", 10000 } } });
-			MainController.Instance.StartupGameSystems(null);
+			Start(OwnUser(), () => SignInWithFriends(new FriendGameData { UserId = "u_tina", FacebookId = "fb_tina", SceneScores = { { "hippogriff_01_scene_1", 20000 } } },
+				new FriendGameData { UserId = "u_jacob", FacebookId = "fb_jacob", SceneScores = { { "hippogriff_01_scene_1", 10000 } } }));
 			var cms = MainController.Instance.CMSData;
 			var board = NewLeaderboard();
 			TestSupport.Run(TestSupport.kFrame);
@@ -365,8 +346,7 @@ namespace Game.Tests
 		[Fact]
 		public void LeaderboardWithoutFacebookShowsThePlayerWithTheIdentityIcon()
 		{
-			WriteUser(new { _identity = new { FirstName = "", LastName = "", IdentityType = "Wizard" } });
-			MainController.Instance.StartupGameSystems(null);
+			Start(new { _identity = new { FirstName = "", LastName = "", IdentityType = "Wizard" } });
 			var cms = MainController.Instance.CMSData;
 			foreach (var layout in new[] { "UI_Leaderboard", "UI_Leaderboard_Dark" }) {
 				var board = NewLeaderboard(layout);

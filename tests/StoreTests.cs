@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Popups;
 using Prime31;
@@ -14,6 +13,9 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
+	/// <summary>
+	/// The store's panels and prompts, opened as the potion popup opens it, and in-app purchases on the billing and server stand-ins.
+	/// </summary>
 	public class StoreTests
 	{
 		const string kFailed = "Cannot connect to the store.\nYour purchase could not be completed. You have not been charged.";
@@ -25,14 +27,7 @@ namespace Game.Tests
 		/// <summary>Starts the game systems after the set-up (stand-ins, a saved user) is done.</summary>
 		static void StartGame(Action setUp = null, string savedUser = null)
 		{
-			TestSupport.NewGame();
-			if (savedUser != null) {
-				File.WriteAllText(Path.Combine(Application.persistentDataPath, "user.json"), savedUser);
-			}
-			if (setUp != null) {
-				setUp();
-			}
-			Main.StartupGameSystems(null);
+			TestSupport.StartSystems(savedUser, setUp);
 			TestSupport.Run(0.1f);
 		}
 

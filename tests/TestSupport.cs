@@ -22,12 +22,38 @@ namespace Game.Tests
 			EngineLoop.PersistentDataPath = dir;
 		}
 
+		/// <summary>A new game with its systems started, from the saved user given (JSON) or a new one; setUp (stand-ins' answers) runs just before.</summary>
+		public static MainController StartSystems(string savedUser = null, Action setUp = null)
+		{
+			NewGame();
+			if (savedUser != null) {
+				File.WriteAllText(Path.Combine(Application.persistentDataPath, "user.json"), savedUser);
+			}
+			setUp?.Invoke();
+			MainController.Instance.StartupGameSystems(null);
+			return MainController.Instance;
+		}
+
 		/// <summary>Steps frames of 1/30 s covering the given time.</summary>
 		public static void Run(float seconds)
 		{
 			for (int i = Math.Max(1, (int)Math.Round(seconds / kFrame)); i > 0; i--) {
 				EngineLoop.Step(kFrame);
 			}
+		}
+
+		/// <summary>Runs the action and returns what the engine logged meanwhile (Debug writes to the console).</summary>
+		public static string Logged(Action action)
+		{
+			TextWriter console = Console.Out;
+			var log = new StringWriter();
+			Console.SetOut(log);
+			try {
+				action();
+			} finally {
+				Console.SetOut(console);
+			}
+			return log.ToString();
 		}
 
 		/// <summary>Loads a scene and steps the frame in which it is built.</summary>

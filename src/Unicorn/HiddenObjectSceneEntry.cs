@@ -12,7 +12,6 @@ namespace Unicorn
 		[Flags]
 		public enum Flag
 		{
-			None = 0,
 			Locked = 1,
 			IsBonus = 2,
 			IsNew = 4

@@ -1,4 +1,5 @@
 using System;
+using Rennelor;
 
 namespace Unicorn {
 	/// <summary>
@@ -7,17 +8,15 @@ namespace Unicorn {
 	public static class SceneManager {
 		public enum SceneName { Logo, Intro, ProfileDisplay, CaseSelect, CaseHub }
 
-		private static SceneName _previousScene;
-		private static SceneName _lastLoadedScene;
-
 		public static void LoadScene(SceneName scene) {
-			_previousScene = DetermineCurrentScene();
-			_lastLoadedScene = scene;
+			SceneHistory history = SceneHistory.Instance;
+			history.Previous = DetermineCurrentScene();
+			history.LastLoaded = scene;
 			UnityEngine.SceneManagement.SceneManager.LoadScene(scene.ToString());
 		}
 
 		public static SceneName GetPreviousScene() {
-			return _previousScene;
+			return SceneHistory.Instance.Previous;
 		}
 
 		/// <summary>
@@ -26,7 +25,15 @@ namespace Unicorn {
 		public static SceneName DetermineCurrentScene() {
 			SceneName scene;
 			string name = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
-			return Enum.TryParse(name, out scene) ? scene : _lastLoadedScene;
+			return Enum.TryParse(name, out scene) ? scene : SceneHistory.Instance.LastLoaded;
+		}
+
+		/// <summary>
+		/// The history lives on an object kept across scene loads, so it ends with the game's other objects.
+		/// </summary>
+		private class SceneHistory : MonoBehaviourSingleton<SceneHistory> {
+			public SceneName Previous;
+			public SceneName LastLoaded;
 		}
 	}
 }

@@ -36,17 +36,6 @@ namespace Unicorn
 			return Completed(_completedCaseElements, caseDef.Id).Contains(element.Id);
 		}
 
-		/// <summary>
-		/// Records the element and ends the tutorials it ends.
-		/// </summary>
-		public void CompleteCaseElement(Case caseDef, CaseElement element)
-		{
-			if (Add(_completedCaseElements, caseDef.Id, element.Id)) {
-				Save();
-				TutorialUtils.CheckForTutorialsToEnd(element, this, MainController.Instance.CMSData.TutorialData);
-			}
-		}
-
 		public bool AllCaseElementsComplete(Case caseDef)
 		{
 			return caseDef.CaseFlow.All(e => HasCompletedCaseElement(caseDef, e));
@@ -60,7 +49,7 @@ namespace Unicorn
 			return caseDef.BeastIdentificationElement != null && HasCompletedCaseElement(caseDef, caseDef.BeastIdentificationElement);
 		}
 
-		public bool HasCompletedQuest(Case caseDef, Quest quest)
+		private bool HasCompletedQuest(Case caseDef, Quest quest)
 		{
 			return Completed(_completedQuests, caseDef.Id).Contains(quest.Id);
 		}
@@ -70,11 +59,16 @@ namespace Unicorn
 		/// </summary>
 		public void CompleteQuest(Case caseDef, Quest quest)
 		{
-			if (Add(_completedQuests, caseDef.Id, quest.Id)) {
-				Save();
-				if (OnStarTotalChange != null) {
-					OnStarTotalChange(caseDef.Id, GetStarsForCase(caseDef.Id));
-				}
+			if (HasCompletedQuest(caseDef, quest)) {
+				return;
+			}
+			if (!_completedQuests.ContainsKey(caseDef.Id)) {
+				_completedQuests[caseDef.Id] = new List<string>();
+			}
+			_completedQuests[caseDef.Id].Add(quest.Id);
+			Save();
+			if (OnStarTotalChange != null) {
+				OnStarTotalChange(caseDef.Id, GetStarsForCase(caseDef.Id));
 			}
 		}
 
@@ -116,18 +110,6 @@ namespace Unicorn
 		{
 			List<string> ids;
 			return byCase.TryGetValue(caseId, out ids) ? ids : new List<string>();
-		}
-
-		private static bool Add(Dictionary<string, List<string>> byCase, string caseId, string id)
-		{
-			if (!byCase.ContainsKey(caseId)) {
-				byCase[caseId] = new List<string>();
-			}
-			if (byCase[caseId].Contains(id)) {
-				return false;
-			}
-			byCase[caseId].Add(id);
-			return true;
 		}
 	}
 }

@@ -77,9 +77,6 @@ namespace Unicorn {
 		}
 
 		/// <summary>
-		/// Quests completed in every case whose tier is this one.
-		/// </summary>
-		/// <summary>
 		/// The tutorial case is the first case of the content.
 		/// </summary>
 		public bool IsTutorialCaseComplete() {
@@ -87,6 +84,9 @@ namespace Unicorn {
 			return tutorialCase != null && AllCaseElementsComplete(tutorialCase);
 		}
 
+		/// <summary>
+		/// Quests completed in every case whose tier is this one.
+		/// </summary>
 		public int GetQuestsCompletedByTier(Quest.QuestTier tier) {
 			QuestsData quests = MainController.Instance.CMSData.QuestsData;
 			return _completedQuests.Values.SelectMany(ids => ids).Count(id => quests.ContainsKey(id) && quests[id].Tier == tier);

@@ -9,6 +9,7 @@ namespace Unicorn {
 	/// The player's saved state; every change is written at once to user.json under the persistent
 	/// data path. This part holds saving, level, tutorials seen, energy and currencies.
 	/// </summary>
+	[JsonObject(MemberSerialization.OptIn)]
 	public partial class User {
 		private const string kFileName = "user.json";
 
@@ -17,7 +18,6 @@ namespace Unicorn {
 		};
 
 		[JsonProperty] private int _level = 1;
-		[JsonProperty] private int _experience;
 		[JsonProperty] private int _hardCurrency;
 		[JsonProperty] private int _softCurrency;
 		[JsonProperty] private int _energy;
@@ -40,14 +40,13 @@ namespace Unicorn {
 			var user = new User {
 				_hardCurrency = initialSettings.HardCurrency,
 				_softCurrency = initialSettings.SoftCurrency,
-				_energy = initialSettings.Energy,
-				_experience = initialSettings.Experience
+				_energy = initialSettings.Energy
 			};
 			user.Save();
 			return user;
 		}
 
-		public void Save() {
+		private void Save() {
 			Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
 			File.WriteAllText(FilePath, JsonConvert.SerializeObject(this, Formatting.Indented, _jsonSettings));
 		}

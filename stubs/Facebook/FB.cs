@@ -1,7 +1,7 @@
 // Stands in for the Facebook SDK for Unity (Facebook.Unity): sign-in, the Graph API query of the signed-in
 // user (id, name, friends who play the game) and app requests (invites, energy requests). Nobody is logged
 // in, and a login or an app request answers cancelled. Only a test's own (internal) call logs in, with a
-// user id, a name and friends. Answers come back on the next frame, as the SDK's callbacks do.
+// user id, a name and friends. Answers come back at the end of the frame, as the SDK's callbacks do.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,9 +19,7 @@ namespace Facebook.Unity {
 		IDictionary<string, object> ResultDictionary { get; }
 	}
 
-	public interface ILoginResult : IResult {
-		AccessToken AccessToken { get; }
-	}
+	public interface ILoginResult : IResult { }
 
 	public interface IGraphResult : IResult { }
 
@@ -48,33 +46,27 @@ namespace Facebook.Unity {
 			public bool Cancelled { get; set; }
 			public string Error { get; set; }
 			public IDictionary<string, object> ResultDictionary { get; set; }
-			public AccessToken AccessToken { get; set; }
 		}
 
 		static string _name;
 		static Dictionary<string, string> _friends = new Dictionary<string, string>();
-		static readonly Queue<Action> _replies = new Queue<Action>();
 
 		static FB() {
-			EngineLoop.Ticked += Reply;
 			EngineLoop.ResetDone += Clear;
 		}
-
-		public static bool IsInitialized { get; private set; }
 
 		public static bool IsLoggedIn {
 			get { return AccessToken.CurrentAccessToken != null; }
 		}
 
 		public static void Init(Action onInitComplete) {
-			IsInitialized = true;
-			_replies.Enqueue(() => onInitComplete?.Invoke());
+			EngineLoop.Answer(() => onInitComplete?.Invoke());
 		}
 
-		/// <summary>Logged out, the login dialog is cancelled; logged in, it answers with the token.</summary>
+		/// <summary>Logged out, the login dialog is cancelled; logged in, it succeeds.</summary>
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback) {
-			var result = new Result { Cancelled = !IsLoggedIn, AccessToken = AccessToken.CurrentAccessToken };
-			_replies.Enqueue(() => callback?.Invoke(result));
+			var result = new Result { Cancelled = !IsLoggedIn };
+			EngineLoop.Answer(() => callback?.Invoke(result));
 		}
 
 		/// <summary>Answers "me?fields=..." with the user's id, name and friends ({"data": [{"id", "name"}]}).</summary>
@@ -91,13 +83,13 @@ namespace Facebook.Unity {
 					{ "friends", new Dictionary<string, object> { { "data", data } } }
 				};
 			}
-			_replies.Enqueue(() => callback?.Invoke(result));
+			EngineLoop.Answer(() => callback?.Invoke(result));
 		}
 
 		/// <summary>The request dialog; here the user always closes it.</summary>
 		public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback) {
 			var result = new Result { Cancelled = true };
-			_replies.Enqueue(() => callback?.Invoke(result));
+			EngineLoop.Answer(() => callback?.Invoke(result));
 		}
 
 		/// <summary>Test set-up: logs the user in, with these friends (id to name) who play the game.</summary>
@@ -107,18 +99,10 @@ namespace Facebook.Unity {
 			_friends = new Dictionary<string, string>(friends);
 		}
 
-		static void Reply(float deltaTime) {
-			for (int i = _replies.Count; i > 0; --i) {
-				_replies.Dequeue()();
-			}
-		}
-
 		static void Clear() {
 			AccessToken.Set(null);
-			IsInitialized = false;
 			_name = null;
 			_friends = new Dictionary<string, string>();
-			_replies.Clear();
 		}
 	}
 }

@@ -1,7 +1,7 @@
 // Stands in for Prime31's Google In-App Billing plug-in (GoogleIAB, the Java bridge to Google Play billing).
 // Nothing is paid here: by default billing is not supported on this device, so init returns false. Only a
 // test's own (internal) calls make billing supported, list products, leave purchases owned and set how the
-// next purchase and consume end. Answers come back through GoogleIABManager's events on the next frame.
+// next purchase ends. Answers come back through GoogleIABManager's events at the end of the frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,12 +18,9 @@ namespace Prime31 {
 		static List<GooglePurchase> _owned = new List<GooglePurchase>();
 		static string _nextSignature;
 		static int? _nextFailure;
-		static string _nextConsumeError;
 		static int _orders;
-		static Queue<Action> _answers = new Queue<Action>();
 
 		static GoogleIAB() {
-			EngineLoop.Ticked += Answer;
 			EngineLoop.ResetDone += Clear;
 		}
 
@@ -31,21 +28,21 @@ namespace Prime31 {
 		public static bool init(string publicKey) {
 			_initialised = _supported;
 			if(_supported) {
-				Later(GoogleIABManager.RaiseBillingSupported);
+				EngineLoop.Answer(GoogleIABManager.RaiseBillingSupported);
 			} else {
-				Later(() => GoogleIABManager.RaiseBillingNotSupported("Billing service unavailable on device"));
+				EngineLoop.Answer(() => GoogleIABManager.RaiseBillingNotSupported("Billing service unavailable on device"));
 			}
 			return _supported;
 		}
 
 		public static void queryInventory(string[] skus) {
 			if(!_initialised) {
-				Later(() => GoogleIABManager.RaiseQueryInventoryFailed("Billing not initialised"));
+				EngineLoop.Answer(() => GoogleIABManager.RaiseQueryInventoryFailed("Billing not initialised"));
 				return;
 			}
 			var skuList = _products.Where(p => skus.Contains(p.productId)).ToList();
 			var purchases = new List<GooglePurchase>(_owned);
-			Later(() => GoogleIABManager.RaiseQueryInventorySucceeded(purchases, skuList));
+			EngineLoop.Answer(() => GoogleIABManager.RaiseQueryInventorySucceeded(purchases, skuList));
 		}
 
 		public static void purchaseProduct(string sku) {
@@ -62,7 +59,7 @@ namespace Prime31 {
 			} else if(_nextSignature != null) {
 				GooglePurchase purchase = Own(sku, _nextSignature);
 				_nextSignature = null;
-				Later(() => {
+				EngineLoop.Answer(() => {
 					GoogleIABManager.RaisePurchaseCompleteAwaitingVerification(purchase.originalJson, purchase.signature);
 					GoogleIABManager.RaisePurchaseSucceeded(purchase);
 				});
@@ -71,19 +68,17 @@ namespace Prime31 {
 				response = -1005; message = "User canceled";
 			}
 			_nextFailure = null;
-			Later(() => GoogleIABManager.RaisePurchaseFailed(message, response));
+			EngineLoop.Answer(() => GoogleIABManager.RaisePurchaseFailed(message, response));
 		}
 
 		public static void consumeProduct(string sku) {
 			GooglePurchase purchase = _owned.FirstOrDefault(p => p.productId == sku);
-			string error = purchase == null ? "Item not owned" : _nextConsumeError;
-			_nextConsumeError = null;
-			if(error != null) {
-				Later(() => GoogleIABManager.RaiseConsumePurchaseFailed(error));
+			if(purchase == null) {
+				EngineLoop.Answer(() => GoogleIABManager.RaiseConsumePurchaseFailed("Item not owned"));
 				return;
 			}
 			_owned.Remove(purchase);
-			Later(() => GoogleIABManager.RaiseConsumePurchaseSucceeded(purchase));
+			EngineLoop.Answer(() => GoogleIABManager.RaiseConsumePurchaseSucceeded(purchase));
 		}
 
 		/// <summary>Test set-up: billing is supported and sells these products.</summary>
@@ -109,11 +104,6 @@ namespace Prime31 {
 			_nextSignature = null;
 		}
 
-		/// <summary>Test set-up: the next consume fails with this error.</summary>
-		internal static void SetNextConsumeFailed(string error) {
-			_nextConsumeError = error;
-		}
-
 		/// <summary>Products bought and not consumed yet.</summary>
 		internal static IEnumerable<string> OwnedProductIds {
 			get { return _owned.Select(p => p.productId); }
@@ -128,23 +118,12 @@ namespace Prime31 {
 			return purchase;
 		}
 
-		static void Later(Action answer) {
-			_answers.Enqueue(answer);
-		}
-
-		static void Answer(float deltaTime) {
-			for(int i = _answers.Count; i > 0; --i) {
-				_answers.Dequeue()();
-			}
-		}
-
 		static void Clear() {
 			_supported = _initialised = false;
 			_products.Clear();
 			_owned.Clear();
-			_nextSignature = _nextConsumeError = null;
+			_nextSignature = null;
 			_nextFailure = null;
-			_answers.Clear();
 			GoogleIABManager.Clear();
 		}
 	}

@@ -1,7 +1,7 @@
 // Stands in for the game's server, friends part: the game data of the player's friends, asked for by their
 // Facebook ids, and the social events the game reports (a Facebook sign-up). By default the server cannot
 // be reached: a request answers with no HTTP status (0), so the game's friends list stays empty. Only a
-// test's own (internal) call makes it answer with friends' data. Answers come back on the next frame.
+// test's own (internal) call makes it answer with friends' data. Answers come back at the end of the frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,10 +27,8 @@ namespace Server {
 
 		static List<FriendGameData> _friends;
 		static readonly List<string> _events = new List<string>();
-		static readonly Queue<Action> _replies = new Queue<Action>();
 
 		static FriendsService() {
-			EngineLoop.Ticked += Reply;
 			EngineLoop.ResetDone += Clear;
 		}
 
@@ -38,7 +36,7 @@ namespace Server {
 		public static void GetFriendsData(IEnumerable<string> facebookIds, Action<List<FriendGameData>> onSuccess, Action<int> onError) {
 			var ids = new HashSet<string>(facebookIds);
 			var friends = _friends;
-			_replies.Enqueue(() => {
+			EngineLoop.Answer(() => {
 				if(friends == null) {
 					onError(kNoResponse);
 				} else {
@@ -60,16 +58,9 @@ namespace Server {
 		/// <summary>Events received, as "name(key=value, ...)".</summary>
 		internal static IList<string> Events { get { return _events; } }
 
-		static void Reply(float deltaTime) {
-			for(int i = _replies.Count; i > 0; --i) {
-				_replies.Dequeue()();
-			}
-		}
-
 		static void Clear() {
 			_friends = null;
 			_events.Clear();
-			_replies.Clear();
 		}
 	}
 }

@@ -1,7 +1,7 @@
 // Stands in for the game's server, purchase part: redeeming a store receipt (the server checks it with the
 // store and credits the player) and the purchase events it forwards to analytics. By default the server
 // cannot be reached: a redeem answers with no HTTP status (0). Only a test's own (internal) calls set the
-// answer. Answers come back on the next frame, as a request's reply would.
+// answer. Answers come back at the end of the frame, as a request's reply would.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,10 +16,8 @@ namespace Server {
 
 		static int? _redeemStatus;
 		static readonly List<string> _events = new List<string>();
-		static readonly Queue<Action> _replies = new Queue<Action>();
 
 		static PurchaseService() {
-			EngineLoop.Ticked += Reply;
 			EngineLoop.ResetDone += Clear;
 		}
 
@@ -28,7 +26,7 @@ namespace Server {
 		/// </summary>
 		public static void Redeem(string receipt, string payload, string currencyCode, string price, Action onSuccess, Action<int> onError) {
 			int status = _redeemStatus ?? kNoResponse;
-			_replies.Enqueue(() => {
+			EngineLoop.Answer(() => {
 				if(status == 200) {
 					onSuccess();
 				} else {
@@ -54,16 +52,9 @@ namespace Server {
 		/// <summary>Events received, as "name(key=value, ...)".</summary>
 		internal static IList<string> Events { get { return _events; } }
 
-		static void Reply(float deltaTime) {
-			for(int i = _replies.Count; i > 0; --i) {
-				_replies.Dequeue()();
-			}
-		}
-
 		static void Clear() {
 			_redeemStatus = null;
 			_events.Clear();
-			_replies.Clear();
 		}
 	}
 }

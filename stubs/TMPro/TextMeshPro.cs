@@ -5,7 +5,7 @@ using UnityEngine;
 namespace TMPro {
 	/// <summary>Text styles, combinable.</summary>
 	[Flags]
-	public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64 }
+	public enum FontStyles { Bold = 1, UpperCase = 16 }
 
 	/// <summary>A text mesh; its font material is its MeshRenderer's shared material (a default one until set).</summary>
 	[RequireComponent(typeof(RectTransform)), RequireComponent(typeof(MeshRenderer))]

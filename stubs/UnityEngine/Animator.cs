@@ -6,7 +6,7 @@ namespace UnityEngine {
 	public class Animator : Behaviour {
 		// Runtime state: a copy of the object starts afresh.
 		[System.NonSerialized] Dictionary<int, bool> _bools = new Dictionary<int, bool>();
-		[System.NonSerialized] Dictionary<int, (int state, float normalizedTime)> _layers = new Dictionary<int, (int, float)>();
+		[System.NonSerialized] Dictionary<int, int> _layers = new Dictionary<int, int>();
 
 		/// <summary>A stable hash of a name (FNV-1a), the same in every run.</summary>
 		public static int StringToHash(string name) {
@@ -20,17 +20,14 @@ namespace UnityEngine {
 		public void SetBool(int id, bool value) => _bools[id] = value;
 		public bool GetBool(int id) => _bools.TryGetValue(id, out var v) && v;
 
-		/// <summary>layer -1 means the base layer, as in Unity; normalizedTime 1 is the end of the state.</summary>
-		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0) => _layers[layer < 0 ? 0 : layer] = (stateNameHash, normalizedTime);
+		/// <summary>layer -1 means the base layer, as in Unity; with no animation to run, the point in the state does not matter.</summary>
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0) => _layers[layer < 0 ? 0 : layer] = stateNameHash;
 
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-			_layers.TryGetValue(layerIndex, out var s) ? new AnimatorStateInfo(s.state, s.normalizedTime) : default;
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { shortNameHash = _layers.TryGetValue(layerIndex, out var s) ? s : 0 };
 	}
 
 	/// <summary>The state a layer is in (the one last played on it).</summary>
 	public struct AnimatorStateInfo {
-		internal AnimatorStateInfo(int hash, float time) { shortNameHash = hash; normalizedTime = time; }
-		public int shortNameHash { get; }
-		public float normalizedTime { get; }
+		public int shortNameHash { get; internal set; }
 	}
 }

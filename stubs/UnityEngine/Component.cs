@@ -35,6 +35,5 @@ namespace UnityEngine {
 				(this as MonoBehaviour)?.Refresh();
 			}
 		}
-		public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
 	}
 }

@@ -4,14 +4,14 @@ using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine {
-	/// <summary>Runs frames: time, input, Start/Update, coroutines, invokes, tweens, end-of-frame destroys and scene loads.</summary>
+	/// <summary>Runs frames: time, input, Start/Update, coroutines, invokes, service answers, tweens, end-of-frame destroys and scene loads.</summary>
 	public static class EngineLoop {
 		internal static readonly List<GameObject> Objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> Routines = new List<Coroutine>();
 		internal static readonly List<Object> PendingDestroy = new List<Object>();
 		static readonly List<(double at, Object target, Action act)> _timers = new List<(double, Object, Action)>();
-		static readonly List<Action> _input = new List<Action>();
+		static readonly List<Action> _input = new List<Action>(), _answers = new List<Action>();
 		static string _resourcesPath, _persistentDataPath;
 
 		internal static event Action<float> Ticked;
@@ -33,6 +33,8 @@ namespace UnityEngine {
 		public static void PressBack() => Input._pending.Add(KeyCode.Escape);
 
 		internal static void Schedule(Object target, float delay, Action act) => _timers.Add((Time._time + delay, target, act));
+		/// <summary>Delivers an outside service's answer after this frame's updates (or in the next frame), as its callback would arrive.</summary>
+		internal static void Answer(Action answer) => _answers.Add(answer);
 
 		public static void Step(float seconds) {
 			Time.Advance(seconds);
@@ -51,6 +53,9 @@ namespace UnityEngine {
 			var due = _timers.FindAll(t => t.at <= Time._time + 1e-4);
 			_timers.RemoveAll(t => t.at <= Time._time + 1e-4);
 			foreach (var t in due) if (t.target) t.act();
+			var answers = _answers.ToArray();
+			_answers.Clear();
+			foreach (var a in answers) a();
 			Ticked?.Invoke(Time.deltaTime);
 			for (int i = 0; i < PendingDestroy.Count; i++) PendingDestroy[i].DestroyNow();
 			PendingDestroy.Clear();
@@ -70,6 +75,7 @@ namespace UnityEngine {
 			PendingDestroy.Clear();
 			_timers.Clear();
 			_input.Clear();
+			_answers.Clear();
 			Input._pending.Clear();
 			Input.BeginFrame();
 			Resources.ClearCache();

@@ -9,7 +9,6 @@ namespace UnityEngine {
 		internal readonly List<Component> _components = new List<Component>();
 		internal bool _activeSelf = true, _template, _keepOnLoad, _dying;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 		internal GameObject(string name, bool template) {
 			this.name = name;
@@ -67,8 +66,7 @@ namespace UnityEngine {
 				return transform;
 			}
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var r in new[] { req.m_Type0, req.m_Type1 })
-					if (r != null && GetComponent(r) == null) AddComponent(r);
+				if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
 			var c = Attach((Component)Activator.CreateInstance(type, true));
 			(c as MonoBehaviour)?.Refresh();
 			return c;

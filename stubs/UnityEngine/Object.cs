@@ -15,7 +15,6 @@ namespace UnityEngine {
 		internal bool _destroyed;
 
 		public virtual string name { get => _name; set => _name = value; }
-		public int GetInstanceID() => _id;
 		public override string ToString() => IsNull(this) ? "null" : $"{name} ({GetType().Name})";
 		public override bool Equals(object o) => o is Object ob ? this == ob : o == null && IsNull(this);
 		public override int GetHashCode() => _id;
@@ -25,20 +24,13 @@ namespace UnityEngine {
 		public static bool operator !=(Object a, Object b) => !(a == b);
 		public static implicit operator bool(Object o) => !IsNull(o);
 
-		public static Object Instantiate(Object original) => Clone(original, null, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, position, rotation);
-		public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, null, null);
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Clone(original, parent, null, null, instantiateInWorldSpace);
-		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, position, rotation);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null, null);
+		public static Object Instantiate(Object original) => Clone(original, null, null);
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, position, rotation);
+		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null);
 
 		/// <summary>Destroys at the end of the frame (a GameObject with its children and components).</summary>
 		public static void Destroy(Object obj) {
 			if (!IsNull(obj)) EngineLoop.PendingDestroy.Add(obj);
-		}
-		public static void Destroy(Object obj, float t) {
-			if (!IsNull(obj)) EngineLoop.Schedule(obj, t, () => Destroy(obj));
 		}
 		public static void DestroyImmediate(Object obj) {
 			if (!IsNull(obj)) obj.DestroyNow();
@@ -47,8 +39,7 @@ namespace UnityEngine {
 			var go = target as GameObject ?? (target as Component)?.gameObject;
 			if (go) go.transform.root.gameObject._keepOnLoad = true;
 		}
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
+		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectsOfType(typeof(T)).FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
 		static IEnumerable<Object> FindObjectsOfType(Type type) {
 			foreach (var go in EngineLoop.Objects.ToArray()) {
@@ -60,7 +51,7 @@ namespace UnityEngine {
 
 		internal virtual void DestroyNow() { _destroyed = true; }
 
-		static Object Clone(Object original, Transform parent, Vector3? pos, Quaternion? rot, bool worldStays = false) {
+		static Object Clone(Object original, Vector3? pos, Quaternion? rot) {
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			var srcGo = original as GameObject ?? (original as Component)?.gameObject;
 			if (srcGo == null) {
@@ -75,10 +66,8 @@ namespace UnityEngine {
 			root.name = srcGo.name + "(Clone)";
 			foreach (var pair in map.ToArray())
 				if (pair.Key is Component sc && !(sc is Transform)) CopyFields(sc, pair.Value, map);
-			Transform t = root.transform, st = srcGo.transform;
-			if (parent == null || worldStays) { t.position = st.position; t.rotation = st.rotation; }
-			if (parent != null) t.SetParent(parent, worldStays);
-			if (pos.HasValue) { t.position = pos.Value; t.rotation = rot.Value; }
+			root.transform.position = pos ?? srcGo.transform.position;
+			root.transform.rotation = rot ?? srcGo.transform.rotation;
 			root.EnterScene();
 			return (Object)map[original];
 		}

@@ -25,8 +25,6 @@ namespace UnityEngine {
 				far = Mathf.Min(far, Mathf.Max(t1, t2));
 				if (near > far) return false;
 			}
-			hitInfo.point = ray.GetPoint(near);
-			hitInfo.distance = near;
 			return true;
 		}
 
@@ -34,11 +32,10 @@ namespace UnityEngine {
 		internal bool ContainsScreenPoint(Vector2 screenPx) => Raycast(Camera.ScreenRay(screenPx), out _, float.MaxValue);
 	}
 
-	/// <summary>An axis-aligned box in the object's space, given by size and center.</summary>
+	/// <summary>An axis-aligned box of the given size, centred on the object, in the object's space.</summary>
 	public class BoxCollider : Collider {
 		public Vector3 size = Vector3.one;
-		public Vector3 center;
-		internal override Bounds LocalBox => new Bounds(center, size);
+		internal override Bounds LocalBox => new Bounds(Vector3.zero, size);
 	}
 
 	/// <summary>An orthographic camera: 100 pixels a world unit, the screen centre on the camera's axis.</summary>

@@ -9,7 +9,6 @@ namespace UnityEngine {
 		// A copy of the object shares the material until it reads material itself.
 		[System.NonSerialized] bool _ownsMaterial;
 
-		public bool enabled { get; set; } = true;
 		public Material sharedMaterial { get => _sharedMaterial; set { _sharedMaterial = value; _ownsMaterial = false; } }
 		public Material material {
 			get {
@@ -27,10 +26,18 @@ namespace UnityEngine {
 		internal virtual Bounds LocalBounds => new Bounds(Vector3.zero, new Vector3(1, 1, 0));
 
 		internal static Bounds WorldBounds(Transform t, Bounds local) {
-			Vector3 min = Vector3.one * float.MaxValue, max = Vector3.one * float.MinValue;
-			for (int i = 0; i < 8; i++) {
-				var e = local.extents;
-				var p = t.TransformPoint(local.center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z));
+			var e = local.extents;
+			var corners = new Vector3[8];
+			for (int i = 0; i < 8; i++)
+				corners[i] = t.TransformPoint(local.center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z));
+			return Around(corners);
+		}
+
+		/// <summary>The smallest box holding the points (an empty box for none).</summary>
+		internal static Bounds Around(Vector3[] points) {
+			if (points.Length == 0) return new Bounds();
+			Vector3 min = points[0], max = points[0];
+			foreach (var p in points) {
 				min = new Vector3(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y), Mathf.Min(min.z, p.z));
 				max = new Vector3(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y), Mathf.Max(max.z, p.z));
 			}
@@ -42,7 +49,7 @@ namespace UnityEngine {
 	public class MeshRenderer : Renderer {
 		internal override Bounds LocalBounds {
 			get {
-				var mesh = GetComponent<MeshFilter>()?.sharedMesh;
+				var mesh = GetComponent<MeshFilter>()?.mesh;
 				return mesh != null ? mesh.bounds : base.LocalBounds;
 			}
 		}
@@ -55,30 +62,16 @@ namespace UnityEngine {
 
 	/// <summary>Holds the mesh a MeshRenderer draws.</summary>
 	public class MeshFilter : Component {
-		public Mesh sharedMesh { get; set; }
-		public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
+		public Mesh mesh { get; set; }
 	}
 
-	/// <summary>Vertices, triangles and uvs; bounds follow the vertices when recalculated.</summary>
+	/// <summary>Vertices, triangles and uvs; setting the vertices recalculates the bounds.</summary>
 	public class Mesh : Object {
-		Vector3[] _vertices = new Vector3[0];
-
-		/// <summary>Setting the vertices recalculates the bounds.</summary>
-		public Vector3[] vertices { get => (Vector3[])_vertices.Clone(); set { _vertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
-		public int vertexCount => _vertices.Length;
-		public int[] triangles { get; set; } = new int[0];
-		public Vector2[] uv { get; set; } = new Vector2[0];
+		public Vector3[] vertices { set { vertexCount = value.Length; bounds = Renderer.Around(value); } }
+		public int vertexCount { get; private set; }
+		public int[] triangles { get; set; }
+		public Vector2[] uv { get; set; }
 		public Bounds bounds { get; private set; }
-
-		void RecalculateBounds() {
-			if (_vertices.Length == 0) { bounds = new Bounds(); return; }
-			Vector3 min = _vertices[0], max = _vertices[0];
-			foreach (var v in _vertices) {
-				min = new Vector3(Mathf.Min(min.x, v.x), Mathf.Min(min.y, v.y), Mathf.Min(min.z, v.z));
-				max = new Vector3(Mathf.Max(max.x, v.x), Mathf.Max(max.y, v.y), Mathf.Max(max.z, v.z));
-			}
-			bounds = new Bounds((min + max) * 0.5f, max - min);
-		}
 	}
 
 	/// <summary>A shader by name; it draws nothing here.</summary>
@@ -101,7 +94,6 @@ namespace UnityEngine {
 		}
 
 		public Shader shader { get; set; }
-		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
 		public bool HasProperty(string name) => _values.ContainsKey(name);
@@ -110,7 +102,6 @@ namespace UnityEngine {
 		public void SetColor(string name, Color value) => _values = _values.SetItem(name, value);
 		public Color GetColor(string name) => Get<Color>(name);
 		public void SetVector(string name, Vector4 value) => _values = _values.SetItem(name, value);
-		public Vector4 GetVector(string name) => Get<Vector4>(name);
 		public void SetMatrix(string name, Matrix4x4 value) => _values = _values.SetItem(name, value);
 		public Matrix4x4 GetMatrix(string name) => Get<Matrix4x4>(name);
 		public void SetTexture(string name, Texture value) => _values = _values.SetItem(name, value);
@@ -132,16 +123,16 @@ namespace UnityEngine {
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 	}
 
-	/// <summary>Emits nothing, but knows whether it plays and whether particles are left after a Stop.</summary>
+	/// <summary>Emits nothing, but knows whether it plays.</summary>
 	public class ParticleSystem : Component {
+		public bool isPlaying { get; private set; }
 		bool _hasParticles;
 
-		public bool isPlaying { get; private set; }
-		/// <summary>Stopped and cleared of the particles it had emitted.</summary>
-		public bool isStopped => !isPlaying && !_hasParticles;
-
-		public void Play() { isPlaying = true; _hasParticles = true; }
+		public void Play() => isPlaying = _hasParticles = true;
+		/// <summary>Stops emitting; the particles already out stay until cleared (none die of age here).</summary>
 		public void Stop() => isPlaying = false;
-		public void Clear() => _hasParticles = isPlaying;
+		public void Clear() => _hasParticles = false;
+		/// <summary>Whether particles are out, or more are coming.</summary>
+		public bool IsAlive() => isPlaying || _hasParticles;
 	}
 }

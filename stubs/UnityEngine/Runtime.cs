@@ -5,24 +5,20 @@ using System.IO;
 using Newtonsoft.Json;
 
 namespace UnityEngine {
-	/// <summary>Frame time; scaled by timeScale.</summary>
+	/// <summary>Frame time (nothing changes the time scale, so scaled time is real time).</summary>
 	public static class Time {
 		internal static double _time;
-		public static float timeScale { get; set; } = 1;
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float time => (float)_time;
 		public static int frameCount { get; private set; }
 		internal static void Advance(float seconds) {
 			frameCount++;
-			unscaledDeltaTime = seconds;
-			deltaTime = seconds * timeScale;
-			_time += deltaTime;
+			deltaTime = seconds;
+			_time += seconds;
 		}
 		internal static void Reset() {
 			_time = 0;
-			deltaTime = unscaledDeltaTime = 0;
-			timeScale = 1;
+			deltaTime = 0;
 		}
 	}
 
@@ -46,8 +42,6 @@ namespace UnityEngine {
 		static readonly System.Random _random = new System.Random();
 		/// <summary>An int in [min, max).</summary>
 		public static int Range(int min, int max) => max <= min ? min : _random.Next(min, max);
-		/// <summary>A float in [min, max].</summary>
-		public static float Range(float min, float max) => min + (float)_random.NextDouble() * (max - min);
 	}
 
 	/// <summary>Small saved values, kept in playerprefs.json under persistentDataPath.</summary>
@@ -65,21 +59,17 @@ namespace UnityEngine {
 			}
 		}
 		public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) ? v : defaultValue;
+		/// <summary>Sets the value and writes the file at once.</summary>
 		public static void SetInt(string key, int value) {
 			Values[key] = value;
-			Save();
-		}
-		public static bool HasKey(string key) => Values.ContainsKey(key);
-		public static void Save() {
-			var values = Values;
 			Directory.CreateDirectory(Path.GetDirectoryName(_file));
-			File.WriteAllText(_file, JsonConvert.SerializeObject(values));
+			File.WriteAllText(_file, JsonConvert.SerializeObject(_values));
 		}
 		internal static void Unload() => _values = null;
 	}
 
 	/// <summary>Platforms a player can run on.</summary>
-	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
 
 	/// <summary>The running application: a desktop player.</summary>
 	public static class Application {
@@ -90,7 +80,7 @@ namespace UnityEngine {
 	}
 
 	/// <summary>Keys the game reads.</summary>
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 
 	/// <summary>Keyboard state of the current frame (the Player's back key is Escape).</summary>
 	public static class Input {
@@ -115,31 +105,28 @@ namespace UnityEngine {
 	/// <summary>AddComponent adds the named components first when they are missing.</summary>
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute {
-		public Type m_Type0, m_Type1;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 	}
 
-	/// <summary>Menu placement of a script in the editor.</summary>
+	/// <summary>Menu placement of a script in the editor (no effect in a player).</summary>
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AddComponentMenu : Attribute {
-		public AddComponentMenu(string menuName) { componentMenu = menuName; }
-		public string componentMenu { get; }
+		public AddComponentMenu(string menuName) { }
 	}
 }
 
 namespace UnityEngine.Serialization {
-	/// <summary>Old name of a serialised field.</summary>
+	/// <summary>Old name of a serialised field (only the editor's data migration reads it).</summary>
 	[System.AttributeUsage(System.AttributeTargets.Field, AllowMultiple = true)]
 	public sealed class FormerlySerializedAs : System.Attribute {
-		public FormerlySerializedAs(string oldName) { this.oldName = oldName; }
-		public string oldName { get; }
+		public FormerlySerializedAs(string oldName) { }
 	}
 }
 
 namespace UnityEngine.Rendering {
 	/// <summary>Depth/stencil comparison modes.</summary>
-	public enum CompareFunction { Disabled, Never, Less, Equal, LessEqual, Greater, NotEqual, GreaterEqual, Always }
+	public enum CompareFunction { LessEqual = 4 }
 }
 
 // The scripts import these two namespaces and use nothing from them; a namespace reaches a referencing assembly only with a type in it.

@@ -17,16 +17,10 @@ namespace UnityEngine {
 
 		public WWW(string url) {
 			string path = url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? Uri.UnescapeDataString(url.Substring(7)) : null;
-			if (path == null) error = "Cannot resolve destination host";
-			else if (!File.Exists(path)) error = "Couldn't open file " + path;
-			else {
-				(_width, _height) = ImageSize(File.ReadAllBytes(path));
-			}
-			if (error != null) _width = _height = kErrorTextureSize;
+			(_width, _height) = path != null && File.Exists(path) ? ImageSize(File.ReadAllBytes(path)) : (kErrorTextureSize, kErrorTextureSize);
 		}
 
 		public bool isDone => true;
-		public string error { get; }
 		public Texture2D texture => new Texture2D(_width, _height);
 
 		/// <summary>The size a PNG's header gives; other files are blank placeholder art.</summary>

@@ -108,11 +108,10 @@ namespace Rennelor.Tools
 			if (isReference) return Resolve(type, (string)token, entries, at);
 
 			if (type.IsEnum) {
-				object result;
-				if (token.Type != JTokenType.String || !Enum.TryParse(type, (string)token, false, out result) || !Enum.IsDefined(type, result)) {
+				if (token.Type != JTokenType.String || !Enum.IsDefined(type, (string)token)) {
 					throw new FormatException("CMS " + at + ": '" + token + "' is not a " + type.Name);
 				}
-				return result;
+				return Enum.Parse(type, (string)token);
 			}
 
 			if (typeof(CMSDataCollection).IsAssignableFrom(type)) {

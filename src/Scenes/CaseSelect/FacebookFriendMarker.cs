@@ -7,9 +7,6 @@ namespace Scenes.CaseSelect
 	/// </summary>
 	public class FacebookFriendMarker : MonoBehaviour
 	{
-		// An image this wide is the engine's failed-download texture.
-		private const int kErrorTextureWidth = 8;
-
 		[SerializeField] public tk2dUIItem Button;
 		[SerializeField] private Renderer Portrait;
 
@@ -23,14 +20,8 @@ namespace Scenes.CaseSelect
 
 		private void Update()
 		{
-			if (_portraitRequest != null && _portraitRequest.isDone)
+			if (_portraitRequest != null && FacebookManager.ShowPictureWhenLoaded(_portraitRequest, Portrait))
 			{
-				Texture2D texture = _portraitRequest.texture;
-				if (texture.width != kErrorTextureWidth)
-				{
-					Portrait.material.mainTexture = texture;
-					Portrait.gameObject.SetActive(true);
-				}
 				_portraitRequest = null;
 			}
 		}

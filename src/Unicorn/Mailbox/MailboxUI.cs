@@ -12,8 +12,6 @@ namespace Unicorn.Mailbox {
 	public class MailboxUI : MonoBehaviour {
 		private const string kPrefabPath = "UI/Mailbox/UI_Mailbox_1920x1080";
 		private const float kRowSpacing = 1.5f;
-		// An image this wide is the engine's failed-download texture.
-		private const int kErrorTextureWidth = 8;
 
 		/// <summary>
 		/// What the owner does on accept, decline and back.
@@ -96,16 +94,7 @@ namespace Unicorn.Mailbox {
 		}
 
 		void Update() {
-			for (int i = _portraits.Count - 1; i >= 0; i--) {
-				WWW www = _portraits[i].Key;
-				if (www.isDone) {
-					if (www.texture.width != kErrorTextureWidth) {
-						_portraits[i].Value.material.mainTexture = www.texture;
-						_portraits[i].Value.gameObject.SetActive(true);
-					}
-					_portraits.RemoveAt(i);
-				}
-			}
+			_portraits.RemoveAll(p => FacebookManager.ShowPictureWhenLoaded(p.Key, p.Value));
 		}
 	}
 }

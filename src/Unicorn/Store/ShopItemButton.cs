@@ -34,14 +34,14 @@ namespace Unicorn.Store {
 		}
 
 		/// <summary>
-		/// A spriteId of -1 keeps the icon as it is; a null collection keeps the icon's own. Empty texts hide their labels.
+		/// A spriteId of -1 keeps the icon as it is. Empty texts hide their labels.
 		/// </summary>
 		public void Init(string id, int spriteId, tk2dSpriteCollectionData collection, string title, string subtitle, string description, string amount, string price, Action<string> onClick) {
 			_id = id;
 			_onClick = onClick;
 
 			if(Icon != null && spriteId >= 0) {
-				Icon.SetSprite(collection != null ? collection : Icon.Collection, spriteId);
+				Icon.SetSprite(collection, spriteId);
 			}
 			SetLabel(TitleLabel, title);
 			SetLabel(SubtitleLabel, subtitle);

@@ -26,7 +26,7 @@ namespace Unicorn.Store {
 		}
 
 		/// <summary>
-		/// Shows the store at a section, z deep; closing it makes back the device back key's action again.
+		/// Shows the store at its potions section (the only section), z deep; closing it makes back the device back key's action again.
 		/// The tutorial hooks run when the store tutorial's energy purchase is clicked and confirmed.
 		/// </summary>
 		public void Open(Sections section, Action onOpened, float z, Action onEnergyPurchaseClicked, Action onEnergyPurchaseConfirmed, Action back, bool isTutorial) {
@@ -39,7 +39,7 @@ namespace Unicorn.Store {
 
 			Action close = () => Close(back);
 			MainController.Instance.AndroidBackButton.SetBackButton(close);
-			_storeUI.Init(section, close, onEnergyPurchaseClicked, onEnergyPurchaseConfirmed, isTutorial);
+			_storeUI.Init(close, onEnergyPurchaseClicked, onEnergyPurchaseConfirmed, isTutorial);
 
 			if(onOpened != null) {
 				onOpened();

@@ -36,9 +36,9 @@ namespace Unicorn.Store {
 		}
 
 		/// <summary>
-		/// Starts the panels; the store tutorial shows the energy panel, otherwise the section's panel is in view.
+		/// Starts the panels; the store tutorial shows the energy panel, otherwise the offers panel (the potions section) is in view.
 		/// </summary>
-		public void Init(StoreManager.Sections section, Action onClose, Action onEnergyPurchaseClicked, Action onEnergyPurchaseConfirmed, bool isTutorial) {
+		public void Init(Action onClose, Action onEnergyPurchaseClicked, Action onEnergyPurchaseConfirmed, bool isTutorial) {
 			_onClose = onClose;
 			_onEnergyPurchaseClicked = onEnergyPurchaseClicked;
 			_onEnergyPurchaseConfirmed = onEnergyPurchaseConfirmed;
@@ -57,7 +57,7 @@ namespace Unicorn.Store {
 			};
 			IT_Gesture.onSwipeEndE += OnSwipeEnd;
 
-			ShowPanel(isTutorial ? 0 : (section == StoreManager.Sections.Potions ? 2 : 0), false);
+			ShowPanel(isTutorial ? 0 : 2, false);
 			MainController.Instance.GetUserStatUI().ForceUpdate();
 		}
 
@@ -97,14 +97,10 @@ namespace Unicorn.Store {
 		/// </summary>
 		public void ShowBuyPrompt(string name, string description, int price, Action onConfirm, bool isTutorial) {
 			PopupController.GamePrompts prompts = MainController.Instance.PopupController.Game;
-			var data = new PromptData(name, description, null, Localiser.Localise("button_cancel"), onConfirm, null, prompts.HidePrompt, true, null, null, null) {
+			prompts.ShowPrompt(new PromptData(name, description, null, Localiser.Localise("button_cancel"), onConfirm, null, prompts.HidePrompt, true, null, null, null) {
 				IsPurchasePrompt = true,
-				PurchaseCost = isTutorial ? 0 : price,
-				HardCurrency = true
-			};
-			string confirm = data.PurchaseCost == 0 ? Localiser.Localise("shop_free")
-				: Localiser.Localise(data.HardCurrency ? "shop_buy_for_gems" : "shop_buy_for_coins", data.PurchaseCost.ToString("N0", Locale.Culture));
-			prompts.ShowPrompt(data.Title, data.Text, confirm, data.OnConfirm, data.CancelLabel, data.OnCancel, data.OnBackButton);
+				PurchaseCost = isTutorial ? 0 : price
+			});
 		}
 
 		public void EnergyPurchaseClicked() {

@@ -1,6 +1,4 @@
 using System;
-using Rennelor.Tools.Extensions;
-using TMPro;
 using UnityEngine;
 
 namespace Unicorn.UI {
@@ -14,10 +12,7 @@ namespace Unicorn.UI {
 
 		protected float _abstractBGTargetAlpha = 1f;
 
-		private tk2dBaseSprite[] _sprites;
-		private TextMeshPro[] _texts;
-		private float[] _spriteAlphas;
-		private float[] _textAlphas;
+		private AlphaFader _fader;
 		private float _fraction = 1f;
 		private AbstractBackground _background;
 
@@ -25,10 +20,8 @@ namespace Unicorn.UI {
 		/// Records each sprite's and text's own alpha, which a full fade-in returns to.
 		/// </summary>
 		protected void SetDefaultAlphaRanges() {
-			_sprites = GetComponentsInChildren<tk2dBaseSprite>(true);
-			_texts = GetComponentsInChildren<TextMeshPro>(true);
-			_spriteAlphas = Array.ConvertAll(_sprites, sprite => sprite.color.a);
-			_textAlphas = Array.ConvertAll(_texts, text => text.color.a);
+			_fader = gameObject.AddComponent<AlphaFader>();
+			_fader.Add(gameObject);
 		}
 
 		protected void SetAlphaToZero() {
@@ -67,12 +60,7 @@ namespace Unicorn.UI {
 
 		private void SetFraction(float fraction) {
 			_fraction = fraction;
-			for (int i = 0; i < _sprites.Length; i++) {
-				_sprites[i].color = _sprites[i].color.WithA(_spriteAlphas[i] * fraction);
-			}
-			for (int i = 0; i < _texts.Length; i++) {
-				_texts[i].color = _texts[i].color.WithA(_textAlphas[i] * fraction);
-			}
+			_fader.SetAlpha(fraction);
 		}
 	}
 }

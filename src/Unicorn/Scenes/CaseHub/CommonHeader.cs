@@ -17,11 +17,11 @@ namespace Unicorn.Scenes.CaseHub
 		[SerializeField] private TextMeshPro StarCountText;
 
 		/// <summary>
-		/// HashPadded shows 3 as "#03".
+		/// HashPadded, the one format, shows 3 as "#03".
 		/// </summary>
 		public void InitCaseNumber(int caseNumber, CaseNumFormat format)
 		{
-			CaseNumberText.text = format == CaseNumFormat.HashPadded ? "#" + caseNumber.ToString("00") : caseNumber.ToString();
+			CaseNumberText.text = "#" + caseNumber.ToString("00");
 		}
 
 		public void InitStarCount(int starCount)
