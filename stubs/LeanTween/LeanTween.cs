@@ -123,17 +123,29 @@ public class LTDescr {
 	}
 }
 
-/// <summary>A cubic Bezier path given as start, end control, start control, end (LeanTween's point order).</summary>
+/// <summary>A cubic Bezier path given as start, end control, start control, end (LeanTween's point order), walked at an
+/// even speed: point(ratio) lies that fraction of the way along the curve's length, as LeanTween measures it.</summary>
 public class LTBezierPath {
+	const int kSteps = 20;
 	readonly Vector3[] _pts;
+	readonly float[] _lengths = new float[kSteps + 1];
 
 	public LTBezierPath(Vector3[] pts) {
 		if (pts.Length < 4) throw new ArgumentException("LTBezierPath needs 4 points");
 		_pts = pts;
+		for (int i = 1; i <= kSteps; i++) _lengths[i] = _lengths[i - 1] + Vector3.Distance(At((i - 1f) / kSteps), At((float)i / kSteps));
 	}
 
 	public Vector3 point(float ratio) {
-		float t = Mathf.Clamp01(ratio), u = 1 - t;
+		float target = Mathf.Clamp01(ratio) * _lengths[kSteps];
+		int i = 1;
+		while (i < kSteps && _lengths[i] < target) i++;
+		float span = _lengths[i] - _lengths[i - 1];
+		return At((i - 1 + (span > 0 ? (target - _lengths[i - 1]) / span : 0)) / kSteps);
+	}
+
+	Vector3 At(float t) {
+		float u = 1 - t;
 		return u * u * u * _pts[0] + 3 * u * u * t * _pts[2] + 3 * u * t * t * _pts[1] + t * t * t * _pts[3];
 	}
 }

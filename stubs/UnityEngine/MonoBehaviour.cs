@@ -142,16 +142,23 @@ namespace UnityEngine {
 
 		internal void Advance() {
 			try {
-				if (Done || !_routine.MoveNext()) { Done = true; return; }
+				if (Done || !_routine.MoveNext()) { Finish(); return; }
 			} catch (Exception e) {
-				Done = true;
 				Debug.LogException(e);
+				Finish();
 				return;
 			}
 			_wait = _routine.Current;
 			_frame = Time.frameCount;
 			if (_wait is WaitForSeconds w) _until = Time._time + w.Seconds;
 			else if (_wait is IEnumerator nested) _wait = Owner.StartCoroutine(nested);
+		}
+
+		/// <summary>Ends the routine; one waiting on it goes on at once, as in Unity.</summary>
+		void Finish() {
+			Done = true;
+			foreach (var c in EngineLoop.Routines.ToArray())
+				if (c._wait == this && !c.Done && c._frame < Time.frameCount) c.Advance();
 		}
 	}
 }
