@@ -45,7 +45,7 @@ public static class LineRendererUtils {
 
 		for (int i = 0; i < count; i++) {
 			Vector3 direction = positions[Math.Min(i + 1, count - 1)] - positions[Math.Max(i - 1, 0)];
-			Vector3 side = Vector3.Cross(direction, Vector3.forward).normalized * (width * 0.5f);
+			Vector3 side = Vector3.Cross(Vector3.forward, direction).normalized * (width * 0.5f);
 			float u = length > 0f ? along[i] / length : 0f;
 			vertices[i * 2] = positions[i] + side;
 			vertices[i * 2 + 1] = positions[i] - side;

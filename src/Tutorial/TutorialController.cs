@@ -17,6 +17,13 @@ namespace Tutorial {
 			MainController.Instance.AndroidBackButton.FlagTutorialControllerActive(true);
 		}
 
+		// Leaving the scene mid-tutorial must not keep the back key held.
+		private void OnDestroy() {
+			if (MainController.InstanceExists) {
+				MainController.Instance.AndroidBackButton.FlagTutorialControllerActive(false);
+			}
+		}
+
 		/// <summary>
 		/// Shows the next element after the delay; nothing when none is left.
 		/// </summary>

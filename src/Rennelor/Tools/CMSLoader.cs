@@ -92,15 +92,12 @@ namespace Rennelor.Tools
 		static object Convert(JToken token, Type type, bool isReference, Dictionary<Type, Dictionary<string, CMSDataGroup>> entries, string at) {
 			if (token.Type == JTokenType.Null) return type.IsValueType ? Activator.CreateInstance(type) : null;
 
-			Type itemType = type.IsArray ? type.GetElementType() : GetListItemType(type);
-			if (itemType != null) {
+			if (type.IsArray) {
 				JArray array = token as JArray;
 				if (array == null) throw new FormatException("CMS " + at + ": expected an array");
-				IList list = type.IsArray ? Array.CreateInstance(itemType, array.Count) : (IList)Activator.CreateInstance(type);
+				Array list = Array.CreateInstance(type.GetElementType(), array.Count);
 				for (int i = 0; i < array.Count; i++) {
-					object item = Convert(array[i], itemType, isReference, entries, at + "[" + i + "]");
-					if (type.IsArray) list[i] = item;
-					else list.Add(item);
+					list.SetValue(Convert(array[i], type.GetElementType(), isReference, entries, at + "[" + i + "]"), i);
 				}
 				return list;
 			}
@@ -127,10 +124,6 @@ namespace Rennelor.Tools
 			} catch (Exception e) {
 				throw new FormatException("CMS " + at + ": '" + token + "' is not a " + type.Name, e);
 			}
-		}
-
-		static Type GetListItemType(Type type) {
-			return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
 		}
 
 		/// <summary>
