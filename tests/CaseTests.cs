@@ -72,8 +72,11 @@ namespace Game.Tests
 
 			Click(Rows()[0], "BrewButton");
 			Assert.True(U.IsTutorialSequenceViewed(kTutorial));
-			Run(3.6f);
 			Assert.False(Active(view, "Message"));
+			Run(3.3f);
+			Assert.False(Active(view, "Popup"));
+			Run(0.3f);
+			Assert.True(Active(view, "Popup"));
 			Assert.Equal("tutorial_potions_brewed".Localise(), Text(view, "Popup/Text"));
 
 			// The tutorial holds the back key until its end.
@@ -94,6 +97,21 @@ namespace Game.Tests
 			Load();
 			Run(2f);
 			Assert.True(TutorialView.Instance == null);
+		}
+
+		[Fact]
+		public void PotionsTutorial_LeftMidwayReleasesBackKey()
+		{
+			Start(false);
+			Load();
+			Run(1.6f);
+			Click(Object.FindObjectsOfType<CaseSelectButton>().First(b => b.name == "hippogriff_01"), "Button");
+			Run(0.1f);
+			bool back = false;
+			MainController.Instance.AndroidBackButton.SetBackButton(() => back = true);
+			EngineLoop.PressBack();
+			Run(0.1f);
+			Assert.True(back);
 		}
 
 		[Fact]
@@ -121,10 +139,11 @@ namespace Game.Tests
 			Assert.Equal("1", Text(rows[0], "Owned/Wit"));
 			Assert.Equal(new[] { "x0", "x0" }, Quantities(rows[0]));
 			Assert.Equal(1f, Alpha(rows[2], "PotionParent/Potion") * 2f);
-			Assert.Equal(1, U.GetPotionCount("potion_freeze_time"));
-			Assert.Equal(0, U.GetIngredientCount("ingredient_frost_flower"));
-			Assert.Equal(0, U.GetIngredientCount("ingredient_moonstone"));
-			Assert.Equal(1, U.GetIngredientCount("ingredient_phoenix_feather"));
+			User saved = User.LoadOrCreate(Data.UserInitialSettings);
+			Assert.Equal(1, saved.GetPotionCount("potion_freeze_time"));
+			Assert.Equal(0, saved.GetIngredientCount("ingredient_frost_flower"));
+			Assert.Equal(0, saved.GetIngredientCount("ingredient_moonstone"));
+			Assert.Equal(1, saved.GetIngredientCount("ingredient_phoenix_feather"));
 
 			// Back hides the popup; the potions button shows it again.
 			var popup = Find<PotionBrewingPopupUi>();
@@ -148,6 +167,8 @@ namespace Game.Tests
 			Transform[] rows = Rows();
 			Click(rows[0], "BrewButton");
 			Run(6f);
+			Click(Find<PotionBrewingPopupUi>(), "Back");
+			Click(Scene, "PotionsButton");
 			Click(rows[0], "BrewButton");
 			Run(6f);
 			Assert.Equal(new[] { 1, 1, 2 }, new[] { displayed, started, U.GetPotionCount("potion_freeze_time") });
@@ -158,7 +179,7 @@ namespace Game.Tests
 			Assert.Equal("potion_brewing_cannot_brew_potion".Localise(), Text(prompt, "Title"));
 			Assert.Equal("potion_brewing_go_to_store".Localise(), Text(prompt, "Confirm/Label"));
 			Click(prompt, "Confirm");
-			Assert.True(Find<StoreUI>() != null);
+			Assert.Equal(Find<StoreUI>().transform.position.x, Find<OffersPanel>().transform.position.x, 3);
 			Assert.True(Find<PotionBrewingPopupUi>() == null);
 		}
 
@@ -188,6 +209,10 @@ namespace Game.Tests
 			Assert.Equal(1f, Get<TextMeshPro>(rows[0], "Description").color.a);
 			Run(2.6f);
 			Assert.Equal(0f, Get<TextMeshPro>(rows[0], "Description").color.a);
+			// Brewing counts the potion up on its own row.
+			Click(rows[0], "BrewButton");
+			Run(5f);
+			Assert.Equal("1", Text(rows[0], "Owned/Wit"));
 			Click(popup, "Back");
 			Assert.True(back);
 		}
@@ -197,7 +222,7 @@ namespace Game.Tests
 		{
 			Start(true, kHippogriffDone);
 			Case hippogriff = C("hippogriff_01");
-			FacebookManager.Instance.ListFriends.AddRange(Enumerable.Range(0, 7).Select(i => new FacebookFriend("F" + i, new Server.FriendGameData { FacebookId = "fb" + i, BeastsIdentified = i < 6 ? 0 : 1 })));
+			FacebookManager.Instance.ListFriends.AddRange(Enumerable.Range(0, 8).Select(i => new FacebookFriend("F" + i, new Server.FriendGameData { FacebookId = "fb" + i, BeastsIdentified = Math.Max(0, i - 5) })));
 			Load();
 			var buttons = Object.FindObjectsOfType<CaseSelectButton>().ToDictionary(b => b.name);
 			CaseSelectButton first = buttons["hippogriff_01"], open = buttons["niffler_02"], locked = buttons["thunderbird_03"];
@@ -225,6 +250,11 @@ namespace Game.Tests
 			Run(0.6f);
 			Assert.Equal(closed.x, markers[2].transform.localPosition.x, 3);
 			Assert.Empty(open.GetComponentsInChildren<FacebookFriendMarker>());
+			// As the second case, only the friend with one beast.
+			PlayerPrefs.SetInt("IDedhippogriff_01", 0);
+			CaseSelectButton second = NewButton();
+			second.Init(hippogriff, 1, c => true, null, true, true, Scene.transform.Find("Cases/FriendMarker").GetComponent<FacebookFriendMarker>(), 0f, false, false, false, null, null);
+			Assert.Single(second.GetComponentsInChildren<FacebookFriendMarker>());
 
 			Click(first, "Button");
 			Run(0.1f);
@@ -311,6 +341,7 @@ namespace Game.Tests
 			Assert.True(Active(panels[1], "New") && !Active(panels[1], "Locked"));
 			Assert.True(Active(panels[2], "Locked") && !Active(panels[2], "Thumbnail"));
 			Assert.Equal("niffler_02_scene_2", Get<tk2dSprite>(panels[1], "Thumbnail").CurrentSprite.name);
+			Assert.Equal("niffler_02_scene_1", Get<tk2dSprite>(panels[6], "Thumbnail").CurrentSprite.name);
 			Assert.Equal(3, ui.transform.Find("Grid").Cast<Transform>().Count(t => t.name.StartsWith("RowBackground")));
 			Assert.Equal("The Niffler", Text(ui, "Title"));
 			Assert.Equal("#02", Text(ui, "Header/CaseNumber"));
@@ -353,7 +384,7 @@ namespace Game.Tests
 			Assert.Equal(100, U.GetQuestCompletionPercentageByTier(hippogriff, Quest.QuestTier.Bronze));
 			Assert.Equal(33, U.GetQuestCompletionPercentageByTier(hippogriff, Quest.QuestTier.Complete));
 			Assert.Equal(0, U.GetQuestCompletionPercentageByTier(hippogriff, Quest.QuestTier.None));
-			Assert.Equal(1, U.GetStarsForCase("hippogriff_01"));
+			Assert.Equal(1, User.LoadOrCreate(Data.UserInitialSettings).GetStarsForCase("hippogriff_01"));
 			Assert.Equal(0, U.GetStarsForCase("niffler_02"));
 		}
 
@@ -370,8 +401,8 @@ namespace Game.Tests
 			Assert.False(U.BrewPotion("potion_max_out_multiplier"));
 
 			Assert.True(U.BrewPotion("potion_freeze_time"));
-			Assert.False(U.CanUserBrewThisPotion("potion_freeze_time"));
 			U.AddIngredient("ingredient_moonstone", 1);
+			Assert.False(U.CanUserBrewThisPotion("potion_freeze_time"));
 			U.AddIngredient("ingredient_frost_flower", 1);
 			U.AddPotion("potion_freeze_time", -5);
 			Assert.True(U.CanUserBrewThisPotion("potion_freeze_time"));

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using CMS;
 using Localisation;
 using Rennelor;
+using Rennelor.Tools;
 using TMPro;
 using Unicorn;
 using UnityEngine;
@@ -41,14 +43,14 @@ namespace Game.Tests
 			'skill_tree': { 'skill_tree': { 'upgrade_tiers': [ { 'upgrades_for_tier': ['up_xp'] }, { 'upgrades_for_tier': ['up_frost', 'up_xp'] } ] } }
 		}";
 
-		// Tutorials in dictionary order; see GetCurrentTutorial.
+		// Tutorials in dictionary order (t_follow before its parent); see GetCurrentTutorial.
 		const string kTutorials = @"{" + kCases + @",
 			'tutorial': {
+				't_follow': { 'scene': 'CaseSelect', 'parent': 't_intro', 'case_element_dependency': null, 'can_be_shown_multiple_times': false,
+					'case_element_that_ends_tutorial': null, 'controller_prefab': null, 'tutorial_data': [] },
 				't_intro': { 'scene': 'CaseSelect', 'parent': null, 'case_element_dependency': null, 'can_be_shown_multiple_times': false,
 					'case_element_that_ends_tutorial': null, 'controller_prefab': null,
 					'tutorial_data': [ { 'message_type': 'Popup', 'text': 'Welcome', 'text_ref': null, 'radius': 2.5 } ] },
-				't_follow': { 'scene': 'CaseSelect', 'parent': 't_intro', 'case_element_dependency': null, 'can_be_shown_multiple_times': false,
-					'case_element_that_ends_tutorial': null, 'controller_prefab': null, 'tutorial_data': [] },
 				't_repeat': { 'scene': 'ProfileDisplay', 'parent': 't_intro', 'case_element_dependency': null, 'can_be_shown_multiple_times': true,
 					'case_element_that_ends_tutorial': null, 'controller_prefab': null, 'tutorial_data': [] },
 				't_case': { 'scene': 'CaseHub', 'parent': null, 'case_element_dependency': 'el_a', 'can_be_shown_multiple_times': false,
@@ -134,6 +136,22 @@ namespace Game.Tests
 			// Groups absent from the content: keyed ones are empty, settings ones null.
 			Assert.Empty(content.TipData);
 			Assert.Null(content.RateAppSettings);
+
+			// The game's defaults are all the type's own; a default of another value is converted and applies too.
+			var own = new Defaulted();
+			CMSLoader.Load(own, "{ 'entries': { 'a': { }, 'b': { 'count': 7, 'speed': 2 } } }");
+			Assert.Equal(new[] { 3f, 1.5f, 7f, 2f }, new[] { own.Entries["a"].Count, own.Entries["a"].Speed, own.Entries["b"].Count, own.Entries["b"].Speed });
+		}
+
+		/// <summary>Content with defaults other than the type's own.</summary>
+		public class Defaulted {
+			public Dictionary<string, Entry> Entries { get; private set; }
+
+			[CMSKey("entries")]
+			public class Entry : CMSDataGroup {
+				[CMSField("count"), CMSDefault(3)] public int Count { get; private set; }
+				[CMSField("speed"), CMSDefault(1.5)] public float Speed { get; private set; }
+			}
 		}
 
 		[Theory]

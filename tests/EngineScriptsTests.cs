@@ -208,8 +208,9 @@ namespace Game.Tests
 			Transform right = Node("Right", new Vector3(5f, 1f, 0f));
 			var other = new GameObject("Other").AddComponent<SkillTreeConnectingLines>();
 			other.Init(null, right);
+			right.position = new Vector3(5f, 2f, 0f);
 			TestSupport.Run(TestSupport.kFrame);
-			Near(new Vector3(3.675f, 1f, 0f), other.transform.position);
+			Near(new Vector3(3.675f, 1.5f, 0f), other.transform.position);
 		}
 
 		static SpellLine Line(out Material shared)
@@ -256,7 +257,7 @@ namespace Game.Tests
 			Near(new Color(0.5f, 1f, 1f, 0.5f), Tint(line));
 			TestSupport.Run(0.2f);
 			Near(Color.white, Tint(line));
-			TestSupport.Run(0.5f);
+			TestSupport.Run(0.2f);
 			Near(Color.white, Tint(line));
 			Assert.Equal(1f, line.GetSpellFraction());
 		}

@@ -84,6 +84,11 @@ namespace Game.Tests
 			MainController main = TestSupport.StartSystems("{ \"_energy\": " + (max - 3) + ", \"_rechargeStart\": \"" + started + "\" }");
 			Assert.Equal(max - 1, main.User.CurrentEnergy);
 			Assert.InRange(main.User.CalculateSecondsUntilNextRecharge(), interval / 2 - 2, interval / 2 + 1);
+			// Spending below the maximum keeps the running recharge; a grant up to the maximum ends it.
+			main.User.AddEnergy(-2);
+			Assert.InRange(main.User.CalculateSecondsUntilNextRecharge(), interval / 2 - 2, interval / 2 + 1);
+			main.User.AddEnergy(3);
+			Assert.Equal(0, main.User.CalculateSecondsUntilNextRecharge());
 
 			main = TestSupport.StartSystems("{ \"_energy\": " + (max - 1) + ", \"_rechargeStart\": \"" + DateTime.UtcNow.AddSeconds(-10 * interval).ToString("o") + "\" }");
 			Assert.Equal(max, main.User.CurrentEnergy);
@@ -141,6 +146,18 @@ namespace Game.Tests
 			main.PopupController.Game.HidePrompt();
 			TestSupport.Run(0.1f);
 			Assert.True(Gone(popup));
+
+			// A notice's close button cancels; its back action holds the back key until it closes.
+			int backs = 0;
+			main.AndroidBackButton.SetBackButton(() => backs += 10);
+			main.PopupController.Game.ShowPrompt("Notice", "Body", null, null, null, () => cancelled++, () => backs++);
+			EngineLoop.PressBack();
+			TestSupport.Run(0.1f);
+			Child<tk2dUIItem>(UnityEngine.Object.FindObjectOfType<PopupUI>(), "Close").SimulateClick();
+			TestSupport.Run(0.1f);
+			EngineLoop.PressBack();
+			TestSupport.Run(0.1f);
+			Assert.Equal(new[] { 2, 11 }, new[] { cancelled, backs });
 
 			PopupUI handed = null;
 			main.PopupController.Game.ShowPrompt(p => {
@@ -266,15 +283,19 @@ namespace Game.Tests
 				TestSupport.Run(0.1f);
 			}
 
-			// Below the trigger level nothing is asked.
-			TestSupport.StartSystems("{ \"_level\": " + (level - 1) + " }");
-			var below = Spawn<LevelUpPopupUi>("UI/LevelUpPopup/UI_1920x1080");
-			below.Init(() => continued++);
-			TestSupport.Run(0.5f);
-			Child<tk2dUIItem>(below, "Continue").SimulateClick();
-			TestSupport.Run(0.5f);
-			Assert.Equal(3, continued);
-			Assert.Empty(UnityEngine.Object.FindObjectsOfType<PopupUI>());
+			// Asked exactly at the trigger level, or at or above it when so set; never when level-ups do not trigger.
+			foreach (var (offset, orAbove, afterLevelUp, asks) in new[] { (-1, true, true, false), (0, false, true, true), (1, true, true, true), (1, false, true, false), (0, true, false, false) }) {
+				main = TestSupport.StartSystems("{ \"_level\": " + (level + offset) + " }");
+				typeof(CMS.CMSData).GetProperty("RateAppSettings").SetValue(main.CMSData, CMS.CMSData.Load("{ 'rate_app_settings': { 'x': { 'trigger_level': " + level +
+					", 'trigger_after_level_up': " + afterLevelUp.ToString().ToLower() + ", 'trigger_for_greater_than_or_equal_level': " + orAbove.ToString().ToLower() + ", 'store_url': 'u' } } }").RateAppSettings);
+				var popup = Spawn<LevelUpPopupUi>("UI/LevelUpPopup/UI_1920x1080");
+				popup.Init(null);
+				TestSupport.Run(0.5f);
+				Child<tk2dUIItem>(popup, "Continue").SimulateClick();
+				TestSupport.Run(0.5f);
+				Assert.Equal(asks ? 1 : 0, UnityEngine.Object.FindObjectsOfType<PopupUI>().Length);
+				if (asks) Assert.Contains("[url] u", TestSupport.Logged(() => Child<tk2dUIItem>(UnityEngine.Object.FindObjectOfType<PopupUI>(), "Confirm").SimulateClick()));
+			}
 		}
 
 		[Fact]

@@ -93,8 +93,10 @@ namespace Game.Tests
 		{
 			TestSupport.LoadScene("SpellCasting");
 			var points = Waypoints();
-			Assert.Equal((points.Count - 1) * 8 + 1, UnityEngine.Object.FindObjectOfType<SpellTemplate>().GetSplinePositions().Length);
-			Assert.Equal(2 * UnityEngine.Object.FindObjectOfType<SpellTemplate>().GetSplinePositions().Length, UnityEngine.Object.FindObjectsOfType<MeshFilter>().First(f => f.name == "Shadow").mesh.vertexCount);
+			var spline = UnityEngine.Object.FindObjectOfType<SpellTemplate>().GetSplinePositions();
+			Assert.Equal((points.Count - 1) * 8 + 1, spline.Length);
+			Assert.Equal(points, Enumerable.Range(0, points.Count).Select(i => spline[i * 8]));
+			Assert.Equal(2 * spline.Length, UnityEngine.Object.FindObjectsOfType<MeshFilter>().First(f => f.name == "Shadow").mesh.vertexCount);
 			Assert.False(TracingSound().isPlaying);
 
 			EngineLoop.TouchDown(Px(points[0]));
@@ -162,7 +164,7 @@ namespace Game.Tests
 			typeof(CMS.MiscSettings).GetProperty("LowEndMaxProcessorCount").SetValue(MainController.Instance.CMSData.MiscSettings, int.MaxValue);
 			TestSupport.LoadScene("SpellCasting");
 			TestSupport.Run(TestSupport.kFrame);
-			Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "Trail");
+			Assert.Null(UnityEngine.Object.FindObjectOfType<SpellCastController>().transform.Find("Trail"));
 
 			var points = Waypoints();
 			EngineLoop.TouchDown(Px(points[0]));
@@ -178,7 +180,7 @@ namespace Game.Tests
 		static object OwnUser(params object[] messages) => new {
 			_identity = new { FirstName = "Luna", LastName = "Lovegood", IdentityType = "Witch" },
 			_level = 7, _energy = 96, _totalSceneObjectsFound = 12345,
-			_highScores = new Dictionary<string, Dictionary<string, int>> { { "hippogriff_01", new Dictionary<string, int> { { "hippogriff_01_scene_1", 30000 }, { "hippogriff_01_bonus_1", 48200 } } } },
+			_highScores = new Dictionary<string, Dictionary<string, int>> { { "hippogriff_01", new Dictionary<string, int> { { "hippogriff_01_bonus_1", 28000 }, { "hippogriff_01_scene_2", 48200 }, { "hippogriff_01_scene_1", 30000 } } } },
 			_completedQuests = new Dictionary<string, string[]> { { "hippogriff_01", new[] { "hippogriff_01_quest_bronze", "hippogriff_01_quest_silver" } }, { "niffler_02", new[] { "niffler_02_quest_bronze" } } },
 			_completedCaseElements = new Dictionary<string, string[]> { { "hippogriff_01", new[] { "hippogriff_01_scene_1", "hippogriff_01_scene_2", "hippogriff_01_identify" } } },
 			_mailboxMessages = messages
@@ -196,7 +198,7 @@ namespace Game.Tests
 			Assert.Equal("1", Text("BeastsEncountered/Value"));
 			Assert.Equal((12345).ToString("N0", Localisation.Locale.Culture), Text("ObjectsFound/Value"));
 			Assert.Equal((48200).ToString("N0", Localisation.Locale.Culture), Text("HighScore/Value"));
-			Assert.Equal("The Stable Yard", Text("HighScore/Scene"));
+			Assert.Equal("The Hayloft", Text("HighScore/Scene"));
 			Assert.Equal(new[] { "2", "1", "0" }, new[] { Text("Quests/Bronze"), Text("Quests/Silver"), Text("Quests/Gold") });
 			// The stranger's gift and the 8-day-old message expire; the daily bonus is not counted.
 			Assert.Equal("1", Text("MailButton/Count/Text"));
@@ -275,6 +277,7 @@ namespace Game.Tests
 			Func<string[]> names = () => UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Where(t => t.gameObject.activeInHierarchy && PathOf(t.transform).Contains("Rows/"))
 				.OrderByDescending(t => t.transform.position.y).Select(t => t.text).Where(t => t.Length > 0 && t != "Accept" && t != "Decline").ToArray();
 			Assert.Equal(new[] { "The Ministry", "Newt Scamander", "Newt Scamander" }, names());
+			Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Count(b => b.gameObject.activeInHierarchy && b.name == "Accept"));
 
 			// The system message's 5 energy is capped at 99, after which the friend's energy request cannot be accepted.
 			ClickRow(0, "Accept");
@@ -317,6 +320,8 @@ namespace Game.Tests
 
 		static string[] Rows(string column) => Enumerable.Range(1, 5).Select(i => Find<TextMeshPro>("P" + i + "/Row(Clone)/" + column)?.text).ToArray();
 
+		static string N(int value) => value.ToString("N0", Localisation.Locale.Culture);
+
 		[Fact]
 		public void LeaderboardRanksThePlayerAmongFriendsAndOpensAFriendsProfile()
 		{
@@ -326,38 +331,54 @@ namespace Game.Tests
 			var board = NewLeaderboard();
 			TestSupport.Run(TestSupport.kFrame);
 
-			// 25,000 this round is below the stored best of 30,000, which is shown.
+			// 25,000 this round is below the stored best of 30,000, which is shown; friends show their score for this scene.
 			board.SetLeaderboards(cms.CasesData["hippogriff_01"], cms.HiddenObjectSceneDefinitionsData["hippogriff_01_scene_1"], null, 25000);
 			Assert.Equal(new[] { "Newt Scamander", "Luna Lovegood", "Tina Goldstein", "Jacob Kowalski", "" }, Rows("Name"));
-			Assert.Equal((30000).ToString("N0", Localisation.Locale.Culture), Text("PlayerPlace/Row(Clone)/Score"));
+			Assert.Equal(new[] { N(50000), N(30000), N(20000), N(10000), "" }, Rows("Score"));
+			Assert.Equal(N(30000), Text("PlayerPlace/Row(Clone)/Score"));
 			Assert.NotNull(Find<tk2dSprite>("PlayerPlace/Row(Clone)/Silver"));
 			Assert.NotNull(Find<tk2dSprite>("P1/Row(Clone)/Gold"));
 			Assert.NotNull(Find<tk2dSprite>("P3/Row(Clone)/Bronze"));
 			Assert.Equal(new[] { null, null, null, "4", "" }, Rows("Place"));
-
 			Assert.False(Find<tk2dUIItem>("P2/Row(Clone)").enabled);
+
+			// 55,000 beats the best and takes first place.
+			board.SetLeaderboards(cms.CasesData["hippogriff_01"], cms.HiddenObjectSceneDefinitionsData["hippogriff_01_scene_1"], null, 55000);
+			Assert.Equal(new[] { N(55000), N(50000) }, Rows("Score").Take(2));
+			Assert.False(Find<tk2dUIItem>("P1/Row(Clone)").enabled);
 			// The tutorial case is done, so a friend's row opens that friend's profile.
-			Click("P1/Row(Clone)");
+			Click("P2/Row(Clone)");
 			TestSupport.Run(TestSupport.kFrame);
 			Assert.Equal("ProfileDisplay", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 			Assert.Equal("Newt Scamander", Text("PlayerName"));
 		}
 
 		[Fact]
-		public void LeaderboardWithoutFacebookShowsThePlayerWithTheIdentityIcon()
+		public void LeaderboardFriendRowsAreNotClickableBeforeTheTutorialCase()
 		{
-			Start(new { _identity = new { FirstName = "", LastName = "", IdentityType = "Wizard" } });
+			Start(new { _level = 1 }, () => SignInWithFriends());
 			var cms = MainController.Instance.CMSData;
-			foreach (var layout in new[] { "UI_Leaderboard", "UI_Leaderboard_Dark" }) {
-				var board = NewLeaderboard(layout);
-				TestSupport.Run(TestSupport.kFrame);
-				board.SetLeaderboards(cms.CasesData["hippogriff_01"], cms.HiddenObjectSceneBonusDefinitionData["hippogriff_01_bonus_1"], null);
-				string player = PathOf(board.transform) + "/Places/P1/Row(Clone)/";
-				Assert.Equal(Localisation.Localiser.Localise("leaderboards_name_player_default"), Text(player + "Name"));
-				Assert.Equal(layout.EndsWith("Dark") ? "wizard_png_dark" : "wizard_png", Find<tk2dSprite>(player + "Icon").CurrentSprite.name);
-				Assert.False(Find<tk2dUIItem>(player.TrimEnd('/')).enabled);
-				UnityEngine.Object.Destroy(board.gameObject);
-			}
+			var board = NewLeaderboard();
+			TestSupport.Run(TestSupport.kFrame);
+			board.SetLeaderboards(cms.CasesData["hippogriff_01"], cms.HiddenObjectSceneDefinitionsData["hippogriff_01_scene_1"], null, 100);
+			Assert.Equal("Newt Scamander", Text("P1/Row(Clone)/Name"));
+			Assert.False(Find<tk2dUIItem>("P1/Row(Clone)").enabled);
+		}
+
+		[Theory]
+		[InlineData("Wizard", "UI_Leaderboard", "wizard_png")]
+		[InlineData("Witch", "UI_Leaderboard_Dark", "witch_png_dark")]
+		[InlineData("None", "UI_Leaderboard_Dark", "ministry_png_dark")]
+		public void LeaderboardWithoutFacebookShowsThePlayerWithTheIdentityIcon(string identity, string layout, string icon)
+		{
+			Start(new { _identity = new { FirstName = "", LastName = "", IdentityType = identity } });
+			var cms = MainController.Instance.CMSData;
+			var board = NewLeaderboard(layout);
+			TestSupport.Run(TestSupport.kFrame);
+			board.SetLeaderboards(cms.CasesData["hippogriff_01"], cms.HiddenObjectSceneBonusDefinitionData["hippogriff_01_bonus_1"], null);
+			Assert.Equal(Localisation.Localiser.Localise("leaderboards_name_player_default"), Text("P1/Row(Clone)/Name"));
+			Assert.Equal(icon, Find<tk2dSprite>("P1/Row(Clone)/Icon").CurrentSprite.name);
+			Assert.False(Find<tk2dUIItem>("P1/Row(Clone)").enabled);
 		}
 		#endregion
 	}

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using Facebook.Unity;
 using Popups;
 using Prime31;
 using Server;
@@ -128,25 +130,32 @@ namespace Game.Tests
 			Assert.Equal(40, U.CurrentEnergy);
 			Assert.True(Plays("EnergyTrail"));
 			Assert.Contains("40", Texts(Main.GetUserStatUI()));
+
+			TestSupport.Run(2f);
+			Press(Object.FindObjectOfType<StoreUI>().transform.Find("Back"));
+			Assert.Null(Object.FindObjectOfType<StoreUI>());
 		}
 
 		[Fact]
 		public void EnergyPanelChecksGemsAndCapShowsCooldownAndRoutesFacebook()
 		{
 			StartGame();
-			var cooldown = OpenStore().transform.Find("Panels/Energy/Cooldown").gameObject;
+			var panels = OpenStore().transform.Find("Panels");
+			var cooldown = panels.Find("Energy/Cooldown").gameObject;
 			Assert.False(cooldown.activeSelf);
 			U.AddEnergy(-5);
 			TestSupport.Run(0.1f);
 			Assert.Equal("Free energy in 5:00", cooldown.GetComponent<TextMeshPro>().text);
 
 			U.AddHardCurrency(-45);
+			U.AddEnergy(70);
 			Press(Button<ShopItemButton>("ENERGY BOOST"));
 			Assert.Equal("Not enough gems", PromptText("Title"));
-			PressPrompt("Cancel");
+			PressPrompt();
+			TestSupport.Run(0.5f);
+			Assert.Equal(-panels.Find("Gems").localPosition.x, panels.localPosition.x, 2);
 
 			U.AddHardCurrency(100);
-			U.AddEnergy(70);
 			Press(Button<ShopItemButton>("ENERGY BOOST"));
 			Assert.Equal("Your energy cannot go above 99.", PromptText());
 			PressPrompt();
@@ -158,15 +167,20 @@ namespace Game.Tests
 			Assert.False(FacebookFriendsList.IsOpen());
 		}
 
-		[Fact]
-		public void LinkedWithoutFriendsTheFacebookButtonInvites()
+		[Theory]
+		[InlineData(false, "Invite", "Invite friends")]
+		[InlineData(true, "Ask", "Ask friends for energy")]
+		public void LinkedTheFacebookButtonInvitesWithoutFriendsElseRequestsEnergy(bool friends, string label, string title)
 		{
-			StartGame(() => Facebook.Unity.FB.TestLogIn("me", "Me", new System.Collections.Generic.Dictionary<string, string>()));
+			StartGame(() => {
+				FB.TestLogIn("me", "Me", friends ? new Dictionary<string, string> { { "fb_ann", "Ann" } } : new Dictionary<string, string>());
+				FriendsService.SetFriendsData(new FriendGameData { UserId = "u_ann", FacebookId = "fb_ann", Level = 3 });
+			});
 			FacebookManager.Instance.Login(null, true);
 			TestSupport.Run(0.2f);
 			OpenStore();
-			Press(Button<ShopItemButton>("Invite"));
-			Assert.True(FacebookFriendsList.IsOpen());
+			Press(Button<ShopItemButton>(label));
+			Assert.Contains(title, Texts(Object.FindObjectOfType<FacebookFriendsList>()));
 		}
 
 		[Fact]
@@ -232,6 +246,17 @@ namespace Game.Tests
 
 			Press(bundle);
 			Assert.Null(Prompt);
+
+			StartGame(null, "{ \"_level\": 2, \"_tutorialsViewed\": [\"upgrades_tutorial\"], \"_upgradesPurchased\": [\"recipe_max_out_multiplier\", \"upgrade_energy_cap_1\"] }");
+			OpenStore();
+			bundle = Button<PotionButton>("BUNDLE");
+			Assert.Equal(PotionButton.State.readyToUnlock, bundle.CurrentState);
+			Assert.True(bundle.transform.Find("ReadyToUnlock/Hint").gameObject.activeSelf);
+			Press(bundle);
+			tree = Object.FindObjectOfType<SkillTreeUI>();
+			Assert.Equal(new[] { "Level 2", "Owl's Insight recipe", "600", "Stamina", "800" }, Texts(tree).Where(t => t.Length > 2 && t != "Potion Bundle").Take(5));
+			Assert.Equal(new[] { false, true }, new[] { "Slot0", "Slot1" }.Select(n => tree.transform.Find(n + "/Purchased").gameObject.activeSelf));
+			Assert.Equal(new[] { true, false, true, false }, new[] { "Line0", "Line1", "LineIn", "LineOut" }.Select(n => tree.transform.Find(n).gameObject.activeSelf));
 		}
 
 		[Fact]
@@ -258,8 +283,15 @@ namespace Game.Tests
 
 			U.AddEnergy(40);
 			TestSupport.Run(2f);
-			Press(Button<PotionButton>("STARTER"));
+			Press(Button<PotionButton>("EXPLORER"));
 			Assert.Equal("Your energy cannot go above 99.", PromptText());
+			PressPrompt();
+			U.AddHardCurrency(-1);
+			Press(Button<PotionButton>("EXPLORER"));
+			Assert.Equal("Not enough gems", PromptText("Title"));
+			PressPrompt("Cancel");
+			Press(bundle);
+			Assert.Equal("Not enough gems", PromptText("Title"));
 		}
 
 		static GemButton BuyGems()
@@ -267,6 +299,7 @@ namespace Game.Tests
 			OpenStore();
 			var button = Button<GemButton>("HANDFUL OF GEMS");
 			Press(button);
+			Assert.False(Clickable(button));
 			Assert.Equal("Buy Handful of Gems for £1.99?", PromptText());
 			PressPrompt();
 			TestSupport.Run(0.1f);
@@ -292,11 +325,13 @@ namespace Game.Tests
 		[Fact]
 		public void RedeemErrorsConsumeOrOfferRetry()
 		{
-			StartGame(() => { Billing(); GoogleIAB.SetNextPurchasePaid("signed"); PurchaseService.SetRedeemStatus(461); });
-			BuyGems();
-			Assert.Null(Prompt);
-			Assert.Empty(GoogleIAB.OwnedProductIds);
-			Assert.Equal(50, U.GetHardCurrency());
+			foreach (int status in new[] { 460, 461 }) {
+				StartGame(() => { Billing(); GoogleIAB.SetNextPurchasePaid("signed"); PurchaseService.SetRedeemStatus(status); });
+				BuyGems();
+				Assert.Null(Prompt);
+				Assert.Empty(GoogleIAB.OwnedProductIds);
+				Assert.Equal(50, U.GetHardCurrency());
+			}
 
 			StartGame(() => { Billing(); GoogleIAB.SetNextPurchasePaid("signed"); });
 			BuyGems();
