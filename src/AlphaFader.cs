@@ -4,11 +4,11 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// Gives its Alpha (set by its animation, or SetAlpha) to every sprite and text of the objects added
-/// to it, each scaled by its own alpha as it was when added.
+/// Gives the alpha set by SetAlpha to every sprite and text of the objects added to it, each scaled
+/// by its own alpha as it was when added.
 /// </summary>
 public class AlphaFader : MonoBehaviour {
-	[SerializeField] float Alpha = 1f;
+	private float _alpha = 1f;
 
 	private readonly List<tk2dBaseSprite> _sprites = new List<tk2dBaseSprite>();
 	private readonly List<TextMeshPro> _texts = new List<TextMeshPro>();
@@ -28,23 +28,19 @@ public class AlphaFader : MonoBehaviour {
 	}
 
 	public void SetAlpha(float alpha) {
-		Alpha = alpha;
-		ApplyAlpha();
-	}
-
-	private void Update() {
+		_alpha = alpha;
 		ApplyAlpha();
 	}
 
 	private void ApplyAlpha() {
 		for (int i = 0; i < _sprites.Count; i++) {
 			if (_sprites[i] != null) {
-				_sprites[i].color = _sprites[i].color.WithA(_spriteAlphas[i] * Alpha);
+				_sprites[i].color = _sprites[i].color.WithA(_spriteAlphas[i] * _alpha);
 			}
 		}
 		for (int i = 0; i < _texts.Count; i++) {
 			if (_texts[i] != null) {
-				_texts[i].color = _texts[i].color.WithA(_textAlphas[i] * Alpha);
+				_texts[i].color = _texts[i].color.WithA(_textAlphas[i] * _alpha);
 			}
 		}
 	}

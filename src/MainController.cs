@@ -10,8 +10,8 @@ public class MainController : MonoBehaviourSingleton<MainController> {
 	private const string kUserStatUIPath = "UI/UserStatBar/UI_1920x1080";
 
 	private UserStatUI _userStatUI;
+	private bool _started;
 
-	public bool IsStarted { get; private set; }
 	public Unicorn.User User { get; private set; }
 	public CMS.CMSData CMSData { get; private set; }
 	public BackgroundController BackgroundController { get; private set; }
@@ -28,10 +28,10 @@ public class MainController : MonoBehaviourSingleton<MainController> {
 	}
 
 	/// <summary>
-	/// Runs once; a later call (the start-up scene entered again) only calls back.
+	/// Runs once; a later call (a scene starting, or the start-up scene entered again) only calls back.
 	/// </summary>
 	public void StartupGameSystems(Action onComplete) {
-		if (!IsStarted) {
+		if (!_started) {
 			CMSData = CMS.CMSData.Load();
 			User = Unicorn.User.LoadOrCreate(CMSData.UserInitialSettings);
 
@@ -50,7 +50,7 @@ public class MainController : MonoBehaviourSingleton<MainController> {
 			_userStatUI.SetActive(true);
 
 			StoreManager.Init();
-			IsStarted = true;
+			_started = true;
 		}
 
 		if (onComplete != null) {

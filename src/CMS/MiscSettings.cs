@@ -18,6 +18,9 @@ namespace CMS
 		public int LowEndMaxProcessorCount { get; private set; }
 	}
 
+	/// <summary>
+	/// Answers drawn from the misc settings.
+	/// </summary>
 	public static class MiscSettingsUtils
 	{
 		public static bool IsLowEndDevice(MiscSettings settings)

@@ -10,12 +10,12 @@ namespace Tutorial {
 	/// registered callback, with an optional highlight circle.
 	/// </summary>
 	public class TutorialView : MonoBehaviour {
-		[SerializeField] private GameObject MessageNode;
-		[SerializeField] private TextMeshPro MessageText;
-		[SerializeField] private GameObject PopupNode;
-		[SerializeField] private TextMeshPro PopupText;
-		[SerializeField] private tk2dUIItem ContinueButton;
-		[SerializeField] private Transform Highlight;
+		[SerializeField] GameObject MessageNode;
+		[SerializeField] TextMeshPro MessageText;
+		[SerializeField] GameObject PopupNode;
+		[SerializeField] TextMeshPro PopupText;
+		[SerializeField] tk2dUIItem ContinueButton;
+		[SerializeField] Transform Highlight;
 
 		private Action _onContinue;
 

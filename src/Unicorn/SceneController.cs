@@ -7,12 +7,7 @@ namespace Unicorn {
 	/// </summary>
 	public class SceneController : MonoBehaviour {
 		protected virtual void Awake() {
-			MainController main = MainController.Instance;
-			if (main.IsStarted) {
-				Init();
-			} else {
-				main.StartupGameSystems(Init);
-			}
+			MainController.Instance.StartupGameSystems(Init);
 		}
 
 		/// <summary>

@@ -1,8 +1,8 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using CMS;
 using Newtonsoft.Json;
+using Rennelor.Tools;
 using Unicorn.Gateway.Api.Dto;
 using Unicorn.Mailbox;
 
@@ -92,12 +92,13 @@ namespace Unicorn {
 			return _completedQuests.Values.SelectMany(ids => ids).Count(id => quests.ContainsKey(id) && quests[id].Tier == tier);
 		}
 
-		public int GetHiddenObjectHighScore(string caseId, HiddenObjectSceneDefinition scene) {
-			return GetHighScore(caseId, scene.Id);
-		}
-
-		public int GetHiddenObjectHighScore(string caseId, HiddenObjectSceneBonusDefinition bonusScene) {
-			return GetHighScore(caseId, bonusScene.Id);
+		/// <summary>
+		/// The best score in a scene or bonus scene of the case, 0 before any.
+		/// </summary>
+		public int GetHiddenObjectHighScore(string caseId, CMSDataGroup scene) {
+			Dictionary<string, int> scores;
+			int score;
+			return _highScores.TryGetValue(caseId, out scores) && scores.TryGetValue(scene.Id, out score) ? score : 0;
 		}
 
 		/// <summary>
@@ -113,12 +114,6 @@ namespace Unicorn {
 				}
 			}
 			return best;
-		}
-
-		private int GetHighScore(string caseId, string sceneId) {
-			Dictionary<string, int> scores;
-			int score;
-			return _highScores.TryGetValue(caseId, out scores) && scores.TryGetValue(sceneId, out score) ? score : 0;
 		}
 
 		/// <summary>
@@ -156,7 +151,7 @@ namespace Unicorn {
 				return;
 			}
 			if (message.Gift != null && message.Gift.Type == GiftType.ENERGY) {
-				AddEnergy(Math.Min(message.Gift.Amount, Math.Max(0, MaximumEnergyHardCap - CurrentEnergy)));
+				AddEnergy(message.Gift.Amount);
 			}
 			DeclineMailboxMessage(message);
 		}

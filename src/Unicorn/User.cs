@@ -104,10 +104,13 @@ namespace Unicorn {
 			return Math.Max(0, (int)Math.Ceiling(EnergySettings.RechargeSeconds - elapsed));
 		}
 
+		/// <summary>
+		/// The energy stays between 0 and the hard cap.
+		/// </summary>
 		public void AddEnergy(int amount) {
 			Recharge();
 			bool wasFull = _energy >= MaximumEnergy;
-			_energy = Math.Max(0, _energy + amount);
+			_energy = Math.Max(0, Math.Min(MaximumEnergyHardCap, _energy + amount));
 			if (wasFull && _energy < MaximumEnergy) {
 				_rechargeStart = DateTime.UtcNow;
 			}

@@ -26,8 +26,8 @@ namespace Scenes.CaseSelect
 		private const float kUnreachedAlpha = 0.3f;
 		private const float kCountUpTime = 0.5f;
 
-		[SerializeField] private tk2dSprite[] TierIcons;
-		[SerializeField] private TextMeshPro PercentageText;
+		[SerializeField] tk2dSprite[] TierIcons;
+		[SerializeField] TextMeshPro PercentageText;
 
 		public void Init(Quest.QuestTier tier, int percentage, bool alreadyInitialised, bool fullyComplete)
 		{

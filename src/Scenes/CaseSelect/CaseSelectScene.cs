@@ -17,12 +17,12 @@ namespace Scenes.CaseSelect
 		private const float kPopupZ = -5f;
 		private const float kAutoScrollDelay = 0.5f;
 
-		[SerializeField] private CaseSelectButton ButtonTemplate;
-		[SerializeField] private Vector3 ButtonOffset;
-		[SerializeField] private FacebookFriendMarker FriendMarkerPrefab;
-		[SerializeField] private tk2dUIItem PotionsButton;
-		[SerializeField] private Material OutlinedMaterial;
-		[SerializeField] private Material OutlinedInactiveMaterial;
+		[SerializeField] CaseSelectButton ButtonTemplate;
+		[SerializeField] Vector3 ButtonOffset;
+		[SerializeField] FacebookFriendMarker FriendMarkerPrefab;
+		[SerializeField] tk2dUIItem PotionsButton;
+		[SerializeField] Material OutlinedMaterial;
+		[SerializeField] Material OutlinedInactiveMaterial;
 
 		private PotionBrewingPopupUi _potionPopup;
 		private Action _onPotionsDisplayed;

@@ -8,7 +8,7 @@ namespace Scenes.CaseSelect
 	public class FacebookFriendMarker : MonoBehaviour
 	{
 		[SerializeField] public tk2dUIItem Button;
-		[SerializeField] private Renderer Portrait;
+		[SerializeField] Renderer Portrait;
 
 		private WWW _portraitRequest;
 

@@ -22,10 +22,10 @@ namespace Unicorn.Mailbox {
 			public Action _onBack;
 		}
 
-		[SerializeField] private GameObject RowTemplate;
-		[SerializeField] private Transform Rows;
-		[SerializeField] private tk2dUIItem BackButton;
-		[SerializeField] private GameObject EmptyText;
+		[SerializeField] GameObject RowTemplate;
+		[SerializeField] Transform Rows;
+		[SerializeField] tk2dUIItem BackButton;
+		[SerializeField] GameObject EmptyText;
 
 		private Callbacks _callbacks;
 		private readonly List<GameObject> _rows = new List<GameObject>();

@@ -15,10 +15,10 @@ namespace Unicorn.Store {
 		private const string kPrefabPath = "UI/FacebookFriendsList/UI_1920x1080";
 		private const string kEnergyRequestData = "energy_request";
 
-		[SerializeField] private TextMeshPro TitleText;
-		[SerializeField] private TextMeshPro FriendsText;
-		[SerializeField] private tk2dUIItem SendButton;
-		[SerializeField] private tk2dUIItem CloseButton;
+		[SerializeField] TextMeshPro TitleText;
+		[SerializeField] TextMeshPro FriendsText;
+		[SerializeField] tk2dUIItem SendButton;
+		[SerializeField] tk2dUIItem CloseButton;
 
 		private static FacebookFriendsList _open;
 		private Mode _mode;

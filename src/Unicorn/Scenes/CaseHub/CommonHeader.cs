@@ -13,8 +13,8 @@ namespace Unicorn.Scenes.CaseHub
 			HashPadded
 		}
 
-		[SerializeField] private TextMeshPro CaseNumberText;
-		[SerializeField] private TextMeshPro StarCountText;
+		[SerializeField] TextMeshPro CaseNumberText;
+		[SerializeField] TextMeshPro StarCountText;
 
 		/// <summary>
 		/// HashPadded, the one format, shows 3 as "#03".

@@ -12,12 +12,12 @@ namespace Unicorn.Scenes.CaseHub
 	{
 		private const float kLockedAlpha = 0.4f;
 
-		[SerializeField] private tk2dUIItem Button;
-		[SerializeField] private tk2dSprite Thumbnail;
-		[SerializeField] private GameObject LockedNode;
-		[SerializeField] private GameObject NewNode;
-		[SerializeField] private TextMeshPro CompletionText;
-		[SerializeField] private TextMeshPro HighScoreText;
+		[SerializeField] tk2dUIItem Button;
+		[SerializeField] tk2dSprite Thumbnail;
+		[SerializeField] GameObject LockedNode;
+		[SerializeField] GameObject NewNode;
+		[SerializeField] TextMeshPro CompletionText;
+		[SerializeField] TextMeshPro HighScoreText;
 
 		private HiddenObjectSceneEntry _entry;
 		private Action<HiddenObjectSceneEntry> _onSelected;

@@ -21,7 +21,7 @@ namespace Unicorn.Scenes.CaseHub
 		// FreezeTime, MaxOutMultiplier, MaxOutHints
 		private static readonly Color[] kTypeColours = { new Color(0.6f, 0.85f, 1f), new Color(1f, 0.8f, 0.3f), new Color(0.6f, 1f, 0.6f) };
 
-		[SerializeField] private tk2dSprite GlowSprite;
+		[SerializeField] tk2dSprite GlowSprite;
 
 		private Color _colour = Color.white;
 		private State _state;
