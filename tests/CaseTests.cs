@@ -258,7 +258,7 @@ namespace Game.Tests
 
 			Click(first, "Button");
 			Run(0.1f);
-			Assert.Equal("CaseHub", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("CaseHub", TestSupport.ActiveScene);
 			Assert.Same(hippogriff, MainController.Instance.CaseManager.GetCurrentCase());
 		}
 
@@ -316,7 +316,7 @@ namespace Game.Tests
 
 		static HiddenObjectSelectionUI Grid(Case caseDef, int scenes, out List<object> picked, out List<HiddenObjectScenePopup.Params> popups)
 		{
-			var ui = (Object.Instantiate(Resources.Load("UI/CaseHub/SceneSelection_1920x1080")) as GameObject).GetComponent<HiddenObjectSelectionUI>();
+			var ui = TestSupport.Spawn<HiddenObjectSelectionUI>("UI/CaseHub/SceneSelection_1920x1080");
 			var bonus = new HiddenObjectSceneEntry(null, HiddenObjectSceneEntry.Flag.IsBonus, 0f, -1, new HiddenObjectSceneEntry.BonusSceneInfo(Data.HiddenObjectSceneBonusDefinitionData[caseDef.Id + "_bonus_1"]));
 			var entries = Enumerable.Range(1, scenes).Select(i => new HiddenObjectSceneEntry(Data.HiddenObjectSceneDefinitionsData[caseDef.Id + "_scene_" + i], HiddenObjectSceneEntry.Flag.IsNew, 0.5f, 1200, null)).ToArray();
 			var p = picked = new List<object>();

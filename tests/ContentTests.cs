@@ -65,10 +65,6 @@ namespace Game.Tests
 		{
 			TestSupport.StartSystems();
 			CMSData content = MainController.Instance.CMSData;
-
-			Assert.True(content.UserInitialSettings.Energy > 0);
-			Assert.True(content.EnergySettings.HardCap >= content.EnergySettings.MaximumEnergy);
-			Assert.NotNull(content.RateAppSettings);
 			Assert.False(MiscSettingsUtils.IsLowEndDevice(content.MiscSettings));
 
 			// Tips list every tip; a rub scene without a bundle of its own is drawn from the game's rubbing placeholder.

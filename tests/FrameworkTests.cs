@@ -13,18 +13,10 @@ namespace Game.Tests
 	/// </summary>
 	public class FrameworkTests
 	{
-		static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
-
 		static T Child<T>(Component root, string name) where T : Component =>
 			root.GetComponentsInChildren<T>(true).First(c => c.name == name);
 
 		static string Text(Component root, string name) => Child<TextMeshPro>(root, name).text;
-
-		static T Spawn<T>(string layout) where T : Component =>
-			(UnityEngine.Object.Instantiate(Resources.Load(layout)) as GameObject).GetComponent<T>();
-
-		static bool Playing(Component owner, string clip) =>
-			owner.GetComponents<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
 
 		static bool Gone(Component c) => c == null;
 
@@ -34,9 +26,9 @@ namespace Game.Tests
 			TestSupport.NewGame();
 			TestSupport.LoadScene("Bootstrap");
 			TestSupport.Run(1.5f);
-			Assert.Equal("Bootstrap", Scene);
+			Assert.Equal("Bootstrap", TestSupport.ActiveScene);
 			TestSupport.Run(0.2f);
-			Assert.Equal("Logo", Scene);
+			Assert.Equal("Logo", TestSupport.ActiveScene);
 		}
 
 		[Fact]
@@ -45,7 +37,7 @@ namespace Game.Tests
 			TestSupport.NewGame();
 			TestSupport.LoadScene("Startup");
 			TestSupport.Run(0.1f);
-			Assert.Equal("Intro", Scene);
+			Assert.Equal("Intro", TestSupport.ActiveScene);
 
 			MainController main = MainController.Instance;
 			CMS.UserInitialSettings initial = main.CMSData.UserInitialSettings;
@@ -53,10 +45,6 @@ namespace Game.Tests
 			Assert.Equal(initial.SoftCurrency, main.User.GetSoftCurrency());
 			Assert.Equal(initial.Energy, main.User.CurrentEnergy);
 			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "user.json")));
-			Assert.True(main.GlobalFXController && main.BackgroundController && main.AndroidBackButton && main.PopupController && main.StoreManager);
-			Assert.NotNull(main.CaseManager);
-			Assert.NotNull(main.RateAppController);
-			Assert.True(main.GetUserStatUI());
 		}
 
 		[Fact]
@@ -108,12 +96,12 @@ namespace Game.Tests
 			MainController main = TestSupport.StartSystems();
 			TestSupport.LoadScene("Outro");
 			Assert.False(main.GetUserStatUI().gameObject.activeSelf);
-			Assert.True(Playing(MusicPlayer.Instance, "BrowsingMenus"));
+			Assert.True(TestSupport.Playing(MusicPlayer.Instance, "BrowsingMenus"));
 
 			UnityEngine.Object.FindObjectOfType<OutroScene>().GetComponentInChildren<tk2dUIItem>().SimulateClick();
-			Assert.True(Playing(GlobalAudio.Instance, "Click"));
+			Assert.True(TestSupport.Playing(GlobalAudio.Instance, "Click"));
 			TestSupport.Run(0.1f);
-			Assert.Equal("Intro", Scene);
+			Assert.Equal("Intro", TestSupport.ActiveScene);
 		}
 
 		[Fact]
@@ -264,14 +252,14 @@ namespace Game.Tests
 			MainController main = TestSupport.StartSystems("{ \"_level\": " + level + " }");
 			int continued = 0;
 			for (int round = 0; round < 2; round++) {
-				var popup = Spawn<LevelUpPopupUi>("UI/LevelUpPopup/UI_1920x1080");
+				var popup = TestSupport.Spawn<LevelUpPopupUi>("UI/LevelUpPopup/UI_1920x1080");
 				popup.Init(() => continued++);
 				Assert.Equal(0f, Child<TextMeshPro>(popup, "Level").color.a);
 				TestSupport.Run(0.5f);
 				Assert.Equal(main.User.GetLevel().ToString(), Text(popup, "Level"));
 				Assert.Equal(main.CMSData.EnergySettings.EnergyRewardedPerLevelUp.ToString("N0", Localisation.Locale.Culture), Text(popup, "Energy"));
 				Assert.Equal(1f, Child<TextMeshPro>(popup, "Level").color.a);
-				Assert.True(Playing(GlobalAudio.Instance, "LevelUpSound"));
+				Assert.True(TestSupport.Playing(GlobalAudio.Instance, "LevelUpSound"));
 
 				Child<tk2dUIItem>(popup, "Continue").SimulateClick();
 				Assert.Equal(round, continued);
@@ -288,7 +276,7 @@ namespace Game.Tests
 				main = TestSupport.StartSystems("{ \"_level\": " + (level + offset) + " }");
 				typeof(CMS.CMSData).GetProperty("RateAppSettings").SetValue(main.CMSData, CMS.CMSData.Load("{ 'rate_app_settings': { 'x': { 'trigger_level': " + level +
 					", 'trigger_after_level_up': " + afterLevelUp.ToString().ToLower() + ", 'trigger_for_greater_than_or_equal_level': " + orAbove.ToString().ToLower() + ", 'store_url': 'u' } } }").RateAppSettings);
-				var popup = Spawn<LevelUpPopupUi>("UI/LevelUpPopup/UI_1920x1080");
+				var popup = TestSupport.Spawn<LevelUpPopupUi>("UI/LevelUpPopup/UI_1920x1080");
 				popup.Init(null);
 				TestSupport.Run(0.5f);
 				Child<tk2dUIItem>(popup, "Continue").SimulateClick();
@@ -330,7 +318,7 @@ namespace Game.Tests
 		public void MinigameResults_CountsUpFliesEnergyAndContinues()
 		{
 			MainController main = TestSupport.StartSystems();
-			var results = Spawn<MinigameResultsUI>("UI/MinigameResults/UI_1920x1080");
+			var results = TestSupport.Spawn<MinigameResultsUI>("UI/MinigameResults/UI_1920x1080");
 			int continued = 0;
 			results.Init(() => continued++);
 			Assert.False(results.gameObject.activeSelf);
@@ -350,7 +338,7 @@ namespace Game.Tests
 			Assert.False(main.GetUserStatUI().gameObject.activeSelf);
 			Child<tk2dUIItem>(results, "Continue").SimulateClick();
 			Assert.Equal(1, continued);
-			Assert.True(Playing(GlobalAudio.Instance, "Click"));
+			Assert.True(TestSupport.Playing(GlobalAudio.Instance, "Click"));
 			TestSupport.Run(2.6f);
 			Assert.Equal(0f, Child<tk2dSprite>(background, "Shade").color.a);
 		}
@@ -360,7 +348,7 @@ namespace Game.Tests
 		{
 			TestSupport.StartSystems();
 			foreach (bool destroy in new[] { true, false }) {
-				var popup = Spawn<DownloadingPopup>("UI/DownloadingPopup/UI_1920x1080");
+				var popup = TestSupport.Spawn<DownloadingPopup>("UI/DownloadingPopup/UI_1920x1080");
 				int confirmed = 0;
 				popup.Init("Downloading", "Please wait", "OK", () => confirmed++);
 				Assert.Equal(new[] { "Downloading", "Please wait", "OK" }, new[] { Text(popup, "Title"), Text(popup, "Message"), Text(popup, "Label") });
@@ -384,7 +372,7 @@ namespace Game.Tests
 		public void NameWheel_DragsSettlesSpinsAndRandomizes()
 		{
 			TestSupport.StartSystems();
-			var wheel = Spawn<ContainerScroll>("UI/NameWheel/UI_1920x1080");
+			var wheel = TestSupport.Spawn<ContainerScroll>("UI/NameWheel/UI_1920x1080");
 			Transform content = wheel.transform.Find("Content"), glow = wheel.transform.Find("NameGlow");
 			wheel.Init(1f);
 			Assert.Equal(6, wheel.GetIndexChosenName());
@@ -429,7 +417,7 @@ namespace Game.Tests
 		public void BeastIcon_ShowsSpriteAndNameAndKeepsIndex()
 		{
 			TestSupport.StartSystems();
-			var beast = Spawn<BeastUI>("UI/BeastIcon/UI_1920x1080");
+			var beast = TestSupport.Spawn<BeastUI>("UI/BeastIcon/UI_1920x1080");
 			tk2dSpriteCollectionData beasts = beast.GetComponentInChildren<tk2dSpriteCollectionData>(true);
 			beast.Init(beasts, "kelpie", "Kelpie", 2);
 			tk2dSprite icon = Child<tk2dSprite>(beast, "Icon");

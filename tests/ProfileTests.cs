@@ -177,6 +177,16 @@ namespace Game.Tests
 		#endregion
 
 		#region Profile
+		static string N(int value) => value.ToString("N0", Localisation.Locale.Culture);
+
+		/// <summary>The profile shows these stats and bronze, silver and gold quest counts.</summary>
+		static void ShowsStats(string name, int level, int beasts, int objects, int bestScore, string bestScene, params string[] quests)
+		{
+			Assert.Equal(new[] { name, level.ToString(), beasts.ToString(), N(objects), N(bestScore), bestScene },
+				new[] { "PlayerName", "Level/Value", "BeastsEncountered/Value", "ObjectsFound/Value", "HighScore/Value", "HighScore/Scene" }.Select(Text));
+			Assert.Equal(quests, new[] { "Quests/Bronze", "Quests/Silver", "Quests/Gold" }.Select(Text));
+		}
+
 		static object OwnUser(params object[] messages) => new {
 			_identity = new { FirstName = "Luna", LastName = "Lovegood", IdentityType = "Witch" },
 			_level = 7, _energy = 96, _totalSceneObjectsFound = 12345,
@@ -193,13 +203,7 @@ namespace Game.Tests
 			SessionState.Instance.WasProfileSetupFromProfileButton = true;
 			TestSupport.LoadScene("ProfileDisplay");
 
-			Assert.Equal("Luna Lovegood", Text("PlayerName"));
-			Assert.Equal("7", Text("Level/Value"));
-			Assert.Equal("1", Text("BeastsEncountered/Value"));
-			Assert.Equal((12345).ToString("N0", Localisation.Locale.Culture), Text("ObjectsFound/Value"));
-			Assert.Equal((48200).ToString("N0", Localisation.Locale.Culture), Text("HighScore/Value"));
-			Assert.Equal("The Hayloft", Text("HighScore/Scene"));
-			Assert.Equal(new[] { "2", "1", "0" }, new[] { Text("Quests/Bronze"), Text("Quests/Silver"), Text("Quests/Gold") });
+			ShowsStats("Luna Lovegood", 7, 1, 12345, 48200, "The Hayloft", "2", "1", "0");
 			// The stranger's gift and the 8-day-old message expire; the daily bonus is not counted.
 			Assert.Equal("1", Text("MailButton/Count/Text"));
 			Assert.Equal(2, MainController.Instance.User.GetMailboxMessages().Count);
@@ -222,14 +226,14 @@ namespace Game.Tests
 			Assert.NotNull(Find<Renderer>("Facebook/Picture"));
 
 			Assert.Contains("Sound: Cancel", TestSupport.Logged(() => Click("/BackButton")));
-			Assert.Equal("CaseSelect", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("CaseSelect", TestSupport.ActiveScene);
 
 			Unicorn.SceneManager.LoadScene(Unicorn.SceneManager.SceneName.CaseHub);
 			TestSupport.Run(TestSupport.kFrame);
 			Unicorn.SceneManager.LoadScene(Unicorn.SceneManager.SceneName.ProfileDisplay);
 			TestSupport.Run(TestSupport.kFrame);
 			Click("/BackButton");
-			Assert.Equal("CaseHub", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("CaseHub", TestSupport.ActiveScene);
 		}
 
 		[Fact]
@@ -239,14 +243,8 @@ namespace Game.Tests
 			SessionState.Instance.FacebookFriendForProfile = new FacebookFriend("Newt Scamander", Newt());
 			TestSupport.LoadScene("ProfileDisplay");
 
-			Assert.Equal("Newt Scamander", Text("PlayerName"));
+			ShowsStats("Newt Scamander", 12, 2, 4321, 61000, "The Stable Yard", "2", "0", "1");
 			Assert.Equal("Newt Scamander", Text("Facebook/Name"));
-			Assert.Equal("12", Text("Level/Value"));
-			Assert.Equal("2", Text("BeastsEncountered/Value"));
-			Assert.Equal((4321).ToString("N0", Localisation.Locale.Culture), Text("ObjectsFound/Value"));
-			Assert.Equal((61000).ToString("N0", Localisation.Locale.Culture), Text("HighScore/Value"));
-			Assert.Equal("The Stable Yard", Text("HighScore/Scene"));
-			Assert.Equal(new[] { "2", "0", "1" }, new[] { Text("Quests/Bronze"), Text("Quests/Silver"), Text("Quests/Gold") });
 			foreach (string button in new[] { "MailButton", "TrophyButton" }) {
 				Assert.False(Find<tk2dUIItem>(button).enabled);
 				Assert.False(Find<tk2dUIItem>(button).GetComponent<BoxCollider>().enabled);
@@ -255,7 +253,7 @@ namespace Game.Tests
 			Assert.Null(Find<Transform>("MailButton/Count"));
 
 			Click("/BackButton");
-			Assert.Equal("CaseHub", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("CaseHub", TestSupport.ActiveScene);
 			Unicorn.SceneManager.LoadScene(Unicorn.SceneManager.SceneName.ProfileDisplay);
 			TestSupport.Run(TestSupport.kFrame);
 			Assert.Equal("Luna Lovegood", Text("PlayerName"));
@@ -297,7 +295,7 @@ namespace Game.Tests
 			Assert.Null(Find<MailboxUI>(""));
 			EngineLoop.PressBack();
 			TestSupport.Run(0.1f);
-			Assert.Equal("CaseSelect", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("CaseSelect", TestSupport.ActiveScene);
 		}
 
 		[Fact]
@@ -316,11 +314,9 @@ namespace Game.Tests
 
 		#region Leaderboard
 		static LeaderboardUI NewLeaderboard(string layout = "UI_Leaderboard") =>
-			(UnityEngine.Object.Instantiate(Resources.Load("UI/Leaderboard/" + layout)) as GameObject).GetComponent<LeaderboardUI>();
+			TestSupport.Spawn<LeaderboardUI>("UI/Leaderboard/" + layout);
 
 		static string[] Rows(string column) => Enumerable.Range(1, 5).Select(i => Find<TextMeshPro>("P" + i + "/Row(Clone)/" + column)?.text).ToArray();
-
-		static string N(int value) => value.ToString("N0", Localisation.Locale.Culture);
 
 		[Fact]
 		public void LeaderboardRanksThePlayerAmongFriendsAndOpensAFriendsProfile()
@@ -349,7 +345,7 @@ namespace Game.Tests
 			// The tutorial case is done, so a friend's row opens that friend's profile.
 			Click("P2/Row(Clone)");
 			TestSupport.Run(TestSupport.kFrame);
-			Assert.Equal("ProfileDisplay", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("ProfileDisplay", TestSupport.ActiveScene);
 			Assert.Equal("Newt Scamander", Text("PlayerName"));
 		}
 

@@ -311,7 +311,7 @@ namespace Game.Tests
 		{
 			StartGame(() => { Billing(); GoogleIAB.SetNextPurchasePaid("signed"); PurchaseService.SetRedeemStatus(200); });
 			var button = BuyGems();
-			Assert.True(GlobalAudio.Instance.GetComponents<AudioSource>().Single(s => s.clip.name == "IAPPurchaseSuccess").isPlaying);
+			Assert.True(TestSupport.Playing(GlobalAudio.Instance, "IAPPurchaseSuccess"));
 			Assert.Equal("Handful of Gems has been added to your account.", PromptText());
 			Assert.Equal(110, U.GetHardCurrency());
 			Assert.Empty(GoogleIAB.OwnedProductIds);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -55,6 +56,17 @@ namespace Game.Tests
 			}
 			return log.ToString();
 		}
+
+		/// <summary>The name of the scene the engine has loaded last.</summary>
+		public static string ActiveScene => SceneManager.GetActiveScene().name;
+
+		/// <summary>Places a copy of the layout at the path in the scene, as the game's code does, and returns its T.</summary>
+		public static T Spawn<T>(string layout) where T : Component =>
+			(UnityEngine.Object.Instantiate(Resources.Load(layout)) as GameObject).GetComponent<T>();
+
+		/// <summary>Whether one of the owner's audio sources is playing the clip.</summary>
+		public static bool Playing(Component owner, string clip) =>
+			owner.GetComponents<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
 
 		/// <summary>Loads a scene and steps the frame in which it is built.</summary>
 		public static void LoadScene(string name)

@@ -29,14 +29,10 @@ namespace Facebook.Unity {
 	public class AccessToken {
 		public string UserId { get; private set; }
 
-		public static AccessToken CurrentAccessToken { get; private set; }
+		public static AccessToken CurrentAccessToken { get; internal set; }
 
 		internal AccessToken(string userId) {
 			UserId = userId;
-		}
-
-		internal static void Set(AccessToken token) {
-			CurrentAccessToken = token;
 		}
 	}
 
@@ -94,13 +90,13 @@ namespace Facebook.Unity {
 
 		/// <summary>Test set-up: logs the user in, with these friends (id to name) who play the game.</summary>
 		internal static void TestLogIn(string userId, string name, IDictionary<string, string> friends) {
-			AccessToken.Set(new AccessToken(userId));
+			AccessToken.CurrentAccessToken = new AccessToken(userId);
 			_name = name;
 			_friends = new Dictionary<string, string>(friends);
 		}
 
 		static void Clear() {
-			AccessToken.Set(null);
+			AccessToken.CurrentAccessToken = null;
 			_name = null;
 			_friends = new Dictionary<string, string>();
 		}

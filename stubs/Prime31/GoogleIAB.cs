@@ -57,7 +57,7 @@ namespace Prime31 {
 			} else if(_nextFailure.HasValue) {
 				response = _nextFailure.Value; message = "Purchase failed";
 			} else if(_nextSignature != null) {
-				GooglePurchase purchase = Own(sku, _nextSignature);
+				GooglePurchase purchase = AddOwnedPurchase(sku, _nextSignature);
 				_nextSignature = null;
 				EngineLoop.Answer(() => {
 					GoogleIABManager.RaisePurchaseCompleteAwaitingVerification(purchase.originalJson, purchase.signature);
@@ -87,11 +87,6 @@ namespace Prime31 {
 			_products = new List<GoogleSkuInfo>(products);
 		}
 
-		/// <summary>Test set-up: a purchase of this product made earlier and never consumed.</summary>
-		internal static void AddOwnedPurchase(string productId, string signature) {
-			Own(productId, signature);
-		}
-
 		/// <summary>Test set-up: the next purchase is paid and awaits verification with this signature.</summary>
 		internal static void SetNextPurchasePaid(string signature) {
 			_nextSignature = signature;
@@ -109,7 +104,8 @@ namespace Prime31 {
 			get { return _owned.Select(p => p.productId); }
 		}
 
-		static GooglePurchase Own(string sku, string signature) {
+		/// <summary>Test set-up (and a paid purchase): a purchase of this product, owned until consumed.</summary>
+		internal static GooglePurchase AddOwnedPurchase(string sku, string signature) {
 			var purchase = new GooglePurchase(sku, JsonConvert.SerializeObject(new Dictionary<string, object> {
 				{ "orderId", "GPA.0000-" + (++_orders) }, { "productId", sku },
 				{ "purchaseTime", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() }, { "purchaseState", 0 },

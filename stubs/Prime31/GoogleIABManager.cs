@@ -18,21 +18,15 @@ namespace Prime31 {
 		public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
 		public static event Action<string> consumePurchaseFailedEvent;
 
-		internal static void RaiseBillingSupported() { if(billingSupportedEvent != null) billingSupportedEvent(); }
-		internal static void RaiseBillingNotSupported(string error) { if(billingNotSupportedEvent != null) billingNotSupportedEvent(error); }
-		internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus) {
-			if(queryInventorySucceededEvent != null) queryInventorySucceededEvent(purchases, skus);
-		}
-		internal static void RaiseQueryInventoryFailed(string error) { if(queryInventoryFailedEvent != null) queryInventoryFailedEvent(error); }
-		internal static void RaisePurchaseCompleteAwaitingVerification(string data, string signature) {
-			if(purchaseCompleteAwaitingVerificationEvent != null) purchaseCompleteAwaitingVerificationEvent(data, signature);
-		}
-		internal static void RaisePurchaseSucceeded(GooglePurchase purchase) { if(purchaseSucceededEvent != null) purchaseSucceededEvent(purchase); }
-		internal static void RaisePurchaseFailed(string error, int response) { if(purchaseFailedEvent != null) purchaseFailedEvent(error, response); }
-		internal static void RaiseConsumePurchaseSucceeded(GooglePurchase purchase) {
-			if(consumePurchaseSucceededEvent != null) consumePurchaseSucceededEvent(purchase);
-		}
-		internal static void RaiseConsumePurchaseFailed(string error) { if(consumePurchaseFailedEvent != null) consumePurchaseFailedEvent(error); }
+		internal static void RaiseBillingSupported() { billingSupportedEvent?.Invoke(); }
+		internal static void RaiseBillingNotSupported(string error) { billingNotSupportedEvent?.Invoke(error); }
+		internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus) { queryInventorySucceededEvent?.Invoke(purchases, skus); }
+		internal static void RaiseQueryInventoryFailed(string error) { queryInventoryFailedEvent?.Invoke(error); }
+		internal static void RaisePurchaseCompleteAwaitingVerification(string data, string signature) { purchaseCompleteAwaitingVerificationEvent?.Invoke(data, signature); }
+		internal static void RaisePurchaseSucceeded(GooglePurchase purchase) { purchaseSucceededEvent?.Invoke(purchase); }
+		internal static void RaisePurchaseFailed(string error, int response) { purchaseFailedEvent?.Invoke(error, response); }
+		internal static void RaiseConsumePurchaseSucceeded(GooglePurchase purchase) { consumePurchaseSucceededEvent?.Invoke(purchase); }
+		internal static void RaiseConsumePurchaseFailed(string error) { consumePurchaseFailedEvent?.Invoke(error); }
 
 		/// <summary>Drops every listener (the engine was reset).</summary>
 		internal static void Clear() {

@@ -4,6 +4,7 @@
 // answer. Answers come back at the end of the frame, as a request's reply would.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Server {
@@ -37,11 +38,7 @@ namespace Server {
 
 		/// <summary>Records a purchase event (name and its values) for analytics.</summary>
 		public static void SendEvent(string name, IDictionary<string, string> payload) {
-			var parts = new List<string>();
-			foreach(var pair in payload) {
-				parts.Add(pair.Key + "=" + pair.Value);
-			}
-			_events.Add(name + "(" + string.Join(", ", parts) + ")");
+			_events.Add(name + "(" + string.Join(", ", payload.Select(p => p.Key + "=" + p.Value)) + ")");
 		}
 
 		/// <summary>Test set-up: the server is reachable and answers every redeem with this HTTP status.</summary>

@@ -13,7 +13,6 @@ namespace UnityEngine {
 			{ ".wav", "AudioClip" }, { ".png", "Texture2D" }, { ".shader", "Shader" }, { ".mat", "Material" }, { ".txt", "TextAsset" }, { ".json", "TextAsset" }
 		};
 		static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
-		static bool _loadedBeside;
 
 		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
@@ -63,7 +62,7 @@ namespace UnityEngine {
 			return null;
 		}
 
-		/// <summary>Finds a type by full or short name in the assemblies built on the engine (loading the game's beside it once).</summary>
+		/// <summary>Finds a type by full or short name in the loaded assemblies built on the engine (the game is loaded by then).</summary>
 		internal static Type FindType(string name) {
 			lock (_types) {
 				if (_types.TryGetValue(name, out var found)) return found;
@@ -73,18 +72,6 @@ namespace UnityEngine {
 					.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
 					.Where(t => t.FullName == name || t.Name == name).ToList();
 				found = matches.FirstOrDefault(t => t.FullName == name) ?? matches.FirstOrDefault();
-				if (found == null && !_loadedBeside) {
-					_loadedBeside = true;
-					foreach (var file in Directory.GetFiles(Path.GetDirectoryName(stubs.Location), "*.dll"))
-						try {
-							var an = AssemblyName.GetAssemblyName(file);
-							if (!AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == an.Name) && !an.Name.StartsWith("System") && !an.Name.StartsWith("Microsoft"))
-								Assembly.Load(an);
-						} catch (BadImageFormatException) {
-							// a native library
-						}
-					return FindType(name);
-				}
 				if (found != null && found.FullName != name && matches.Count > 1) Debug.LogWarning($"Type name {name} is ambiguous; using {found.FullName}");
 				return _types[name] = found;
 			}

@@ -10,7 +10,7 @@ namespace UnityEngine {
 		internal static double _time;
 		public static float deltaTime { get; private set; }
 		public static float time => (float)_time;
-		public static int frameCount { get; private set; }
+		internal static int frameCount { get; private set; }
 		internal static void Advance(float seconds) {
 			frameCount++;
 			deltaTime = seconds;

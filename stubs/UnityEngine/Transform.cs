@@ -11,7 +11,7 @@ namespace UnityEngine {
 		List<Transform> _children = new List<Transform>();
 
 		public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
-		public Quaternion localRotation { get => _localRotation; set => _localRotation = value; }
+		internal Quaternion localRotation => _localRotation;
 		public Vector3 localScale { get => _localScale; set => _localScale = value; }
 
 		public Vector3 position {
