@@ -6,30 +6,30 @@ using UnityEngine;
 /// controller holds it.
 /// </summary>
 public class AndroidBackButton : MonoBehaviour {
-	private Action _onBack;
-	private bool _tutorialControllerActive;
+    private Action _onBack;
+    private bool _tutorialControllerActive;
 
-	public bool IsBackButtonBlocked { get; private set; }
+    public bool IsBackButtonBlocked { get; private set; }
 
-	public void SetBackButton(Action onBack) {
-		_onBack = onBack;
-	}
+    public void SetBackButton(Action onBack) {
+        _onBack = onBack;
+    }
 
-	public Action GetCurrentAndroidBackButton() {
-		return _onBack;
-	}
+    public Action GetCurrentAndroidBackButton() {
+        return _onBack;
+    }
 
-	public void SetBackButtonBlocked(bool blocked) {
-		IsBackButtonBlocked = blocked;
-	}
+    public void SetBackButtonBlocked(bool blocked) {
+        IsBackButtonBlocked = blocked;
+    }
 
-	public void FlagTutorialControllerActive(bool active) {
-		_tutorialControllerActive = active;
-	}
+    public void FlagTutorialControllerActive(bool active) {
+        _tutorialControllerActive = active;
+    }
 
-	private void Update() {
-		if (Input.GetKeyDown(KeyCode.Escape) && !IsBackButtonBlocked && !_tutorialControllerActive && _onBack != null) {
-			_onBack();
-		}
-	}
+    private void Update() {
+        if (Input.GetKeyDown(KeyCode.Escape) && !IsBackButtonBlocked && !_tutorialControllerActive && _onBack != null) {
+            _onBack();
+        }
+    }
 }

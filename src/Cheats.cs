@@ -4,5 +4,5 @@ using Rennelor;
 /// Debug switches for testing the game.
 /// </summary>
 public class Cheats : MonoBehaviourSingleton<Cheats> {
-	public bool DisableTutorial { get; set; }
+    public bool DisableTutorial { get; set; }
 }

@@ -3,7 +3,7 @@
 /// from the web (a URL); either may be null.
 /// </summary>
 public interface IPartner {
-	string GetName();
-	string GetBakedPortrait();
-	string GetWebPortrait();
+    string GetName();
+    string GetBakedPortrait();
+    string GetWebPortrait();
 }

@@ -3,8 +3,8 @@
 /// </summary>
 public class RubScene
 {
-	public enum RubSfxType
-	{
-		Dry
-	}
+    public enum RubSfxType
+    {
+        Dry
+    }
 }

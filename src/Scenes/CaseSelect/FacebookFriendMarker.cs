@@ -2,28 +2,28 @@ using UnityEngine;
 
 namespace Scenes.CaseSelect
 {
-	/// <summary>
-	/// A friend's portrait pinned to a case button; its portrait shows once the web image loads.
-	/// </summary>
-	public class FacebookFriendMarker : MonoBehaviour
-	{
-		[SerializeField] public tk2dUIItem Button;
-		[SerializeField] Renderer Portrait;
+    /// <summary>
+    /// A friend's portrait pinned to a case button; its portrait shows once the web image loads.
+    /// </summary>
+    public class FacebookFriendMarker : MonoBehaviour
+    {
+        [SerializeField] public tk2dUIItem Button;
+        [SerializeField] Renderer Portrait;
 
-		private WWW _portraitRequest;
+        private WWW _portraitRequest;
 
-		public void Init(string webPortraitUrl)
-		{
-			Portrait.gameObject.SetActive(false);
-			_portraitRequest = string.IsNullOrEmpty(webPortraitUrl) ? null : new WWW(webPortraitUrl);
-		}
+        public void Init(string webPortraitUrl)
+        {
+            Portrait.gameObject.SetActive(false);
+            _portraitRequest = string.IsNullOrEmpty(webPortraitUrl) ? null : new WWW(webPortraitUrl);
+        }
 
-		private void Update()
-		{
-			if (_portraitRequest != null && FacebookManager.ShowPictureWhenLoaded(_portraitRequest, Portrait))
-			{
-				_portraitRequest = null;
-			}
-		}
-	}
+        private void Update()
+        {
+            if (_portraitRequest != null && FacebookManager.ShowPictureWhenLoaded(_portraitRequest, Portrait))
+            {
+                _portraitRequest = null;
+            }
+        }
+    }
 }
