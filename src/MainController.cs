@@ -43,6 +43,8 @@ public class MainController : MonoBehaviourSingleton<MainController> {
             CaseManager = new CaseManager();
             Achievements = new Achievements();
             RateAppController = new RateAppController();
+            // Up with the rest, so that a player still signed in has friends before a scene reads them.
+            _ = FacebookManager.Instance;
 
             _userStatUI = (Instantiate(Resources.Load(kUserStatUIPath)) as GameObject).GetComponent<UserStatUI>();
             _userStatUI.name = "UserStatBar";

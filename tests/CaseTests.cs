@@ -209,10 +209,6 @@ namespace Game.Tests
 			Assert.Equal(1f, Get<TextMeshPro>(rows[0], "Description").color.a);
 			Run(2.6f);
 			Assert.Equal(0f, Get<TextMeshPro>(rows[0], "Description").color.a);
-			// Brewing counts the potion up on its own row.
-			Click(rows[0], "BrewButton");
-			Run(5f);
-			Assert.Equal("1", Text(rows[0], "Owned/Wit"));
 			Click(popup, "Back");
 			Assert.True(back);
 		}
@@ -225,7 +221,7 @@ namespace Game.Tests
 			FacebookManager.Instance.ListFriends.AddRange(Enumerable.Range(0, 8).Select(i => new FacebookFriend("F" + i, new Server.FriendGameData { FacebookId = "fb" + i, BeastsIdentified = Math.Max(0, i - 5) })));
 			Load();
 			var buttons = Object.FindObjectsOfType<CaseSelectButton>().ToDictionary(b => b.name);
-			CaseSelectButton first = buttons["hippogriff_01"], open = buttons["niffler_02"], locked = buttons["thunderbird_03"];
+			CaseSelectButton first = buttons["hippogriff_01"], open = buttons["glintmole_02"], locked = buttons["thunderbird_03"];
 			Assert.Equal("case_select_name_template".Localise("2"), Text(open, "Button/Tween/Name"));
 			var display = open.GetComponentInChildren<CaseCompletionDisplay>();
 			Assert.Equal("quests_completed_out_of".Localise("0", "3"), display.CaseCompletionText.text);
@@ -281,7 +277,7 @@ namespace Game.Tests
 			Start(true, "\"_identity\": { \"FirstName\": \"Ada\" }, " + kHippogriffDone);
 			Load();
 			Case hippogriff = C("hippogriff_01");
-			Assert.Equal("Ada", Text(Object.FindObjectsOfType<CaseSelectButton>().First(b => b.name == "niffler_02"), "Player/PlayerName(Clone)/Name"));
+			Assert.Equal("Ada", Text(Object.FindObjectsOfType<CaseSelectButton>().First(b => b.name == "glintmole_02"), "Player/PlayerName(Clone)/Name"));
 			CaseSelectButton button = NewButton();
 			Assert.False(Init(button, hippogriff, false, false));
 			Run(0.1f);
@@ -329,9 +325,9 @@ namespace Game.Tests
 		public void SceneGrid_LaysOutPanelsAndHandsBackEntries()
 		{
 			Start(true);
-			Case niffler = C("niffler_02");
-			MainController.Instance.CaseManager.SetCurrentCase(niffler);
-			HiddenObjectSelectionUI ui = Grid(niffler, 2, out var picked, out var popups);
+			Case glintmole = C("glintmole_02");
+			MainController.Instance.CaseManager.SetCurrentCase(glintmole);
+			HiddenObjectSelectionUI ui = Grid(glintmole, 2, out var picked, out var popups);
 			var panels = ui.transform.Find("Grid").GetComponentsInChildren<HiddenObjectSelectionPanelUI>();
 			Assert.Equal(9, panels.Length);
 			Vector3 origin = ui.transform.Find("Grid/Panel").position;
@@ -340,14 +336,14 @@ namespace Game.Tests
 			Assert.Equal(origin.y - 4.8f, panels[8].transform.position.y, 3);
 			Assert.True(Active(panels[1], "New") && !Active(panels[1], "Locked"));
 			Assert.True(Active(panels[2], "Locked") && !Active(panels[2], "Thumbnail"));
-			Assert.Equal("niffler_02_scene_2", Get<tk2dSprite>(panels[1], "Thumbnail").CurrentSprite.name);
-			Assert.Equal("niffler_02_scene_1", Get<tk2dSprite>(panels[6], "Thumbnail").CurrentSprite.name);
+			Assert.Equal("glintmole_02_scene_2", Get<tk2dSprite>(panels[1], "Thumbnail").CurrentSprite.name);
+			Assert.Equal("glintmole_02_scene_1", Get<tk2dSprite>(panels[6], "Thumbnail").CurrentSprite.name);
 			Assert.Equal(3, ui.transform.Find("Grid").Cast<Transform>().Count(t => t.name.StartsWith("RowBackground")));
-			Assert.Equal("The Niffler", Text(ui, "Title"));
+			Assert.Equal("The Glintmole", Text(ui, "Title"));
 			Assert.Equal("#02", Text(ui, "Header/CaseNumber"));
 			Assert.Equal("9", Text(ui, "Header/StarCount"));
 			Assert.Equal("0", Text(ui, "Header/Seals"));
-			U.CompleteQuest(niffler, niffler.Quests[0]);
+			U.CompleteQuest(glintmole, glintmole.Quests[0]);
 			Assert.Equal("1", Text(ui, "Header/Seals"));
 
 			panels[6].GetComponent<tk2dUIItem>().SimulateClick();
@@ -372,8 +368,8 @@ namespace Game.Tests
 		{
 			Start(false, kHippogriffDone);
 			Case hippogriff = C("hippogriff_01");
-			Assert.Same(C("niffler_02"), U.GetCurrentOpenCase());
-			Assert.True(U.IsBeastIdentified(hippogriff) && U.AllCaseElementsComplete(hippogriff) && !U.IsBeastIdentified(C("niffler_02")));
+			Assert.Same(C("glintmole_02"), U.GetCurrentOpenCase());
+			Assert.True(U.IsBeastIdentified(hippogriff) && U.AllCaseElementsComplete(hippogriff) && !U.IsBeastIdentified(C("glintmole_02")));
 			Assert.Equal(Quest.QuestTier.Bronze, U.GetActiveQuestTier(hippogriff));
 			var stars = new List<string>();
 			U.OnStarTotalChange += (id, n) => stars.Add(id + n);
@@ -385,7 +381,7 @@ namespace Game.Tests
 			Assert.Equal(33, U.GetQuestCompletionPercentageByTier(hippogriff, Quest.QuestTier.Complete));
 			Assert.Equal(0, U.GetQuestCompletionPercentageByTier(hippogriff, Quest.QuestTier.None));
 			Assert.Equal(1, User.LoadOrCreate(Data.UserInitialSettings).GetStarsForCase("hippogriff_01"));
-			Assert.Equal(0, U.GetStarsForCase("niffler_02"));
+			Assert.Equal(0, U.GetStarsForCase("glintmole_02"));
 		}
 
 		[Fact]

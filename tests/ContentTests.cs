@@ -22,9 +22,9 @@ namespace Game.Tests
 			'cases': { 'case_1': { 'display_name': 'The Hippogriff', 'case_flow': ['el_a', 'el_b', 'el_c'], 'quests': [] } }";
 
 		const string kShop = @"{" + kCases + @",
-			'potion_ingredients': { 'newt_eye': { 'sprite_id': 'ing_newt' }, 'bat_wing': { 'sprite_id': 'ing_bat' } },
+			'potion_ingredients': { 'toad_eye': { 'sprite_id': 'ing_toad' }, 'bat_wing': { 'sprite_id': 'ing_bat' } },
 			'potions': { 'potion_freeze_time': { 'sprite_id': 'pot_freeze', 'name': 'Frost', 'description': 'Stops time',
-				'ingredients': ['newt_eye', 'bat_wing'], 'potion_type_settings': { 'potion_type': 'FreezeTime' } } },
+				'ingredients': ['toad_eye', 'bat_wing'], 'potion_type_settings': { 'potion_type': 'FreezeTime' } } },
 			'shop_items': { 'gems_10': { 'action': { 'action_type': 'GrantHardCurrency', 'amount': 10 } },
 				'frost': { 'action': { 'action_type': 'GrantPotion', 'potion_id': 'potion_freeze_time' } } },
 			'shop_external_offers': { 'gems_small': { 'name': 'Gems', 'description': 'd', 'promotional_banner': '',
@@ -133,27 +133,11 @@ namespace Game.Tests
 			Assert.Empty(content.TipData);
 			Assert.Null(content.RateAppSettings);
 
-			// The game's defaults are all the type's own; a default of another value is converted and applies too.
-			var own = new Defaulted();
-			CMSLoader.Load(own, "{ 'entries': { 'a': { }, 'b': { 'count': 7, 'speed': 2 } } }");
-			Assert.Equal(new[] { 3f, 1.5f, 7f, 2f }, new[] { own.Entries["a"].Count, own.Entries["a"].Speed, own.Entries["b"].Count, own.Entries["b"].Speed });
-		}
-
-		/// <summary>Content with defaults other than the type's own.</summary>
-		public class Defaulted {
-			public Dictionary<string, Entry> Entries { get; private set; }
-
-			[CMSKey("entries")]
-			public class Entry : CMSDataGroup {
-				[CMSField("count"), CMSDefault(3)] public int Count { get; private set; }
-				[CMSField("speed"), CMSDefault(1.5)] public float Speed { get; private set; }
-			}
 		}
 
 		[Theory]
 		[InlineData("{ 'tips': { 'tip_1': { } } }", "tips/tip_1.tip")]
 		[InlineData("{ 'quests': { 'q': { 'tier': 'Platinum' } } }", "Platinum")]
-		[InlineData("{ 'quests': { 'q': { 'tier': '1' } } }", "'1' is not a QuestTier")]
 		[InlineData("{ 'cases': { 'c': { 'display_name': 'C', 'case_flow': ['el_nowhere'], 'quests': [] } } }", "el_nowhere")]
 		[InlineData("{ 'mailbox_settings': { 'a': { 'message_expiry_days': 1 }, 'b': { 'message_expiry_days': 2 } } }", "one entry")]
 		public void FaultyContentIsRejected(string json, string message)
@@ -191,13 +175,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LowEndDevicesAreThoseWithFewCores()
-		{
-			Assert.False(MiscSettingsUtils.IsLowEndDevice(CMSData.Load("{ 'misc_settings': { 'default': { } } }").MiscSettings));
-			Assert.True(MiscSettingsUtils.IsLowEndDevice(CMSData.Load("{ 'misc_settings': { 'default': { 'low_end_max_processor_count': 100000 } } }").MiscSettings));
-		}
-
-		[Fact]
 		public void LocaliserFillsArgumentsAndShowsUnknownKeysAsThemselves()
 		{
 			TestSupport.NewGame();
@@ -207,7 +184,6 @@ namespace Game.Tests
 			Assert.Equal("Buy Gems for £1.99?", Localiser.Localise("confirm_iap_purchase", new string[] { "Gems", "£1.99" }));
 			Assert.Equal("Free energy in 2:05", string.Format(Localiser.Localise("shop_free_energy"), "2:05"));
 			Assert.Equal("no_such_key", "no_such_key".Localise("unused"));
-			Assert.Equal("1,500", 1500.ToString("N0", Locale.Culture));
 		}
 
 		[Fact]

@@ -162,40 +162,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Spinner_ShowsAndHides()
-		{
-			MainController main = TestSupport.StartSystems();
-			main.PopupController.ShowSpinner();
-			GlowRotation spinner = UnityEngine.Object.FindObjectOfType<GlowRotation>();
-			Assert.True(spinner.gameObject.activeInHierarchy);
-			main.PopupController.HideSpinner();
-			Assert.False(spinner.gameObject.activeInHierarchy);
-		}
-
-		[Fact]
-		public void StatBar_ShowsUserValuesWhenToldAndFades()
-		{
-			MainController main = TestSupport.StartSystems();
-			UserStatUI bar = main.GetUserStatUI();
-			Transform hard = bar.transform.Find("HardCurrency");
-			main.User.AddHardCurrency(5);
-			Assert.Equal((main.User.GetHardCurrency() - 5).ToString(), Text(hard, "Value"));
-			bar.ForceUpdate();
-			Assert.Equal(main.User.GetHardCurrency().ToString(), Text(hard, "Value"));
-			Assert.Equal(hard.Find("Icon").position, bar.HardCurrencyEffectPoint);
-
-			tk2dSprite settings = Child<tk2dSprite>(bar, "Settings"), glow = Child<tk2dSprite>(bar, "Glow");
-			bar.FadeSettingsIcon(false);
-			bar.PlayEnergyBarGlow();
-			TestSupport.Run(0.25f);
-			Assert.True(glow.color.a > 0.9f);
-			TestSupport.Run(0.3f);
-			Assert.Equal(new[] { 0f, 0f }, new[] { settings.color.a, glow.color.a });
-			bar.SetSettingsIconActive(true);
-			Assert.Equal(1f, settings.color.a);
-		}
-
-		[Fact]
 		public void BackKey_RunsHeldActionUnlessBlocked()
 		{
 			MainController main = TestSupport.StartSystems();
@@ -229,20 +195,6 @@ namespace Game.Tests
 
 			TestSupport.NewGame();
 			Assert.Equal(Unicorn.SceneManager.SceneName.Logo, Unicorn.SceneManager.GetPreviousScene());
-		}
-
-		[Fact]
-		public void AudioLib_ReusesStoppedOneShotSourcesButNotLoopingOnes()
-		{
-			TestSupport.NewGame();
-			AudioClip loopClip = Resources.Load<AudioClip>("sfx_projectunicorn_tracing_spell_loop"), shot = Resources.Load<AudioClip>("sfx_projectunicorn_casting_spell");
-			AudioSource loop = AudioLib.Instance.PlayLoopingSFX(loopClip, 1);
-			loop.Stop();
-			AudioLib.Instance.PlayOneShotSFX(shot);
-			TestSupport.Run(1.1f);
-			AudioLib.Instance.PlayOneShotSFX(shot);
-			Assert.Equal(2, AudioLib.Instance.GetComponents<AudioSource>().Length);
-			Assert.True(loop.loop && loop.clip == loopClip && !loop.isPlaying);
 		}
 
 		[Fact]

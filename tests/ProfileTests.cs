@@ -57,26 +57,28 @@ namespace Game.Tests
 		static float LineCutoff() => UnityEngine.Object.FindObjectOfType<SpellLine>().GetComponent<Renderer>().material.GetFloat("_Cutoff");
 
 		/// <summary>Starts the game with this saved user; setUp runs just before.</summary>
-		static void Start(object user, Action setUp = null) => TestSupport.StartSystems(JsonConvert.SerializeObject(user), setUp);
+		static void Start(object user, Action setUp = null)
+		{
+			TestSupport.StartSystems(JsonConvert.SerializeObject(user), setUp);
+			TestSupport.Run(0.2f);
+		}
 
 		static object Message(string template, string sender, double daysOld, int energy = 0) => new {
 			Id = Guid.NewGuid().ToString(), TemplateId = template, SenderUserId = sender, Timestamp = DateTime.UtcNow.AddDays(-daysOld),
 			Gift = energy > 0 ? new { Type = "ENERGY", Amount = energy } : null
 		};
 
-		static FriendGameData Newt() => new FriendGameData {
-			UserId = "u_newt", FacebookId = "fb_newt", Level = 12, BeastsIdentified = 2, TotalSceneObjectsFound = 4321,
+		static FriendGameData Oren() => new FriendGameData {
+			UserId = "u_oren", FacebookId = "fb_oren", Level = 12, BeastsIdentified = 2, TotalSceneObjectsFound = 4321,
 			SceneScores = { { "hippogriff_01_scene_1", 50000 }, { "hippogriff_01_bonus_1", 61000 } },
-			BeastQuestsCompleted = new List<string> { "hippogriff_01_quest_bronze", "niffler_02_quest_bronze", "hippogriff_01_quest_gold", "no_such_quest" }
+			BeastQuestsCompleted = new List<string> { "hippogriff_01_quest_bronze", "glintmole_02_quest_bronze", "hippogriff_01_quest_gold", "no_such_quest" }
 		};
 
-		/// <summary>Signs in with Newt and Tina as friends who play, and lets the game fetch them.</summary>
+		/// <summary>Signs in with Oren and Ilsa as friends who play, and lets the game fetch them.</summary>
 		static void SignInWithFriends(params FriendGameData[] more)
 		{
-			FB.TestLogIn("fb_me", "Me", new Dictionary<string, string> { { "fb_newt", "Newt Scamander" }, { "fb_tina", "Tina Goldstein" }, { "fb_jacob", "Jacob Kowalski" } });
-			FriendsService.SetFriendsData(new[] { Newt() }.Concat(more).ToArray());
-			Assert.NotNull(FacebookManager.Instance);
-			TestSupport.Run(0.2f);
+			FB.TestLogIn("fb_me", "Me", new Dictionary<string, string> { { "fb_oren", "Oren Pellwick" }, { "fb_ilsa", "Ilsa Venmore" }, { "fb_teo", "Teo Marsh" } });
+			FriendsService.SetFriendsData(new[] { Oren() }.Concat(more).ToArray());
 		}
 
 		static void ClickRow(int row, string button)
@@ -188,10 +190,10 @@ namespace Game.Tests
 		}
 
 		static object OwnUser(params object[] messages) => new {
-			_identity = new { FirstName = "Luna", LastName = "Lovegood", IdentityType = "Witch" },
+			_identity = new { FirstName = "Mira", LastName = "Halloway", IdentityType = "Witch" },
 			_level = 7, _energy = 96, _totalSceneObjectsFound = 12345,
 			_highScores = new Dictionary<string, Dictionary<string, int>> { { "hippogriff_01", new Dictionary<string, int> { { "hippogriff_01_bonus_1", 28000 }, { "hippogriff_01_scene_2", 48200 }, { "hippogriff_01_scene_1", 30000 } } } },
-			_completedQuests = new Dictionary<string, string[]> { { "hippogriff_01", new[] { "hippogriff_01_quest_bronze", "hippogriff_01_quest_silver" } }, { "niffler_02", new[] { "niffler_02_quest_bronze" } } },
+			_completedQuests = new Dictionary<string, string[]> { { "hippogriff_01", new[] { "hippogriff_01_quest_bronze", "hippogriff_01_quest_silver" } }, { "glintmole_02", new[] { "glintmole_02_quest_bronze" } } },
 			_completedCaseElements = new Dictionary<string, string[]> { { "hippogriff_01", new[] { "hippogriff_01_scene_1", "hippogriff_01_scene_2", "hippogriff_01_identify" } } },
 			_mailboxMessages = messages
 		};
@@ -203,7 +205,7 @@ namespace Game.Tests
 			SessionState.Instance.WasProfileSetupFromProfileButton = true;
 			TestSupport.LoadScene("ProfileDisplay");
 
-			ShowsStats("Luna Lovegood", 7, 1, 12345, 48200, "The Hayloft", "2", "1", "0");
+			ShowsStats("Mira Halloway", 7, 1, 12345, 48200, "The Hayloft", "2", "1", "0");
 			// The stranger's gift and the 8-day-old message expire; the daily bonus is not counted.
 			Assert.Equal("1", Text("MailButton/Count/Text"));
 			Assert.Equal(2, MainController.Instance.User.GetMailboxMessages().Count);
@@ -240,11 +242,11 @@ namespace Game.Tests
 		public void FriendProfileShowsTheFriendsStatsWithMailAndTrophiesDisabled()
 		{
 			Start(OwnUser());
-			SessionState.Instance.FacebookFriendForProfile = new FacebookFriend("Newt Scamander", Newt());
+			SessionState.Instance.FacebookFriendForProfile = new FacebookFriend("Oren Pellwick", Oren());
 			TestSupport.LoadScene("ProfileDisplay");
 
-			ShowsStats("Newt Scamander", 12, 2, 4321, 61000, "The Stable Yard", "2", "0", "1");
-			Assert.Equal("Newt Scamander", Text("Facebook/Name"));
+			ShowsStats("Oren Pellwick", 12, 2, 4321, 61000, "The Stable Yard", "2", "0", "1");
+			Assert.Equal("Oren Pellwick", Text("Facebook/Name"));
 			foreach (string button in new[] { "MailButton", "TrophyButton" }) {
 				Assert.False(Find<tk2dUIItem>(button).enabled);
 				Assert.False(Find<tk2dUIItem>(button).GetComponent<BoxCollider>().enabled);
@@ -256,7 +258,7 @@ namespace Game.Tests
 			Assert.Equal("CaseHub", TestSupport.ActiveScene);
 			Unicorn.SceneManager.LoadScene(Unicorn.SceneManager.SceneName.ProfileDisplay);
 			TestSupport.Run(TestSupport.kFrame);
-			Assert.Equal("Luna Lovegood", Text("PlayerName"));
+			Assert.Equal("Mira Halloway", Text("PlayerName"));
 		}
 		#endregion
 
@@ -264,7 +266,7 @@ namespace Game.Tests
 		[Fact]
 		public void MailboxListsAcceptsAndDeclinesMessages()
 		{
-			Start(OwnUser(Message("admin_message", null, 1, 5), Message("friend_request", "u_newt", 2, 3), Message("energy_gift", "u_newt", 1, 1)), () => SignInWithFriends());
+			Start(OwnUser(Message("admin_message", null, 1, 5), Message("friend_request", "u_oren", 2, 3), Message("energy_gift", "u_oren", 1, 1)), () => SignInWithFriends());
 			SessionState.Instance.WasProfileSetupFromProfileButton = true;
 			TestSupport.LoadScene("ProfileDisplay");
 			Assert.Equal("3", Text("MailButton/Count/Text"));
@@ -274,14 +276,14 @@ namespace Game.Tests
 			Assert.NotNull(Find<MailboxUI>(""));
 			Func<string[]> names = () => UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Where(t => t.gameObject.activeInHierarchy && PathOf(t.transform).Contains("Rows/"))
 				.OrderByDescending(t => t.transform.position.y).Select(t => t.text).Where(t => t.Length > 0 && t != "Accept" && t != "Decline").ToArray();
-			Assert.Equal(new[] { "The Ministry", "Newt Scamander", "Newt Scamander" }, names());
+			Assert.Equal(new[] { "The Ministry", "Oren Pellwick", "Oren Pellwick" }, names());
 			Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Count(b => b.gameObject.activeInHierarchy && b.name == "Accept"));
 
 			// The system message's 5 energy is capped at 99, after which the friend's energy request cannot be accepted.
 			ClickRow(0, "Accept");
 			TestSupport.Run(TestSupport.kFrame);
 			Assert.Equal(99, MainController.Instance.User.CurrentEnergy);
-			Assert.Equal(new[] { "Newt Scamander", "Newt Scamander" }, names());
+			Assert.Equal(new[] { "Oren Pellwick", "Oren Pellwick" }, names());
 			Assert.Equal(1, UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Count(b => b.gameObject.activeInHierarchy && b.name == "Accept"));
 			Assert.Equal("2", Text("MailButton/Count/Text"));
 
@@ -302,7 +304,7 @@ namespace Game.Tests
 		public void ExpiryDeclinesOldMessagesStrangersAndAllButTheNewestGiftPerSender()
 		{
 			Start(OwnUser(Message("admin_message", null, 7.9), Message("admin_message", null, 8.1), Message("invitation", "u_stranger", 1),
-				Message("admin_message", "u_stranger", 1), Message("energy_gift", "u_newt", 3), Message("energy_gift", "u_newt", 1), Message("energy_gift", "u_newt", 2)),
+				Message("admin_message", "u_stranger", 1), Message("energy_gift", "u_oren", 3), Message("energy_gift", "u_oren", 1), Message("energy_gift", "u_oren", 2)),
 				() => SignInWithFriends());
 			var messages = MainController.Instance.User.GetMailboxMessages();
 			var kept = new[] { messages[0], messages[3], messages[5] };
@@ -321,15 +323,15 @@ namespace Game.Tests
 		[Fact]
 		public void LeaderboardRanksThePlayerAmongFriendsAndOpensAFriendsProfile()
 		{
-			Start(OwnUser(), () => SignInWithFriends(new FriendGameData { UserId = "u_tina", FacebookId = "fb_tina", SceneScores = { { "hippogriff_01_scene_1", 20000 } } },
-				new FriendGameData { UserId = "u_jacob", FacebookId = "fb_jacob", SceneScores = { { "hippogriff_01_scene_1", 10000 } } }));
+			Start(OwnUser(), () => SignInWithFriends(new FriendGameData { UserId = "u_ilsa", FacebookId = "fb_ilsa", SceneScores = { { "hippogriff_01_scene_1", 20000 } } },
+				new FriendGameData { UserId = "u_teo", FacebookId = "fb_teo", SceneScores = { { "hippogriff_01_scene_1", 10000 } } }));
 			var cms = MainController.Instance.CMSData;
 			var board = NewLeaderboard();
 			TestSupport.Run(TestSupport.kFrame);
 
 			// 25,000 this round is below the stored best of 30,000, which is shown; friends show their score for this scene.
 			board.SetLeaderboards(cms.CasesData["hippogriff_01"], cms.HiddenObjectSceneDefinitionsData["hippogriff_01_scene_1"], null, 25000);
-			Assert.Equal(new[] { "Newt Scamander", "Luna Lovegood", "Tina Goldstein", "Jacob Kowalski", "" }, Rows("Name"));
+			Assert.Equal(new[] { "Oren Pellwick", "Mira Halloway", "Ilsa Venmore", "Teo Marsh", "" }, Rows("Name"));
 			Assert.Equal(new[] { N(50000), N(30000), N(20000), N(10000), "" }, Rows("Score"));
 			Assert.Equal(N(30000), Text("PlayerPlace/Row(Clone)/Score"));
 			Assert.NotNull(Find<tk2dSprite>("PlayerPlace/Row(Clone)/Silver"));
@@ -346,7 +348,7 @@ namespace Game.Tests
 			Click("P2/Row(Clone)");
 			TestSupport.Run(TestSupport.kFrame);
 			Assert.Equal("ProfileDisplay", TestSupport.ActiveScene);
-			Assert.Equal("Newt Scamander", Text("PlayerName"));
+			Assert.Equal("Oren Pellwick", Text("PlayerName"));
 		}
 
 		[Fact]
@@ -357,7 +359,7 @@ namespace Game.Tests
 			var board = NewLeaderboard();
 			TestSupport.Run(TestSupport.kFrame);
 			board.SetLeaderboards(cms.CasesData["hippogriff_01"], cms.HiddenObjectSceneDefinitionsData["hippogriff_01_scene_1"], null, 100);
-			Assert.Equal("Newt Scamander", Text("P1/Row(Clone)/Name"));
+			Assert.Equal("Oren Pellwick", Text("P1/Row(Clone)/Name"));
 			Assert.False(Find<tk2dUIItem>("P1/Row(Clone)").enabled);
 		}
 

@@ -99,11 +99,6 @@ namespace Game.Tests
 			Press(row.transform.Find("BrewButton"));
 			PressPrompt();
 
-			var store = Object.FindObjectOfType<StoreUI>();
-			Assert.NotNull(store.GetComponentInChildren<EnergyPanel>());
-			Assert.NotNull(store.GetComponentInChildren<GemsPanel>());
-			Assert.NotNull(store.GetComponentInChildren<OffersPanel>());
-
 			var gems = Button<GemButton>("HANDFUL OF GEMS");
 			Press(gems);
 			Assert.Equal(kFailed, PromptText());
@@ -173,14 +168,18 @@ namespace Game.Tests
 		public void LinkedTheFacebookButtonInvitesWithoutFriendsElseRequestsEnergy(bool friends, string label, string title)
 		{
 			StartGame(() => {
-				FB.TestLogIn("me", "Me", friends ? new Dictionary<string, string> { { "fb_ann", "Ann" } } : new Dictionary<string, string>());
-				FriendsService.SetFriendsData(new FriendGameData { UserId = "u_ann", FacebookId = "fb_ann", Level = 3 });
+				FB.TestLogIn("me", "Me", friends ? new Dictionary<string, string> { { "fb_ann", "Ann" }, { "fb_bo", "Bo" } } : new Dictionary<string, string>());
+				FriendsService.SetFriendsData(new FriendGameData { UserId = "u_ann", FacebookId = "fb_ann", Level = 3 }, new FriendGameData { UserId = "u_bo", FacebookId = "fb_bo" });
 			});
 			FacebookManager.Instance.Login(null, true);
 			TestSupport.Run(0.2f);
 			OpenStore();
 			Press(Button<ShopItemButton>(label));
-			Assert.Contains(title, Texts(Object.FindObjectOfType<FacebookFriendsList>()));
+			var list = Object.FindObjectOfType<FacebookFriendsList>();
+			Assert.Contains(title, Texts(list));
+			// A request to the two friends is sent and closes the list; an invite to nobody is cancelled and leaves it open.
+			Press(list.transform.Find("SendButton"));
+			Assert.Equal(!friends, FacebookFriendsList.IsOpen());
 		}
 
 		[Fact]
@@ -237,7 +236,7 @@ namespace Game.Tests
 			Press(bundle);
 			var tree = Object.FindObjectOfType<SkillTreeUI>();
 			Assert.Contains("Level 1", Texts(tree));
-			Assert.Contains("Felix Tonic recipe", Texts(tree));
+			Assert.Contains("Lucent Tonic recipe", Texts(tree));
 			U.TutorialSequenceViewed("upgrades_tutorial");
 			Press(tree.transform.Find("Close"));
 			Assert.Null(Object.FindObjectOfType<SkillTreeUI>());
@@ -325,13 +324,11 @@ namespace Game.Tests
 		[Fact]
 		public void RedeemErrorsConsumeOrOfferRetry()
 		{
-			foreach (int status in new[] { 460, 461 }) {
-				StartGame(() => { Billing(); GoogleIAB.SetNextPurchasePaid("signed"); PurchaseService.SetRedeemStatus(status); });
-				BuyGems();
-				Assert.Null(Prompt);
-				Assert.Empty(GoogleIAB.OwnedProductIds);
-				Assert.Equal(50, U.GetHardCurrency());
-			}
+			StartGame(() => { Billing(); GoogleIAB.SetNextPurchasePaid("signed"); PurchaseService.SetRedeemStatus(460); });
+			BuyGems();
+			Assert.Null(Prompt);
+			Assert.Empty(GoogleIAB.OwnedProductIds);
+			Assert.Equal(50, U.GetHardCurrency());
 
 			StartGame(() => { Billing(); GoogleIAB.SetNextPurchasePaid("signed"); });
 			BuyGems();

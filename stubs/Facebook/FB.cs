@@ -1,7 +1,8 @@
 // Stands in for the Facebook SDK for Unity (Facebook.Unity): sign-in, the Graph API query of the signed-in
 // user (id, name, friends who play the game) and app requests (invites, energy requests). Nobody is logged
 // in, and a login or an app request answers cancelled. Only a test's own (internal) call logs in, with a
-// user id, a name and friends. Answers come back at the end of the frame, as the SDK's callbacks do.
+// user id, a name and friends; then an app request to recipients is sent. Answers come back at the end of
+// the frame, as the SDK's callbacks do.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -82,9 +83,9 @@ namespace Facebook.Unity {
 			EngineLoop.Answer(() => callback?.Invoke(result));
 		}
 
-		/// <summary>The request dialog; here the user always closes it.</summary>
+		/// <summary>The request dialog: sent when logged in and given recipients, else the user closes it.</summary>
 		public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback) {
-			var result = new Result { Cancelled = true };
+			var result = new Result { Cancelled = !IsLoggedIn || to == null || !to.Any() };
 			EngineLoop.Answer(() => callback?.Invoke(result));
 		}
 

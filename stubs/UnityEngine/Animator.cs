@@ -18,16 +18,16 @@ namespace UnityEngine {
 		}
 
 		public void SetBool(int id, bool value) => _bools[id] = value;
-		public bool GetBool(int id) => _bools.TryGetValue(id, out var v) && v;
+		internal bool GetBool(int id) => _bools.TryGetValue(id, out var v) && v;
 
 		/// <summary>layer -1 means the base layer, as in Unity; with no animation to run, the point in the state does not matter.</summary>
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0) => _layers[layer < 0 ? 0 : layer] = stateNameHash;
 
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { shortNameHash = _layers.TryGetValue(layerIndex, out var s) ? s : 0 };
+		internal AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { shortNameHash = _layers.TryGetValue(layerIndex, out var s) ? s : 0 };
 	}
 
 	/// <summary>The state a layer is in (the one last played on it).</summary>
-	public struct AnimatorStateInfo {
+	internal struct AnimatorStateInfo {
 		public int shortNameHash { get; internal set; }
 	}
 }

@@ -63,7 +63,9 @@ namespace UnityEngine {
 		}
 
 		public static void Reset() {
-			foreach (var go in Objects.ToArray()) if (go.transform.parent == null) go.DestroyNow();
+			// The scene's objects go first, then those kept across scenes that they may still reach.
+			foreach (var kept in new[] { false, true })
+				foreach (var go in Objects.ToArray()) if (go.transform.parent == null && go._keepOnLoad == kept) go.DestroyNow();
 			foreach (var go in Objects) {
 				// made by OnDestroy handlers during the teardown
 				foreach (var c in go._components) c._destroyed = true;

@@ -68,7 +68,7 @@ namespace UnityEngine {
 	/// <summary>Vertices, triangles and uvs; setting the vertices recalculates the bounds.</summary>
 	public class Mesh : Object {
 		public Vector3[] vertices { set { vertexCount = value.Length; bounds = Renderer.Around(value); } }
-		public int vertexCount { get; private set; }
+		internal int vertexCount { get; private set; }
 		public int[] triangles { get; set; }
 		public Vector2[] uv { get; set; }
 		public Bounds bounds { get; private set; }
@@ -103,7 +103,7 @@ namespace UnityEngine {
 		public Color GetColor(string name) => Get<Color>(name);
 		public void SetVector(string name, Vector4 value) => _values = _values.SetItem(name, value);
 		public void SetMatrix(string name, Matrix4x4 value) => _values = _values.SetItem(name, value);
-		public Matrix4x4 GetMatrix(string name) => Get<Matrix4x4>(name);
+		internal Matrix4x4 GetMatrix(string name) => Get<Matrix4x4>(name);
 		public void SetTexture(string name, Texture value) => _values = _values.SetItem(name, value);
 		public Texture GetTexture(string name) => Get<Texture>(name);
 
@@ -133,6 +133,6 @@ namespace UnityEngine {
 		public void Stop() => isPlaying = false;
 		public void Clear() => _hasParticles = false;
 		/// <summary>Whether particles are out, or more are coming.</summary>
-		public bool IsAlive() => isPlaying || _hasParticles;
+		internal bool IsAlive() => isPlaying || _hasParticles;
 	}
 }

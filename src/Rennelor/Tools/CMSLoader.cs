@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Reflection;
 using Newtonsoft.Json.Linq;
 
@@ -77,7 +76,7 @@ namespace Rennelor.Tools
 					} else {
 						CMSDefaultAttribute fallback = member.GetCustomAttribute<CMSDefaultAttribute>();
 						if (fallback == null) throw new FormatException("CMS " + at + ": missing, and it has no default");
-						value = ConvertDefault(fallback.Value, memberType);
+						value = fallback.Value ?? (memberType.IsValueType ? Activator.CreateInstance(memberType) : null);
 					}
 
 					if (member is FieldInfo) {
@@ -138,12 +137,6 @@ namespace Rennelor.Tools
 				if (group.Value.TryGetValue(id, out entry)) return entry;
 			}
 			throw new FormatException("CMS " + at + ": " + (groupFound ? "no " + type.Name + " '" + id + "'" : "no content group holds " + type.Name));
-		}
-
-		static object ConvertDefault(object value, Type type) {
-			if (value == null) return type.IsValueType ? Activator.CreateInstance(type) : null;
-			if (type.IsInstanceOfType(value)) return value;
-			return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 		}
 	}
 }
