@@ -64,6 +64,17 @@ namespace Game.Tests
 			TestSupport.Run(0.1f);
 		}
 
+		/// <summary>Taps the middle of the button on the screen as a finger does: down, a frame, up.</summary>
+		static void Tap(Component button)
+		{
+			Vector3 middle = button.GetComponent<Collider>().bounds.center;
+			var px = new Vector2(middle.x * Camera.kPixelsPerUnit + Screen.width / 2f, middle.y * Camera.kPixelsPerUnit + Screen.height / 2f);
+			EngineLoop.TouchDown(px);
+			TestSupport.Run(TestSupport.kFrame);
+			EngineLoop.TouchUp(px);
+			TestSupport.Run(0.1f);
+		}
+
 		static PopupUI Prompt { get { return Object.FindObjectOfType<PopupUI>(); } }
 
 		static string PromptText(string label = "Text")
@@ -190,7 +201,7 @@ namespace Game.Tests
 			U.AddEnergy(-20);
 			int clicked = 0, confirmed = 0, back = 0;
 			OpenStore(true, () => clicked++, () => confirmed++, () => back++);
-			Press(Button<ShopItemButton>("ENERGY BOOST"));
+			Tap(Button<ShopItemButton>("ENERGY BOOST"));
 			Assert.Equal(1, clicked);
 			Assert.Equal("Free", PromptText("Confirm/Label"));
 			PressPrompt();
@@ -231,6 +242,8 @@ namespace Game.Tests
 			var bundle = Button<PotionButton>("BUNDLE");
 			Assert.Equal(3, Object.FindObjectsOfType<PotionButton>().Length);
 			Assert.Contains("Gems", Texts(Object.FindObjectOfType<OffersPanel>().GetComponentInChildren<GemButton>()));
+			Assert.Equal(new[] { "potion_bundle", "bundle_sc_energy_ingredients", "bundle_energy_potions" },
+				Object.FindObjectsOfType<PotionButton>().Select(b => b.transform.Find("Icon").GetComponent<tk2dSprite>().CurrentSprite.name));
 			Assert.Equal(PotionButton.State.readyToUnlock, bundle.CurrentState);
 
 			Press(bundle);

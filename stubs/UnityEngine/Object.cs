@@ -66,8 +66,8 @@ namespace UnityEngine {
 			root.name = srcGo.name + "(Clone)";
 			foreach (var pair in map.ToArray())
 				if (pair.Key is Component sc && !(sc is Transform)) CopyFields(sc, pair.Value, map);
-			// As in Unity, the copy leaves the original's parent and keeps its local placement unless one is given.
-			if (pos.HasValue) root.transform.SetLocal(pos.Value, rot.Value, root.transform.localScale);
+			// As in Unity, the copy has no parent and stands where the original stands in the world, unless a placement is given.
+			root.transform.SetLocal(pos ?? srcGo.transform.position, rot ?? srcGo.transform.rotation, root.transform.localScale);
 			root.EnterScene();
 			return (Object)map[original];
 		}

@@ -34,14 +34,15 @@ namespace Unicorn.Store {
 		}
 
 		/// <summary>
-		/// A spriteId of -1 keeps the icon as it is. Empty texts hide their labels.
+		/// A spriteId of -1 keeps the icon as it is; without a collection the id is one of the icon's own.
+		/// Empty texts hide their labels.
 		/// </summary>
 		public void Init(string id, int spriteId, tk2dSpriteCollectionData collection, string title, string subtitle, string description, string amount, string price, Action<string> onClick) {
 			_id = id;
 			_onClick = onClick;
 
 			if(Icon != null && spriteId >= 0) {
-				Icon.SetSprite(collection, spriteId);
+				Icon.SetSprite(collection != null ? collection : Icon.Collection, spriteId);
 			}
 			SetLabel(TitleLabel, title);
 			SetLabel(SubtitleLabel, subtitle);

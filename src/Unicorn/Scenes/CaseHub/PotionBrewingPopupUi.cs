@@ -152,7 +152,7 @@ namespace Unicorn.Scenes.CaseHub
             for(var i = 0; i < count; i++)
             {
                 _potionUis[i] = Instantiate(PotionRowPrefab);
-                _potionUis[i].transform.SetParent(potionHolder.transform, false);
+                _potionUis[i].transform.SetParent(potionHolder.transform);
 
                 _potionUis[i].transform.localPosition = _potionUis[i].transform.localPosition.WithY(yStartPos);
 

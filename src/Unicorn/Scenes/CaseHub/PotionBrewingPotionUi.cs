@@ -192,14 +192,14 @@ namespace Unicorn.Scenes.CaseHub
 			for(int i = 0; i < _ingredientUis.Length; ++i)
 			{
 				_ingredientUis[i] = Instantiate(IngredientPrefab);
-				_ingredientUis[i].transform.SetParent(ingredients.transform, false);
+				_ingredientUis[i].transform.SetParent(ingredients.transform);
 				_ingredientUis[i].transform.localPosition = _ingredientUis[i].transform.localPosition.WithX(ingredientStart);
 
 				// Instantiate a plus sign
 				if (i < _ingredientUis.Length - 1)
 				{
 					tk2dBaseSprite plusSpriteDef = Instantiate(PlusPrefab);
-					plusSpriteDef.transform.SetParent(ingredients.transform, false);
+					plusSpriteDef.transform.SetParent(ingredients.transform);
 					plusSpriteDef.transform.localPosition = plusSpriteDef.transform.localPosition.WithX(plusStart);
 				}
 
@@ -230,7 +230,7 @@ namespace Unicorn.Scenes.CaseHub
 				{
 					_animationSprite = Instantiate(PotionSprite);
 					_animationSprite.name = "AnimationPotion";
-					_animationSprite.gameObject.transform.SetParent(PotionSprite.transform.parent, false);
+					_animationSprite.gameObject.transform.SetParent(PotionSprite.transform.parent);
 					// Moved 0.1 toward the camera so the effect draws over the plain potion.
 					_animationSprite.transform.position += Vector3.back * 0.1f;
 					_animationSprite.SetSprite(PotionFXSprites, animationSpriteName);
