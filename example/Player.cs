@@ -77,17 +77,25 @@ static class Player {
 	static IEnumerable<Transform> Named(string name) =>
 		Object.FindObjectsOfType<Transform>().Where(t => PathOf(t) == name || PathOf(t).EndsWith("/" + name));
 
-	/// <summary>Presses the active button whose path ends with the name, as a finger would.</summary>
+	/// <summary>Taps the middle of the collider of the active button whose path ends with the name, as a finger would,
+	/// and says what the tap reaches when that is not the button.</summary>
 	static void Click(string name) {
 		var items = Named(name).Select(t => t.GetComponent<tk2dUIItem>()).Where(i => i != null).ToList();
 		var item = items.FirstOrDefault(i => i.enabled) ?? items.FirstOrDefault();
 		var collider = item?.GetComponent<Collider>();
+		Vector3 middle = collider != null ? collider.bounds.center : Vector3.zero;
+		var px = new Vector2(middle.x * Camera.kPixelsPerUnit + Screen.width / 2f, middle.y * Camera.kPixelsPerUnit + Screen.height / 2f);
 		if (item == null) Console.WriteLine($"no active button {name}");
-		else if (!item.enabled || collider != null && !collider.enabled) Console.WriteLine($"button {PathOf(item.transform)} is disabled");
+		else if (!item.enabled || collider == null || !collider.enabled) Console.WriteLine($"button {PathOf(item.transform)} is disabled");
+		else if (px.x < 0 || px.y < 0 || px.x > Screen.width || px.y > Screen.height) Console.WriteLine($"button {PathOf(item.transform)} is off the screen");
 		else if (!tk2dUIManager.Instance.enabled) Console.WriteLine("input is blocked");
 		else {
-			Console.WriteLine("click " + PathOf(item.transform));
-			item.SimulateClick();
+			var reached = tk2dUIManager.ItemAt(px);
+			Console.WriteLine(reached == item ? "click " + PathOf(item.transform)
+				: $"tap on {PathOf(item.transform)} reaches {(reached == null ? "nothing" : PathOf(reached.transform))}");
+			EngineLoop.TouchDown(px);
+			EngineLoop.Step(kFrame);
+			EngineLoop.TouchUp(px);
 		}
 	}
 

@@ -84,7 +84,7 @@ public class tk2dUIItem : MonoBehaviour {
 	public event Action OnDown, OnRelease, OnClick;
 
 	/// <summary>Presses and lifts the item at once, as a tap on it does.</summary>
-	public void SimulateClick() {
+	internal void SimulateClick() {
 		if (!CanPress) return;
 		Press();
 		Release(true);
@@ -175,7 +175,7 @@ public class tk2dUIManager : MonoBehaviour {
 	}
 
 	/// <summary>The pressable item whose collider is under the screen point, nearest the camera first.</summary>
-	static tk2dUIItem ItemAt(Vector2 screenPx) {
+	internal static tk2dUIItem ItemAt(Vector2 screenPx) {
 		tk2dUIItem best = null;
 		float bestZ = float.MaxValue;
 		foreach (var item in Items.ToArray()) {
