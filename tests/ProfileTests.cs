@@ -334,9 +334,8 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Oren Pellwick", "Mira Halloway", "Ilsa Venmore", "Teo Marsh", "" }, Rows("Name"));
 			Assert.Equal(new[] { N(50000), N(30000), N(20000), N(10000), "" }, Rows("Score"));
 			Assert.Equal(N(30000), Text("PlayerPlace/Row(Clone)/Score"));
-			Assert.NotNull(Find<tk2dSprite>("PlayerPlace/Row(Clone)/Silver"));
-			Assert.NotNull(Find<tk2dSprite>("P1/Row(Clone)/Gold"));
-			Assert.NotNull(Find<tk2dSprite>("P3/Row(Clone)/Bronze"));
+			Assert.Equal(new[] { "medal_silver", "medal_gold", "medal_bronze" },
+				new[] { "PlayerPlace/Row(Clone)/Silver", "P1/Row(Clone)/Gold", "P3/Row(Clone)/Bronze" }.Select(m => Find<tk2dSprite>(m).CurrentSprite.name));
 			Assert.Equal(new[] { null, null, null, "4", "" }, Rows("Place"));
 			Assert.False(Find<tk2dUIItem>("P2/Row(Clone)").enabled);
 
