@@ -6,8 +6,8 @@ namespace Unicorn.Store {
 	using UnityEngine;
 
 	/// <summary>
-	/// The skill tree popup: one tier's upgrades with name, cost and whether bought, joined by
-	/// connecting lines, with lines leading off to the tiers before and after it.
+	/// The skill tree popup: one tier's upgrades with name, cost and whether bought, their icons joined
+	/// by connecting lines, with lines leading off to the tiers before and after it.
 	/// </summary>
 	public class SkillTreeUI : MonoBehaviour {
 
@@ -74,10 +74,10 @@ namespace Unicorn.Store {
 				}
 			}
 			for(int i = 0; i < Lines.Length; ++i) {
-				SetLine(Lines[i], i + 1 < shown, UpgradeSlots[i].transform, i + 1 < UpgradeSlots.Length ? UpgradeSlots[i + 1].transform : null);
+				SetLine(Lines[i], i + 1 < shown, UpgradeIcons[i].transform, i + 1 < UpgradeIcons.Length ? UpgradeIcons[i + 1].transform : null);
 			}
-			SetLine(LineFromPreviousTier, shown > 0 && tierIndex > 0, null, UpgradeSlots[0].transform);
-			SetLine(LineToNextTier, shown > 0 && tierIndex < tiers.Length - 1, shown > 0 ? UpgradeSlots[shown - 1].transform : null, null);
+			SetLine(LineFromPreviousTier, shown > 0 && tierIndex > 0, null, UpgradeIcons[0].transform);
+			SetLine(LineToNextTier, shown > 0 && tierIndex < tiers.Length - 1, shown > 0 ? UpgradeIcons[shown - 1].transform : null, null);
 		}
 
 		static void SetLine(SkillTreeConnectingLines line, bool shown, Transform left, Transform right) {
