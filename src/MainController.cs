@@ -49,7 +49,7 @@ public class MainController : MonoBehaviourSingleton<MainController> {
             _userStatUI = (Instantiate(Resources.Load(kUserStatUIPath)) as GameObject).GetComponent<UserStatUI>();
             _userStatUI.name = "UserStatBar";
             _userStatUI.transform.parent = transform;
-            _userStatUI.SetActive(true);
+            _userStatUI.ForceUpdate();
 
             StoreManager.Init();
             _started = true;

@@ -32,13 +32,10 @@ public class UserStatUI : MonoBehaviour {
     }
 
     /// <summary>
-    /// Shown with the current values.
+    /// Shows or hides the bar; its labels keep the values they last showed.
     /// </summary>
     public void SetActive(bool active) {
         gameObject.SetActive(active);
-        if (active) {
-            ForceUpdate();
-        }
     }
 
     public void ForceUpdate() {
