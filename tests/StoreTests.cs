@@ -67,8 +67,7 @@ namespace Game.Tests
 		/// <summary>Taps the middle of the button on the screen as a finger does: down, a frame, up.</summary>
 		static void Tap(Component button)
 		{
-			Vector3 middle = button.GetComponent<Collider>().bounds.center;
-			var px = new Vector2(middle.x * Camera.kPixelsPerUnit + Screen.width / 2f, middle.y * Camera.kPixelsPerUnit + Screen.height / 2f);
+			Vector2 px = TestSupport.Px(button.GetComponent<Collider>().bounds.center);
 			EngineLoop.TouchDown(px);
 			TestSupport.Run(TestSupport.kFrame);
 			EngineLoop.TouchUp(px);
