@@ -203,7 +203,7 @@ namespace Game.Tests
 			Tap(Button<ShopItemButton>("ENERGY BOOST"));
 			Assert.Equal(1, clicked);
 			Assert.Equal("Free", PromptText("Confirm/Label"));
-			PressPrompt();
+			Tap(Prompt.transform.Find("Confirm"));
 			Assert.Equal(1, confirmed);
 			Assert.Equal(30, U.CurrentEnergy);
 			Assert.Equal(0, U.GetHardCurrency());
