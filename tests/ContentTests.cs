@@ -73,9 +73,8 @@ namespace Game.Tests
 				'substance_clean_follow_finger_fx_name': 'f', 'substance_blast_fx_name': 'f', 'swipe_opacity_percentage': 60 } } }");
 			Assert.Equal(new[] { "A", "B" }, own.TipData.GetTips());
 			RubSceneDefinition rubScene = own.RubSceneDefinitionData["desk"];
-			Assert.Null(rubScene.AssetBundleUri);
 			Assert.Equal(RubScene.RubSfxType.Dry, rubScene.SubstanceRubSoundFXType);
-			Assert.Equal(content.PlaceholderBundlesData["placeholder_rubbing"].AssetBundleUri, rubScene.GetAssetBundleUri());
+			Assert.Equal(content.PlaceholderBundlesData["placeholder_rubbing"].GetAssetBundleUri(), rubScene.GetAssetBundleUri());
 		}
 
 		[Fact]

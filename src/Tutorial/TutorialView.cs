@@ -39,8 +39,7 @@ namespace Tutorial {
         public void ShowTutorialElement(TutorialElement element) {
             bool popup = element.messageType == TutorialElement.MessageType.Popup;
             TextMeshPro text = popup ? PopupText : MessageText;
-            text.text = Localiser.Localise(element.Text ?? element.TextRef.Text);
-            Localiser.ReassignMeshMaterial(text);
+            Localiser.LocaliseMesh(text, element.Text ?? element.TextRef.Text);
             MessageNode.SetActive(!popup);
             PopupNode.SetActive(popup);
 

@@ -9,7 +9,7 @@ namespace Rennelor.Tools
 	public abstract class AssetBundleDefinition : CMSDataGroup {
 		[CMSField("asset_bundle_uri")]
 		[CMSDefault(null)]
-		public string AssetBundleUri { get; private set; }
+		private string AssetBundleUri { get; set; }
 
 		public string GetAssetBundleUri() {
 			return string.IsNullOrEmpty(AssetBundleUri) ? GetPlaceholderUri() : AssetBundleUri;

@@ -1,4 +1,5 @@
 using CMS;
+using Rennelor.Tools.Extensions;
 using TMPro;
 using UnityEngine;
 
@@ -35,9 +36,7 @@ namespace Scenes.CaseSelect
             {
                 Quest.QuestTier iconTier = Quest.QuestTier.Bronze + i;
                 TierIcons[i].gameObject.SetActive(tier != Quest.QuestTier.None);
-                Color colour = TierIcons[i].color;
-                colour.a = (iconTier <= tier || fullyComplete) ? 1f : kUnreachedAlpha;
-                TierIcons[i].color = colour;
+                TierIcons[i].color = TierIcons[i].color.WithA((iconTier <= tier || fullyComplete) ? 1f : kUnreachedAlpha);
             }
 
             LeanTween.cancel(gameObject);

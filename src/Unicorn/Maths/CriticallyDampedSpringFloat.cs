@@ -30,8 +30,6 @@ namespace Unicorn.Maths
 		public float Target
 		{
 			get { return mValTo; }
-			// The spring restarts from the current value, so Target must be set before Update
-			// runs.
 			set
 			{
 				mValFrom = Current;

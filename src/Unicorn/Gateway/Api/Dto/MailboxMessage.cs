@@ -7,7 +7,6 @@ namespace Unicorn.Gateway.Api.Dto
 	/// </summary>
 	public class MailboxMessage
 	{
-		public string Id { get; set; }
 		public string TemplateId { get; set; }
 		public string SenderUserId { get; set; }
 		public DateTime Timestamp { get; set; }
