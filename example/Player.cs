@@ -84,7 +84,7 @@ static class Player {
 		var item = items.FirstOrDefault(i => i.enabled) ?? items.FirstOrDefault();
 		var collider = item?.GetComponent<Collider>();
 		Vector3 middle = collider != null ? collider.bounds.center : Vector3.zero;
-		var px = new Vector2(middle.x * Camera.kPixelsPerUnit + Screen.width / 2f, middle.y * Camera.kPixelsPerUnit + Screen.height / 2f);
+		var px = Camera.WorldToScreen(middle);
 		if (item == null) Console.WriteLine($"no active button {name}");
 		else if (!item.enabled || collider == null || !collider.enabled) Console.WriteLine($"button {PathOf(item.transform)} is disabled");
 		else if (px.x < 0 || px.y < 0 || px.x > Screen.width || px.y > Screen.height) Console.WriteLine($"button {PathOf(item.transform)} is off the screen");

@@ -119,7 +119,7 @@ namespace Game.Tests
 			Near(new Vector3(2f, 1f, 1f), glow.localScale);
 			var sprite = glow.GetComponent<SpriteRenderer>();
 
-			Vector2 onButton = new Vector2(960f + 100f, 540f + 200f);
+			Vector2 onButton = Camera.WorldToScreen(new Vector3(1f, 2f, 0f));
 			EngineLoop.TouchDown(onButton);
 			TestSupport.Run(0.1f);
 			Near(0.2f, sprite.color.a);

@@ -45,7 +45,7 @@ namespace Game.Tests
 		static void Drag(Vector3 from, Vector3 to, int steps = 8)
 		{
 			for (int i = 1; i <= steps; i++) {
-				EngineLoop.TouchMove(TestSupport.Px(from + (to - from) * (i / (float)steps)));
+				EngineLoop.TouchMove(Camera.WorldToScreen(from + (to - from) * (i / (float)steps)));
 				EngineLoop.Step(TestSupport.kFrame);
 			}
 		}
@@ -99,7 +99,7 @@ namespace Game.Tests
 			Assert.Equal(2 * spline.Length, UnityEngine.Object.FindObjectsOfType<MeshFilter>().First(f => f.name == "Shadow").mesh.vertexCount);
 			Assert.False(TracingSound().isPlaying);
 
-			EngineLoop.TouchDown(TestSupport.Px(points[0]));
+			EngineLoop.TouchDown(Camera.WorldToScreen(points[0]));
 			TestSupport.Run(TestSupport.kFrame);
 			Assert.True(TracingSound().isPlaying);
 			Assert.Equal(1f, TracingSound().volume);
@@ -130,11 +130,11 @@ namespace Game.Tests
 			TextMeshPro tryAgain = Find<TextMeshPro>("TryAgain");
 
 			// 2.5 units from the first point is outside 1.5 x the 1.5 threshold: nothing starts.
-			EngineLoop.TouchDown(TestSupport.Px(points[0] + new Vector3(2.5f, 0f, 0f)));
+			EngineLoop.TouchDown(Camera.WorldToScreen(points[0] + new Vector3(2.5f, 0f, 0f)));
 			TestSupport.Run(TestSupport.kFrame);
 			Assert.False(TracingSound().isPlaying);
 
-			EngineLoop.TouchDown(TestSupport.Px(points[0] + new Vector3(2f, 0f, 0f)));
+			EngineLoop.TouchDown(Camera.WorldToScreen(points[0] + new Vector3(2f, 0f, 0f)));
 			TestSupport.Run(TestSupport.kFrame);
 			Assert.True(TracingSound().isPlaying);
 			Drag(points[0], points[1]);
@@ -143,7 +143,7 @@ namespace Game.Tests
 			Assert.True(drawn > 0.1f);
 			Assert.Equal(0f, tryAgain.color.a);
 
-			EngineLoop.TouchMove(TestSupport.Px(points[2] + new Vector3(0f, -3f, 0f)));
+			EngineLoop.TouchMove(Camera.WorldToScreen(points[2] + new Vector3(0f, -3f, 0f)));
 			Assert.Contains("sfx_projectunicorn_spell_tracing_off_path", TestSupport.Logged(() => TestSupport.Run(0.5f)));
 			Assert.False(TracingSound().isPlaying);
 			Assert.True(LineCutoff() < drawn);
@@ -167,11 +167,11 @@ namespace Game.Tests
 			Assert.Null(UnityEngine.Object.FindObjectOfType<SpellCastController>().transform.Find("Trail"));
 
 			var points = Waypoints();
-			EngineLoop.TouchDown(TestSupport.Px(points[0]));
+			EngineLoop.TouchDown(Camera.WorldToScreen(points[0]));
 			for (int i = 0; i < points.Count - 1; i++) {
 				Drag(points[i], points[i + 1]);
 			}
-			EngineLoop.TouchUp(TestSupport.Px(points[points.Count - 1]));
+			EngineLoop.TouchUp(Camera.WorldToScreen(points[points.Count - 1]));
 			Assert.Contains("The spell is complete great", TestSupport.Logged(() => TestSupport.Run(2.1f)));
 		}
 		#endregion

@@ -67,7 +67,7 @@ namespace Game.Tests
 		/// <summary>Taps the middle of the button on the screen as a finger does: down, a frame, up.</summary>
 		static void Tap(Component button)
 		{
-			Vector2 px = TestSupport.Px(button.GetComponent<Collider>().bounds.center);
+			Vector2 px = Camera.WorldToScreen(button.GetComponent<Collider>().bounds.center);
 			EngineLoop.TouchDown(px);
 			TestSupport.Run(TestSupport.kFrame);
 			EngineLoop.TouchUp(px);

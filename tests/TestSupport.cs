@@ -57,10 +57,6 @@ namespace Game.Tests
 			return log.ToString();
 		}
 
-		/// <summary>The screen point (pixels) of a world point, as the camera sees it.</summary>
-		public static Vector2 Px(Vector3 world) =>
-			new Vector2(Screen.width / 2f + world.x * Camera.kPixelsPerUnit, Screen.height / 2f + world.y * Camera.kPixelsPerUnit);
-
 		/// <summary>The name of the scene the engine has loaded last.</summary>
 		public static string ActiveScene => SceneManager.GetActiveScene().name;
 

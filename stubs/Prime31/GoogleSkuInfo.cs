@@ -13,9 +13,5 @@ namespace Prime31 {
 			this.price = price;
 			this.priceCurrencyCode = priceCurrencyCode;
 		}
-
-		public override string ToString() {
-			return string.Format("<GoogleSkuInfo> productId: {0}, price: {1}, priceCurrencyCode: {2}", productId, price, priceCurrencyCode);
-		}
 	}
 }

@@ -50,5 +50,8 @@ namespace UnityEngine {
 
 		/// <summary>A ray through a screen point that sees every depth (a press is taken as a 2D hit test).</summary>
 		internal static Ray ScreenRay(Vector2 p) => new Ray(new Vector3((p.x - Screen.width / 2f) / kPixelsPerUnit, (p.y - Screen.height / 2f) / kPixelsPerUnit, -1e6f), Vector3.forward);
+
+		/// <summary>The screen pixel a world point is seen at (the inverse of ScreenRay).</summary>
+		internal static Vector2 WorldToScreen(Vector3 world) => new Vector2(Screen.width / 2f + world.x * kPixelsPerUnit, Screen.height / 2f + world.y * kPixelsPerUnit);
 	}
 }
