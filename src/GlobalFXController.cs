@@ -134,7 +134,7 @@ public class GlobalFXController : MonoBehaviour
 
             if (blockTutorialPause)
             {
-                MainController.Instance.AndroidBackButton.SetBackButtonBlocked(false);
+                MainController.Instance.AndroidBackButton.SetBackButtonBlocked(true);
             }
         }
     }
@@ -275,7 +275,7 @@ public class GlobalFXController : MonoBehaviour
 
         if (MainController.Instance.AndroidBackButton.IsBackButtonBlocked)
         {
-            MainController.Instance.AndroidBackButton.SetBackButtonBlocked(true);
+            MainController.Instance.AndroidBackButton.SetBackButtonBlocked(false);
         }
     }
 

@@ -239,7 +239,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RewardTrail_FliesCountsBlocksInputThenCallsBack()
+		public void RewardTrail_FliesCountsBlocksInputAndBackKeyThenCallsBack()
 		{
 			MainController main = TestSupport.StartSystems();
 			TextMeshPro fromText = new GameObject("From").AddComponent<TextMeshPro>(), toText = new GameObject("To").AddComponent<TextMeshPro>();
@@ -247,8 +247,9 @@ namespace Game.Tests
 			toText.text = "20";
 			Transform trail = main.GlobalFXController.transform.Cast<Transform>().First(t => t.name.StartsWith("EnergyTrail"));
 			bool done = false;
-			main.GlobalFXController.PlayTrailEffect(GlobalFXController.FXTrails.Energy, new Vector3(-4, 0, 0), new Vector3(4, 0, 0), 1f, () => done = true, 30, fromText, toText);
+			main.GlobalFXController.PlayTrailEffect(GlobalFXController.FXTrails.Energy, new Vector3(-4, 0, 0), new Vector3(4, 0, 0), 1f, () => done = true, 30, fromText, toText, blockTutorialPause: true);
 			Assert.False(tk2dUIManager.Instance.enabled);
+			Assert.True(main.AndroidBackButton.IsBackButtonBlocked);
 
 			TestSupport.Run(0.5f);
 			Assert.True(Math.Abs(trail.position.y) > 0.5f);
@@ -264,6 +265,7 @@ namespace Game.Tests
 			Assert.True(done);
 			Assert.True(tk2dUIManager.Instance.enabled);
 			Assert.All(trail.GetComponentsInChildren<ParticleSystem>(true), p => Assert.False(p.IsAlive()));
+			Assert.False(main.AndroidBackButton.IsBackButtonBlocked);
 		}
 
 		[Fact]
