@@ -10,8 +10,8 @@ public class PageMarker : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Activating fades from transparent to opaque over 0.3 s. Deactivating hides the icon at once
-	/// with no tween.
+	/// Activating fades from transparent to opaque over 0.3 s. Deactivating stops that fade and
+	/// hides the icon at once.
 	/// </summary>
 	public void SetActivePage(bool active)
 	{
@@ -26,6 +26,7 @@ public class PageMarker : MonoBehaviour
 		}
 		else
 		{
+			LeanTween.cancel(gameObject);
 			SetAlpha(newAlpha);
 		}
 	}

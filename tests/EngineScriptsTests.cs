@@ -166,6 +166,13 @@ namespace Game.Tests
 
 			page.SetActivePage(false);
 			Assert.Equal(0f, icon.color.a);
+
+			// Left before the fade ends, it stays hidden.
+			page.SetActivePage(true);
+			TestSupport.Run(0.1f);
+			page.SetActivePage(false);
+			TestSupport.Run(0.3f);
+			Assert.Equal(0f, icon.color.a);
 		}
 
 		static Transform Node(string name, Vector3 position)
