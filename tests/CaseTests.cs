@@ -161,6 +161,8 @@ namespace Game.Tests
 			int started = 0, displayed = 0, setUp = 0;
 			Scene.SetupPotionsTutorial(() => setUp++, () => displayed++, () => started++);
 			Assert.Equal(1, setUp);
+			// Potions with no effects sprite brew all the same.
+			Resources.Load<GameObject>("UI/PotionBrewing/UI_1920x1080").GetComponentsInChildren<tk2dSpriteCollectionData>(true).Single(c => c.name == "PotionFX").spriteNames = new string[0];
 			U.AddIngredient("ingredient_frost_flower", 1);
 			U.AddIngredient("ingredient_moonstone", 1);
 			Click(Scene, "PotionsButton");
@@ -245,7 +247,9 @@ namespace Game.Tests
 			markers[0].Button.SimulateClick();
 			Run(0.6f);
 			Assert.Equal(closed.x, markers[2].transform.localPosition.x, 3);
-			Assert.Empty(open.GetComponentsInChildren<FacebookFriendMarker>());
+			// A first visit with nothing to discover, open or locked, pins its friend too.
+			Assert.Single(open.GetComponentsInChildren<FacebookFriendMarker>());
+			Assert.Single(locked.GetComponentsInChildren<FacebookFriendMarker>());
 			// As the second case, only the friend with one beast.
 			PlayerPrefs.SetInt("IDedhippogriff_01", 0);
 			CaseSelectButton second = NewButton();
@@ -284,6 +288,7 @@ namespace Game.Tests
 			Assert.True(Active(button, "Download"));
 			Assert.Equal(0.5f, Alpha(button, "Button/Tween/Sprite"));
 			Assert.False(Get<Animator>(button, "Beast").GetBool(Animator.StringToHash("BeastFound")));
+			Assert.Empty(button.GetComponentInChildren<CaseCompletionDisplay>(true).BeastIcons.GetComponentsInChildren<tk2dSprite>());
 
 			// The scene's own button has played the discovery: forget it.
 			PlayerPrefs.SetInt("IDedhippogriff_01", 0);

@@ -167,11 +167,13 @@ namespace Scenes.CaseSelect
             // The discover animation plays only on the first initialisation of this screen; on
             // later ones the beast jumps straight to its settled state.
             bool playingDiscoverAnim = false;
+            bool firstVisit = !alreadyInitialisedOnce;
             // weird stuff is happening right here
             if (!alreadyInitialisedOnce && !discovered)
             {
                 // This assignment only changes the local copy; it is read again below, so from
-                // here on a first visit without a pending discovery is handled as a repeat visit.
+                // here on a first visit without a pending discovery is handled as a repeat visit,
+                // except for the friend markers.
                 alreadyInitialisedOnce = true;
             }
 
@@ -208,7 +210,7 @@ namespace Scenes.CaseSelect
 
             // Markers are only created on the first initialisation, so repeat calls leave
             // _listMarkers empty and Accordion moves nothing.
-            if (!alreadyInitialisedOnce)
+            if (firstVisit)
             {
                 if (FacebookManager.Instance.ListFriends != null)
                 {
@@ -273,7 +275,7 @@ namespace Scenes.CaseSelect
                 int completedQuests = 0;
                 int numQuestsAvailable = 0;
                 int percentageComplete = 0;
-                Quest.QuestTier curTier = Quest.QuestTier.Complete;
+                Quest.QuestTier curTier = Quest.QuestTier.None;
 
                 if (_caseData != null)
                 {

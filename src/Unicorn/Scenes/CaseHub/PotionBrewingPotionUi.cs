@@ -121,6 +121,7 @@ namespace Unicorn.Scenes.CaseHub
         void OnDestroy()
         {
 			BrewButton.OnClick -= HandleBrewButtonClicked;
+			Destroy(_animationSpriteMaterial);
 		}
 
         private void Update()
@@ -219,7 +220,7 @@ namespace Unicorn.Scenes.CaseHub
 			PotionGlow.Init(_potionInfo._potion, PotionFXSprites);
 
 			// With no "<SpriteID>_effects" sprite in the FX collection, _animationSprite and its
-			// material stay null.
+			// material stay null, and brewing fills and glows nothing.
 			if (_animationSprite == null)
 			{
 				string animationSpriteName = _potionInfo._potion.SpriteID + "_effects";
@@ -360,7 +361,7 @@ namespace Unicorn.Scenes.CaseHub
 		{
 			// Determine what the lowest ingredient quantity is
 			int lowestQuantity = int.MaxValue;
-			for (int i = 0; i < _ingredientUis.Length; ++i)
+			for (int i = 0; _ingredientUis != null && i < _ingredientUis.Length; ++i)
 			{
 				var ingredient = _ingredientUis[i];
 				lowestQuantity = Math.Min(ingredient.Quantity, lowestQuantity);
@@ -552,9 +553,12 @@ namespace Unicorn.Scenes.CaseHub
 			bool fadeComplete = false;
 			// value 0→1 raises the effect glow while fading the plain potion out. At 1 the potion
 			// sprite is invisible and only the effect shows.
-			LeanTween.value(gameObject, from, to, 0.8f).setOnUpdate((float value) =>
+			LeanTween.value(gameObject, from, to, time).setOnUpdate((float value) =>
 			{
-				_animationSpriteMaterial.SetColor("_GlowColor", kGlowColor * value);
+				if (_animationSpriteMaterial != null)
+				{
+					_animationSpriteMaterial.SetColor("_GlowColor", kGlowColor * value);
+				}
 				PotionSprite.color = PotionSprite.color.WithA(1 - value);
 			}).setOnComplete(() => {
 				fadeComplete = true;
@@ -578,7 +582,10 @@ namespace Unicorn.Scenes.CaseHub
 			{
 				spring.Target = _brewingAnimationFillTarget;
 				spring.Update(Time.deltaTime);
-				_animationSpriteMaterial.SetFloat("_FillAmount", spring.Current);
+				if (_animationSpriteMaterial != null)
+				{
+					_animationSpriteMaterial.SetFloat("_FillAmount", spring.Current);
+				}
 				yield return null;
 			}
 
