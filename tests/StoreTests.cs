@@ -268,6 +268,14 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Level 2", "Owl's Insight recipe", "600", "Stamina", "800" }, Texts(tree).Where(t => t.Length > 2 && t != "Potion Bundle").Take(5));
 			Assert.Equal(new[] { false, true }, new[] { "Slot0", "Slot1" }.Select(n => tree.transform.Find(n + "/Purchased").gameObject.activeSelf));
 			Assert.Equal(new[] { true, false, true, false }, new[] { "Line0", "Line1", "LineIn", "LineOut" }.Select(n => tree.transform.Find(n).gameObject.activeSelf));
+
+			// Level 2's tier bought, level 1's not: with the level-2 potion listed first, the level-1
+			// one is still checked against its own tier.
+			StartGame(null, "{ \"_level\": 2, \"_tutorialsViewed\": [\"upgrades_tutorial\"], \"_upgradesPurchased\": [\"recipe_max_out_multiplier\", \"recipe_max_out_hints\", \"upgrade_energy_cap_1\"] }");
+			CMS.ShopItem[] items = Main.CMSData.ShopInGameOfferData["potion_bundle"].ShopItems;
+			(items[0], items[1]) = (items[1], items[0]);
+			OpenStore();
+			Assert.Equal(PotionButton.State.readyToUnlock, Button<PotionButton>("BUNDLE").CurrentState);
 		}
 
 		[Fact]

@@ -218,15 +218,15 @@ namespace Unicorn.Store
 				if (MainController.Instance.User.AtLevelRequiredForPotionUnlock(potion.Id))
 				{
 					var skillTierList = MainController.Instance.CMSData.SkillTreeData["skill_tree"].SkillTreeArray;
-					// Tiers are 1-based levels, so a reachedLevel of 0 here would index -1.
-					var tiersForLevel = skillTierList[reachedLevel - 1].UpgradesForTier;
-					var tierForLevelUnlocked = false;
+					// Tiers are 1-based levels; a potion that no tier unlocks (level 0) has none to buy.
+					var tiersForLevel = levelNeeded > 0 ? skillTierList[levelNeeded - 1].UpgradesForTier : new CMS.UpgradeDefinition[0];
+					var tierForLevelUnlocked = levelNeeded == 0;
 
-					// All upgrades in the tier must be bought; this stops at the first one that is
-					// not. An empty tier leaves the flag false.
+					// All upgrades in the potion's tier must be bought; this stops at the first one
+					// that is not. An empty tier of a levelled potion leaves the flag false.
 					for (int j = 0, jCount = tiersForLevel.Length; j < jCount; j++)
 					{
-						var upgrade = skillTierList[reachedLevel - 1].UpgradesForTier[j];
+						var upgrade = tiersForLevel[j];
 						tierForLevelUnlocked = MainController.Instance.User.UpgradePurchased(upgrade);
 
 						if (!tierForLevelUnlocked)
