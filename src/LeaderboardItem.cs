@@ -106,6 +106,10 @@ class LeaderboardItem : MonoBehaviour
                 RendererIconSocial.gameObject.SetActive(false);
                 // The web portrait loads asynchronously and is polled in Update; the social
                 // renderer stays hidden until the load finishes.
+                if (_wwwTexture != null)
+                {
+                    _wwwTexture.Dispose();
+                }
                 _wwwTexture = new WWW (iconRendererFile);
             }
             else if (Icon != null)
@@ -135,6 +139,7 @@ class LeaderboardItem : MonoBehaviour
                 RendererIconSocial.material.mainTexture = texture;
                 RendererIconSocial.gameObject.SetActive(true);
             }
+            _wwwTexture.Dispose();
             _wwwTexture = null;
         }
     }

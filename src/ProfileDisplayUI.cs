@@ -97,7 +97,11 @@ public class ProfileDisplayUI : MonoBehaviour
 
         SetFacebookStatus(isLoggedIn, facebookImage);
 
-        UpdateMailboxIndicator();
+        // A friend's profile passes no mailbox callback and keeps the badge InitForFriend hid.
+        if (onShowMailbox != null)
+        {
+            UpdateMailboxIndicator();
+        }
         TrophyCountGO.SetActive(false);
     }
 
@@ -145,6 +149,10 @@ public class ProfileDisplayUI : MonoBehaviour
         if (isLoggedIn)
         {
             // The image loads asynchronously; Update applies it once the request finishes.
+            if (_www != null)
+            {
+                _www.Dispose();
+            }
             _www = new WWW(facebookImage);
         }
     }
@@ -161,6 +169,7 @@ public class ProfileDisplayUI : MonoBehaviour
             }
 
             // Cleared so the finished request is handled only once.
+            _www.Dispose();
             _www = null;
         }
     }

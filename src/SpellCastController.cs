@@ -256,6 +256,9 @@ public class SpellCastController : MonoBehaviour {
                     secondClosestSplineIndex = closestSplineIndex;
                     minDistance = distance;
                     closestSplineIndex = i;
+                } else if(distance < secondMinDistance) {
+                    secondMinDistance = distance;
+                    secondClosestSplineIndex = i;
                 }
             }
 

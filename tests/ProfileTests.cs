@@ -239,7 +239,7 @@ namespace Game.Tests
 		[Fact]
 		public void FriendProfileShowsTheFriendsStatsWithMailAndTrophiesDisabled()
 		{
-			Start(OwnUser());
+			Start(OwnUser(Message("admin_message", null, 1)));
 			SessionState.Instance.FacebookFriendForProfile = new FacebookFriend("Oren Pellwick", Oren());
 			TestSupport.LoadScene("ProfileDisplay");
 
@@ -302,10 +302,11 @@ namespace Game.Tests
 		public void ExpiryDeclinesOldMessagesStrangersAndAllButTheNewestGiftPerSender()
 		{
 			Start(OwnUser(Message("admin_message", null, 7.9), Message("admin_message", null, 8.1), Message("invitation", "u_stranger", 1),
-				Message("admin_message", "u_stranger", 1), Message("energy_gift", "u_oren", 3), Message("energy_gift", "u_oren", 1), Message("energy_gift", "u_oren", 2)),
+				Message("admin_message", "u_stranger", 1), Message("energy_gift", "u_oren", 3), Message("energy_gift", "u_oren", 1), Message("energy_gift", "u_oren", 2),
+				Message("retired_template", "u_oren", 1), Message("retired_template", "u_stranger", 1)),
 				() => SignInWithFriends());
 			var messages = MainController.Instance.User.GetMailboxMessages();
-			var kept = new[] { messages[0], messages[3], messages[5] };
+			var kept = new[] { messages[0], messages[3], messages[5], messages[7] };
 
 			MailboxUtils.HandleMailboxExpiration();
 			Assert.Equal(kept, messages);

@@ -22,6 +22,8 @@ namespace UnityEngine {
 
 		public bool isDone => true;
 		public Texture2D texture => new Texture2D(_width, _height);
+		/// <summary>Holds no native buffer or connection here, so there is nothing to release.</summary>
+		public void Dispose() { }
 
 		/// <summary>The size a PNG's header gives; other files are blank placeholder art.</summary>
 		static (int, int) ImageSize(byte[] data) {

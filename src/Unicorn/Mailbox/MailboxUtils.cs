@@ -99,11 +99,11 @@ namespace Unicorn.Mailbox
 				}
 
 				// A sender who is no longer a friend drops the message unless its template is
-				// ADMIN; either way it skips gift grouping. Template is dereferenced here without
-				// a null check.
+				// ADMIN; either way it skips gift grouping. A message whose template is missing is
+				// not ADMIN.
 				if (mailboxMessage.SenderUserId != null && MonoBehaviourSingleton<FacebookManager>.Instance.FindFriend(mailboxMessage.SenderUserId) == null)
 				{
-					if (template.Type != MailboxMessageType.ADMIN)
+					if (template == null || template.Type != MailboxMessageType.ADMIN)
 					{
 						MonoBehaviourSingleton<MainController>.Instance.User.DeclineMailboxMessage(mailboxMessage);
 					}
@@ -112,7 +112,7 @@ namespace Unicorn.Mailbox
 				}
 
 				// Gifts are grouped by sender so only the newest one per sender survives below.
-				if (template.Type == MailboxMessageType.GIFT)
+				if (template != null && template.Type == MailboxMessageType.GIFT)
 				{
 					if (!dictionary.ContainsKey(mailboxMessage.SenderUserId))
 					{
