@@ -69,7 +69,7 @@ public class DownloadingPopup : MonoBehaviour
 
 	private void InstantiateBG()
 	{
-		_abstractBackground = MonoBehaviourSingleton<MainController>.Instance.BackgroundController.CreateInstanceOfAbstractBackground(0f);
+		_abstractBackground = MainController.Instance.BackgroundController.CreateInstanceOfAbstractBackground(0f);
 		// Places the background 3 units behind the popup on z so it renders underneath.
 		_abstractBackground.transform.position = new Vector3(_abstractBackground.transform.position.x, _abstractBackground.transform.position.y, base.gameObject.transform.position.z + 3f);
 		_abstractBackground.FadeInAbstractBackground(_fadeTime, null, 1f);

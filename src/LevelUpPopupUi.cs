@@ -18,10 +18,10 @@ public class LevelUpPopupUi : Unicorn.UI.FadingPopup
 
     private void OnEnable()
     {
-        LevelUpNumber.text = Rennelor.MonoBehaviourSingleton<MainController>.Instance.User.GetLevel().ToString();
+        LevelUpNumber.text = MainController.Instance.User.GetLevel().ToString();
         // Formatted with thousands separators for the current locale, e.g. 1500 may show as
         // "1,500".
-        TotalEnergyRewarded.text = (Rennelor.MonoBehaviourSingleton<MainController>.Instance.CMSData.EnergySettings.EnergyRewardedPerLevelUp).ToString("N0", Locale.Culture);
+        TotalEnergyRewarded.text = MainController.Instance.CMSData.EnergySettings.EnergyRewardedPerLevelUp.ToString("N0", Locale.Culture);
     }
 
     public void Init(Action onContinuePressed)
@@ -35,7 +35,7 @@ public class LevelUpPopupUi : Unicorn.UI.FadingPopup
         ContinueButton.OnClick += OnContinuePressed;
         SetAlphaToZero();
         StartFadeIn();
-        Rennelor.MonoBehaviourSingleton<GlobalAudio>.Instance.PlayGlobalSound(GlobalAudio.SoundType.LevelUpSound);
+        GlobalAudio.Instance.PlayGlobalSound(GlobalAudio.SoundType.LevelUpSound);
     }
 
     private void OnContinuePressed()

@@ -179,7 +179,7 @@ public class ProfileDisplayUI : MonoBehaviour
         // Expired messages are removed before counting so the badge does not include them.
         Unicorn.Mailbox.MailboxUtils.HandleMailboxExpiration();
 
-        int mailCount = Rennelor.MonoBehaviourSingleton<MainController>.Instance.User.GetNonDailyBonusMessagesCount();
+        int mailCount = MainController.Instance.User.GetNonDailyBonusMessagesCount();
 
         if (mailCount > 0)
         {

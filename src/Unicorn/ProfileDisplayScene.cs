@@ -102,8 +102,8 @@ namespace Unicorn
                 user.GetQuestsCompletedByTier(CMS.Quest.QuestTier.Bronze).ToString(),
                 user.GetQuestsCompletedByTier(CMS.Quest.QuestTier.Silver).ToString(),
                 user.GetQuestsCompletedByTier(CMS.Quest.QuestTier.Gold).ToString(),
-                MonoBehaviourSingleton<FacebookManager>.Instance.IsFacebookLinked(),
-                MonoBehaviourSingleton<FacebookManager>.Instance.GetUserImage(),
+                FacebookManager.Instance.IsFacebookLinked(),
+                FacebookManager.Instance.GetUserImage(),
                 OnProfileDisplayBack,
                 ShowMailboxUI,
                 ShowAchievementsOnMobile,
@@ -205,7 +205,7 @@ namespace Unicorn
 
         void OnProfileDisplayBack()
         {
-            MonoBehaviourSingleton<GlobalAudio>.Instance.PlayGlobalSound(GlobalAudio.SoundType.Cancel);
+            GlobalAudio.Instance.PlayGlobalSound(GlobalAudio.SoundType.Cancel);
             SceneManager.LoadScene(_sceneToReturnTo);
         }
 
@@ -215,7 +215,7 @@ namespace Unicorn
         /// </summary>
         void LoginToFacebook()
         {
-            MonoBehaviourSingleton<FacebookManager>.Instance.Login((success) =>
+            FacebookManager.Instance.Login((success) =>
                 {
                     if (success)
                     {
@@ -225,7 +225,7 @@ namespace Unicorn
                             user.SendFBSignupEvent("profile_display");
                         }
 
-                        _profileDisplayUI.SetFacebookStatus(true, MonoBehaviourSingleton<FacebookManager>.Instance.GetUserImage());
+                        _profileDisplayUI.SetFacebookStatus(true, FacebookManager.Instance.GetUserImage());
                     }
                 }, true);
         }
@@ -247,7 +247,7 @@ namespace Unicorn
 
             InitMailbox();
 
-            MonoBehaviourSingleton<GlobalAudio>.Instance.PlayGlobalSound(GlobalAudio.SoundType.Click);
+            GlobalAudio.Instance.PlayGlobalSound(GlobalAudio.SoundType.Click);
 
             // Android Back button
             MainController.Instance.AndroidBackButton.SetBackButton(HideMailboxUI);
@@ -283,7 +283,7 @@ namespace Unicorn
         void HideMailboxUI()
         {
             _mailboxPopup.gameObject.SetActive(false);
-            MonoBehaviourSingleton<GlobalAudio>.Instance.PlayGlobalSound(GlobalAudio.SoundType.Cancel);
+            GlobalAudio.Instance.PlayGlobalSound(GlobalAudio.SoundType.Cancel);
 
             // Android back button
             MainController.Instance.AndroidBackButton.SetBackButton(OnProfileDisplayBack);

@@ -33,7 +33,7 @@ namespace Unicorn.Mailbox
 				return null;
 			}
 
-			MailboxTemplateData mailboxTemplateData = MonoBehaviourSingleton<MainController>.Instance.CMSData.MailboxTemplateData;
+			MailboxTemplateData mailboxTemplateData = MainController.Instance.CMSData.MailboxTemplateData;
 			if (mailboxTemplateData.ContainsKey(message.TemplateId))
 			{
 				return mailboxTemplateData[message.TemplateId];
@@ -49,7 +49,7 @@ namespace Unicorn.Mailbox
 			// and no portrait.
 			if (message.SenderUserId != null)
 			{
-				FacebookFriend facebookFriend = MonoBehaviourSingleton<FacebookManager>.Instance.FindFriend(message.SenderUserId);
+				FacebookFriend facebookFriend = FacebookManager.Instance.FindFriend(message.SenderUserId);
 				if (facebookFriend != null)
 				{
 					result.Name = facebookFriend.GetName();
@@ -74,7 +74,7 @@ namespace Unicorn.Mailbox
 
 		public static void HandleMailboxExpiration()
 		{
-			List<MailboxMessage> mailboxMessages = MonoBehaviourSingleton<MainController>.Instance.User.GetMailboxMessages();
+			List<MailboxMessage> mailboxMessages = MainController.Instance.User.GetMailboxMessages();
 			if (mailboxMessages.IsNullOrEmpty())
 			{
 				return;
@@ -83,7 +83,7 @@ namespace Unicorn.Mailbox
 			// Iterates a copy, walking from the end, because DeclineMailboxMessage may change the
 			// user's own list while this loop runs.
 			List<MailboxMessage> list = new List<MailboxMessage>(mailboxMessages);
-			int messageExpiryDays = MonoBehaviourSingleton<MainController>.Instance.CMSData.MailboxSettings.MessageExpiryDays;
+			int messageExpiryDays = MainController.Instance.CMSData.MailboxSettings.MessageExpiryDays;
 			Dictionary<string, List<MailboxMessage>> dictionary = new Dictionary<string, List<MailboxMessage>>();
 			for (int i = list.Count; i > 0; i--)
 			{
@@ -94,18 +94,18 @@ namespace Unicorn.Mailbox
 				// MessageExpiryDays has elapsed; with 7, an age of 7.9 days is kept.
 				if ((DateTime.UtcNow - mailboxMessage.Timestamp).Days > messageExpiryDays)
 				{
-					MonoBehaviourSingleton<MainController>.Instance.User.DeclineMailboxMessage(mailboxMessage);
+					MainController.Instance.User.DeclineMailboxMessage(mailboxMessage);
 					continue;
 				}
 
 				// A sender who is no longer a friend drops the message unless its template is
 				// ADMIN; either way it skips gift grouping. A message whose template is missing is
 				// not ADMIN.
-				if (mailboxMessage.SenderUserId != null && MonoBehaviourSingleton<FacebookManager>.Instance.FindFriend(mailboxMessage.SenderUserId) == null)
+				if (mailboxMessage.SenderUserId != null && FacebookManager.Instance.FindFriend(mailboxMessage.SenderUserId) == null)
 				{
 					if (template == null || template.Type != MailboxMessageType.ADMIN)
 					{
-						MonoBehaviourSingleton<MainController>.Instance.User.DeclineMailboxMessage(mailboxMessage);
+						MainController.Instance.User.DeclineMailboxMessage(mailboxMessage);
 					}
 
 					continue;
@@ -136,7 +136,7 @@ namespace Unicorn.Mailbox
 				item.Value.Sort((MailboxMessage a, MailboxMessage b) => a.Timestamp.CompareTo(b.Timestamp));
 				for (int j = 0; j < count - 1; j++)
 				{
-					MonoBehaviourSingleton<MainController>.Instance.User.DeclineMailboxMessage(item.Value[j]);
+					MainController.Instance.User.DeclineMailboxMessage(item.Value[j]);
 				}
 			}
 		}
@@ -157,9 +157,9 @@ namespace Unicorn.Mailbox
 				case MailboxMessageType.FRIENDREQUEST:
 					if (message.Gift != null && message.Gift.Type == GiftType.ENERGY)
 					{
-						User user = MonoBehaviourSingleton<MainController>.Instance.User;
+						User user = MainController.Instance.User;
 						// Strictly below HardCap: at exactly the cap, an energy gift is refused.
-						if (user.CurrentEnergy < MonoBehaviourSingleton<MainController>.Instance.CMSData.EnergySettings.HardCap)
+						if (user.CurrentEnergy < MainController.Instance.CMSData.EnergySettings.HardCap)
 						{
 							return MessageAcceptable.Acceptable;
 						}

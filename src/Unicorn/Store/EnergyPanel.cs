@@ -77,34 +77,34 @@ namespace Unicorn.Store {
 			_itemButtons = new Dictionary<string, ShopItemButton>(ButtonIcons.Length);
 
 			for(int i = 0, count = ButtonIcons.Length; i < count; ++i) {
-				tk2dSprite button = ButtonIcons[i];
+				tk2dSprite icon = ButtonIcons[i];
 
 				// create a new button instance and center underneath the icon sprite
-				ShopItemButton shopButton = UnityEngine.Object.Instantiate(BluePrintButton);
+				ShopItemButton shopButton = Instantiate(BluePrintButton);
 				Transform shopButtonTransform = shopButton.transform;
 				shopButtonTransform.parent = transform;
 				// Only x is copied from the icon; y and z stay those of the blueprint button.
-				shopButtonTransform.position = new Vector3(button.transform.position.x, shopButtonTransform.position.y, shopButtonTransform.position.z);
+				shopButtonTransform.position = new Vector3(icon.transform.position.x, shopButtonTransform.position.y, shopButtonTransform.position.z);
 
 				ShopInGameOffer offer = offers[i];
 				ShopItem[] items = offer.ShopItems;
 				// hmmm only 1, maybe extend in the future
 				int amount = items[0].ShopItemAction.Amount;
 
-				shopButton.Init(offer.Id, button.spriteId, button.Collection, offer.Name.ToUpper(), string.Empty,
+				shopButton.Init(offer.Id, icon.spriteId, icon.Collection, offer.Name.ToUpper(), string.Empty,
 					offer.Description, amount.ToString("N0", Locale.Culture), offer.HardCurrencyPrice.ToString("N0", Locale.Culture), OnItemButtonClicked);
 
 				// shift the label a bit for curvature of the icon
-				shopButton.SetIconYPosition(button.transform.position.y);
+				shopButton.SetIconYPosition(icon.transform.position.y);
 
 				// Offer ids must be unique; a duplicate makes Add throw.
 				_itemButtons.Add(offer.Id, shopButton);
 
 				// remove the reference to the icon sprite
-				Destroy(button.gameObject);
+				Destroy(icon.gameObject);
 			}
 			// remove the icon sprite collider we use
-			UnityEngine.Object.Destroy(BluePrintButton.gameObject);
+			Destroy(BluePrintButton.gameObject);
 		}
 
 		void OnSwipeStart(SwipeInfo sw) {
@@ -137,7 +137,7 @@ namespace Unicorn.Store {
 				CooldownLabel.gameObject.SetActive(true);
 
 				// 125 seconds gives 2 and 5, shown as 2:05; minutes are not padded.
-				int minutes = (int)Mathf.Floor(secondsToNextEnergy / 60);
+				int minutes = secondsToNextEnergy / 60;
 				int seconds = secondsToNextEnergy % 60;
 
 				string formattedMinutesSeconds = string.Format("{0}:{1}", minutes, seconds > 9 ? seconds.ToString() : "0" + seconds);

@@ -44,9 +44,9 @@ namespace Unicorn.Store
 
 		public void Init(StoreUI storeUI)
 		{
-			_IAPController = Rennelor.MonoBehaviourSingleton<MainController>.Instance.StoreManager.IAPController;
+			_IAPController = MainController.Instance.StoreManager.IAPController;
 
-			var products = Rennelor.MonoBehaviourSingleton<MainController>.Instance.CMSData.ShopSectionData["gems"].ExternalOffers;
+			var products = MainController.Instance.CMSData.ShopSectionData["gems"].ExternalOffers;
 
 			// create a dictionary of the products for quick lookup
 			_cmsProducts = products.ToDictionary(item => item.Id, item => item);
@@ -149,7 +149,7 @@ namespace Unicorn.Store
 			
 			BlockClicks(true);
 			
-			Rennelor.MonoBehaviourSingleton<GlobalAudio>.Instance.PlayGlobalSound(GlobalAudio.SoundType.Click);
+			GlobalAudio.Instance.PlayGlobalSound(GlobalAudio.SoundType.Click);
 			_IAPController.StartAndroidPurchase(buttonId, OnPurchaseSuccess, OnPurchaseFailed);
 		}
 
@@ -160,7 +160,7 @@ namespace Unicorn.Store
 
 		private IEnumerator PlaySuccessAnimations()
 		{
-			Rennelor.MonoBehaviourSingleton<MainController>.Instance.GlobalFXController.PlayTrailEffect(GlobalFXController.FXTrails.HardCurrency, _currentButton.transform.position, Rennelor.MonoBehaviourSingleton<MainController>.Instance.GetUserStatUI().HardCurrencyEffectPoint);
+			MainController.Instance.GlobalFXController.PlayTrailEffect(GlobalFXController.FXTrails.HardCurrency, _currentButton.transform.position, MainController.Instance.GetUserStatUI().HardCurrencyEffectPoint);
 			// The short wait keeps input blocked while the trail effect leaves the button.
 			yield return new WaitForSeconds(0.2f);
 			BlockClicks(false);
@@ -191,11 +191,11 @@ namespace Unicorn.Store
 			{
 				if (clicksBlocked)
 				{
-					Rennelor.MonoBehaviourSingleton<MainController>.Instance.PopupController.ShowSpinner();
+					MainController.Instance.PopupController.ShowSpinner();
 				}
 				else
 				{
-					Rennelor.MonoBehaviourSingleton<MainController>.Instance.PopupController.HideSpinner();
+					MainController.Instance.PopupController.HideSpinner();
 				}
 			}
 
@@ -227,10 +227,10 @@ namespace Unicorn.Store
 		{
 			foreach (var productInfo in googleProducts.Values)
 			{
-				var item = _cmsProducts.Values.Where(item => item.ProductId == productInfo.productId);
-				if (item != null)
+				var matches = _cmsProducts.Values.Where(item => item.ProductId == productInfo.productId);
+				if (matches != null)
 				{
-					var matchingItems = item.ToArray();
+					var matchingItems = matches.ToArray();
 					if (matchingItems != null && matchingItems.Length > 0)
 					{
 						// When several offers share a store ProductId, only the first one gets the

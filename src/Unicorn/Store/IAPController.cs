@@ -60,8 +60,8 @@ namespace Unicorn.Store
 
         public Dictionary<string, GoogleSkuInfo> GoogleProducts { get; private set; }
 
-        private System.Action<Dictionary<string, GoogleSkuInfo>> _queringInventorySucceeded;
-        private System.Action _queringInventoryFailed;
+        private System.Action<Dictionary<string, GoogleSkuInfo>> _queryingInventorySucceeded;
+        private System.Action _queryingInventoryFailed;
 
         public void InitAndroidIAP()
         {
@@ -100,10 +100,10 @@ namespace Unicorn.Store
             GoogleIABManager.billingSupportedEvent -= OnBillingSupportedEvent;
             GoogleIABManager.billingNotSupportedEvent -= OnBillingNotSupportedEvent;
             
-            if (_queringInventoryFailed != null)
+            if (_queryingInventoryFailed != null)
             {
-                _queringInventoryFailed();
-                _queringInventoryFailed = null;
+                _queryingInventoryFailed();
+                _queryingInventoryFailed = null;
             }
         }
         
@@ -130,11 +130,11 @@ namespace Unicorn.Store
             GoogleProducts = skus.ToDictionary(x => x.productId, x => x);
             // Both callbacks are cleared after use so a later inventory query, for example after a
             // purchase error, does not call a caller that has already been answered.
-            if (_queringInventorySucceeded != null)
+            if (_queryingInventorySucceeded != null)
             {
-                _queringInventorySucceeded(GoogleProducts);
-                _queringInventorySucceeded = null;
-                _queringInventoryFailed = null;
+                _queryingInventorySucceeded(GoogleProducts);
+                _queryingInventorySucceeded = null;
+                _queryingInventoryFailed = null;
             }
 
             // Purchases still owned at startup are redeemed here, after GoogleProducts is filled,
@@ -152,13 +152,13 @@ namespace Unicorn.Store
             GoogleIABManager.queryInventorySucceededEvent -= OnQueryInventorySucceededEvent;
             GoogleIABManager.queryInventoryFailedEvent -= OnQueryInventoryFailedEvent;
             
-            if (_queringInventoryFailed != null)
+            if (_queryingInventoryFailed != null)
             {
-                _queringInventoryFailed();
+                _queryingInventoryFailed();
                 // The success callback is cleared as well, so a stale one cannot fire on a later
                 // query.
-                _queringInventorySucceeded = null;
-                _queringInventoryFailed = null;
+                _queryingInventorySucceeded = null;
+                _queryingInventoryFailed = null;
             }
         }
         
@@ -170,8 +170,8 @@ namespace Unicorn.Store
         {
             if (GoogleProducts == null)
             {
-                _queringInventorySucceeded = onSucceed;
-                _queringInventoryFailed = onFail;
+                _queryingInventorySucceeded = onSucceed;
+                _queryingInventoryFailed = onFail;
 
                 // While initialising or already querying, nothing is started; the stored callbacks
                 // fire when the running query ends.
@@ -452,10 +452,10 @@ namespace Unicorn.Store
             GoogleIABManager.purchaseFailedEvent -= OnPurchaseFailed;
             GoogleIABManager.purchaseSucceededEvent -= OnPurchaseSucceeded;
 
-            var product = _cmsProducts.Values.Where(item => item.ProductId == purchase.productId);
-            var shopExternalOfferDatas = product.ToArray();
-            var shopExternalOfferData = shopExternalOfferDatas[0];
-            MainController.Instance.User.SendSwrvePurchaseEvents(shopExternalOfferData);
+            var matchingOffers = _cmsProducts.Values.Where(item => item.ProductId == purchase.productId);
+            var matchingOfferArray = matchingOffers.ToArray();
+            var offer = matchingOfferArray[0];
+            MainController.Instance.User.SendSwrvePurchaseEvents(offer);
         }
 
         /// <summary>
@@ -524,7 +524,7 @@ namespace Unicorn.Store
         }
         #endregion Consume Item
 
-        #region Proptps
+        #region Popups
         private void ShowPurchaseFailedAfterChargingPopup()
         {
             MainController.Instance.PopupController.Game.ShowPrompt(

@@ -55,7 +55,7 @@ namespace Unicorn.Store
 
 			// Stops one short of the last icon, because ButtonIcons[3] belongs to the gem button;
 			// this assumes exactly four icons and at least three in-game offers.
-			for (int i = 0 , t = ButtonIcons.Length - 1 ; i < t ; i++)
+			for (int i = 0 , count = ButtonIcons.Length - 1 ; i < count ; i++)
 			{
 				CMS.ShopInGameOffer cmsInGameOffer = _cmsInGameOffers[i];
 
@@ -93,11 +93,11 @@ namespace Unicorn.Store
 
 			// The name is split into amount and label, so "500 Gems" gives "500" / "Gems" and "1
 			// 000 Gems" gives "1 000" / "Gems". A single word leaves the amount empty.
-			string[] strArray = _gemCMSData.Name.Split(' ');
-			if (strArray.Length > 1)
+			string[] nameWords = _gemCMSData.Name.Split(' ');
+			if (nameWords.Length > 1)
 			{
-				gemAmount = strArray.Length == 2 ? strArray[0] : string.Format("{0} {1}" , strArray[0] , strArray[1]);
-				gemName = strArray.Length == 2 ? strArray[1] : strArray[2];
+				gemAmount = nameWords.Length == 2 ? nameWords[0] : string.Format("{0} {1}" , nameWords[0] , nameWords[1]);
+				gemName = nameWords.Length == 2 ? nameWords[1] : nameWords[2];
 			}
 
 			GemButton.Init(
@@ -135,19 +135,19 @@ namespace Unicorn.Store
 			_buttonColliders[buttonIndex] = button.gameObject.GetComponent <Collider>();
 
 			Transform buttonT = button.transform;
-			buttonT.parent = base.transform;
+			buttonT.parent = transform;
 			// The clone takes the icon's x but keeps the blueprint's y and z; the icon's y goes to
 			// the inner icon instead.
 			buttonT.position = new Vector3(icon.transform.position.x , buttonT.position.y , buttonT.position.z);
 
-			string gemAmount = string.Empty;
-			string gemName = title;
+			string titleFirstPart = string.Empty;
+			string titleSecondPart = title;
 
-			string[] strArray = title.Split(' ');
-			if (strArray.Length > 1)
+			string[] titleWords = title.Split(' ');
+			if (titleWords.Length > 1)
 			{
-				gemAmount = strArray.Length == 2 ? strArray[0] : string.Format("{0} {1}" , strArray[0] , strArray[1]);
-				gemName = strArray.Length == 2 ? strArray[1] : strArray[2];
+				titleFirstPart = titleWords.Length == 2 ? titleWords[0] : string.Format("{0} {1}" , titleWords[0] , titleWords[1]);
+				titleSecondPart = titleWords.Length == 2 ? titleWords[1] : titleWords[2];
 			}
 
 			if (buttonIndex == 0)
@@ -156,8 +156,8 @@ namespace Unicorn.Store
 					buttonId ,
 					icon.spriteId ,
 					null ,
-					gemAmount.ToUpper() ,
-					gemName.ToUpper() ,
+					titleFirstPart.ToUpper() ,
+					titleSecondPart.ToUpper() ,
 					description ,
 					string.Empty ,
 					price ,
@@ -169,8 +169,8 @@ namespace Unicorn.Store
 					buttonId ,
 					icon.spriteId ,
 					null ,
-					gemAmount.ToUpper() ,
-					gemName.ToUpper() ,
+					titleFirstPart.ToUpper() ,
+					titleSecondPart.ToUpper() ,
 					description ,
 					string.Empty ,
 					price ,
@@ -248,20 +248,20 @@ namespace Unicorn.Store
 
 			// Until the upgrades tutorial is seen, the button always shows readyToUnlock, whatever
 			// the counts are.
-			var shouldReadyForUnlock = MainController.Instance.User.HasSeenUpgradesTutorial() || Cheats.Instance.DisableTutorial;
+			var upgradesTutorialSeen = MainController.Instance.User.HasSeenUpgradesTutorial() || Cheats.Instance.DisableTutorial;
 			// Locked wins over unlocked, so any single potion below its level keeps the whole
 			// bundle locked at reachedLevel.
-			if (lockedPotions > 0 && shouldReadyForUnlock)
+			if (lockedPotions > 0 && upgradesTutorialSeen)
 			{
 				_buttons[0].SetState(PotionButton.State.locked , reachedLevel);
 			}
-			else if (unlockedPotions == shopItems.Length && shouldReadyForUnlock)
+			else if (unlockedPotions == shopItems.Length && upgradesTutorialSeen)
 			{
 				_buttons[0].SetState(PotionButton.State.unlocked);
 			}
 			else
 			{
-				_buttons[0].SetState(PotionButton.State.readyToUnlock , 0 , shouldReadyForUnlock);
+				_buttons[0].SetState(PotionButton.State.readyToUnlock , 0 , upgradesTutorialSeen);
 			}
 		}
 		

@@ -372,7 +372,7 @@ namespace Unicorn.Scenes.CaseHub
 			bool canBrew = _potionInfo._known && _buttonEnabled;
 			bool ingredientsAvailable = lowestQuantity > 0 && _buttonEnabled;
 			// An unknown potion can be unlocked ("get") once the user reaches the required level.
-			bool canGet = !_potionInfo._known && Rennelor.MonoBehaviourSingleton<MainController>.Instance.User.AtLevelRequiredForPotionUnlock(_potionInfo._potion.Id);
+			bool canGet = !_potionInfo._known && MainController.Instance.User.AtLevelRequiredForPotionUnlock(_potionInfo._potion.Id);
 
 			BrewButton.enabled = canBrew || canGet;
 
@@ -409,7 +409,7 @@ namespace Unicorn.Scenes.CaseHub
 			else
 			{
 				PotionDescriptionLabel.text = Localiser.Localise("potion_brewing_upgrade_available_at_level", new string[] {
-						Rennelor.MonoBehaviourSingleton<MainController>.Instance.User.GetLevelRequiredForPotionUnlock(_potionInfo._potion.Id).ToString()
+						MainController.Instance.User.GetLevelRequiredForPotionUnlock(_potionInfo._potion.Id).ToString()
 					});
 			}
 			// The description stays hidden until the info button fades it in.
