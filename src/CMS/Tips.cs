@@ -13,7 +13,7 @@ namespace CMS
         {
             List<string> tips = new List<string>();
 
-            foreach (string key in this.Keys)
+            foreach (string key in Keys)
             {
                 tips.Add(this[key].Tip);
             }

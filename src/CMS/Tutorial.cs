@@ -188,7 +188,7 @@ namespace CMS
 
                 if (tutorial.CaseElementThatEndsTutorial != null && tutorial.CaseElementThatEndsTutorial.Id == finishedCaseElement.Id)
                 {
-                    user.TutorialSequenceViewed(kvp.Value.Id);
+                    user.TutorialSequenceViewed(tutorial.Id);
                 }
             }
         }

@@ -5,9 +5,6 @@ namespace Tutorial {
     public class PotionsTutorialController : TutorialController {
         private CaseSelectScene _caseSelectScene;
 
-        public PotionsTutorialController() {
-        }
-
         /// <summary>
         /// Hooks this controller into the case-select scene's potion steps and the popup continue
         /// button; must run before any of those events fire.

@@ -163,7 +163,7 @@ namespace Unicorn.Scenes.CaseHub
                 // Unlike the scene panels there is no placeholder here, so bonusEntries must hold
                 // at least count items.
                 HiddenObjectSceneEntry entry = bonusSceneEntries[i];
-                Vector3 pos = GetBonusScenePostion(i);
+                Vector3 pos = GetBonusScenePosition(i);
                 // Bonus panels are shifted sideways by BonusPanelOffset on top of the normal grid
                 // column spacing.
                 pos = pos.WithX(pos.x + BonusPanelOffset);
@@ -182,7 +182,7 @@ namespace Unicorn.Scenes.CaseHub
             return GetPanelPosition(x, y);
         }
 
-        private Vector3 GetBonusScenePostion(int index)
+        private Vector3 GetBonusScenePosition(int index)
         {
             // Bonus scenes all sit in the last column (x = 2), one per row.
             return GetPanelPosition(kColumnCount - 1, index);
@@ -240,7 +240,7 @@ namespace Unicorn.Scenes.CaseHub
         {
             var position = RowBackground.transform.position;
             // -1 since 0 is the one already created.
-            for(var i = 1; i < kColumnCount; ++i)
+            for(var i = 1; i < kRowCount; ++i)
             {
                 position.y += PanelOffset.y;
                 CreateBonusDecoration(position);

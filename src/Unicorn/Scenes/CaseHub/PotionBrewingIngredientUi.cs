@@ -57,7 +57,7 @@ namespace Unicorn.Scenes.CaseHub
             if(_sAnimationSpriteMaterial == null)
             {
                 tk2dSpriteDefinition firstSpriteDef = _animationSprite.GetCurrentSpriteDef();
-                _sAnimationSpriteMaterial = (Material)Instantiate(firstSpriteDef.material);
+                _sAnimationSpriteMaterial = Instantiate(firstSpriteDef.material);
                 _sAnimationSpriteMaterial.shader = BlendVertexColorOverlayShader;
             }
 
@@ -121,16 +121,16 @@ namespace Unicorn.Scenes.CaseHub
             // sprites.
             toPosition.z = fromPosition.z;
 
-            Vector3 dirTowardsFree = (toPosition - fromPosition).normalized;
+            Vector3 dirTowardsTarget = (toPosition - fromPosition).normalized;
 
-            float distToFree = Vector3.Distance(fromPosition, toPosition);
-            Vector3 crossDirVector = Vector3.Cross(dirTowardsFree, Vector3.back);
+            float distToTarget = Vector3.Distance(fromPosition, toPosition);
+            Vector3 crossDirVector = Vector3.Cross(dirTowardsTarget, Vector3.back);
             // The curve bows sideways by a quarter of the travel distance, e.g. 0.5 units for a 2
             // unit move, perpendicular to the direction of travel.
-            Vector3 bezierBounce = crossDirVector * (distToFree * 0.25f);
+            Vector3 bezierBounce = crossDirVector * (distToTarget * 0.25f);
 
-            var bezierPointOne =  (fromPosition + bezierBounce);
-            var bezierPointTwo = (toPosition + bezierBounce);
+            var bezierPointOne = fromPosition + bezierBounce;
+            var bezierPointTwo = toPosition + bezierBounce;
 
             // Control points are given in this order to match LeanTween's bezier layout of start,
             // end control, start control, end.

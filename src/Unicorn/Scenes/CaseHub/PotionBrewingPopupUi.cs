@@ -179,10 +179,10 @@ namespace Unicorn.Scenes.CaseHub
                                                                            () =>
                                                                            {
                                                                                 var storeManager = MainController.Instance.StoreManager;
-                                                                                var currentAndroidBackButton = MainController.Instance.AndroidBackButton;
-                                                                                var androidBackButton = currentAndroidBackButton.GetCurrentAndroidBackButton();
+                                                                                var backButton = MainController.Instance.AndroidBackButton;
+                                                                                var currentBack = backButton.GetCurrentAndroidBackButton();
 
-                                                                                storeManager.Open(StoreManager.Sections.Potions, null, -10f, null, null, androidBackButton, false);
+                                                                                storeManager.Open(StoreManager.Sections.Potions, null, -10f, null, null, currentBack, false);
                                                                                 HideUI();
                                                                            },
                                                                            Localiser.Localise("potion_brewing_close"),
@@ -285,7 +285,7 @@ namespace Unicorn.Scenes.CaseHub
             gui.name = "PotionBrewing";
             // Input cannot work until the GUI system is ready after another GUI is enabled, so the
             // popup starts inactive.
-            gameObj.SetActive(false); // Input cannot be enabled until the GUI system is primed by enabling another GUI.
+            gameObj.SetActive(false);
             return gui;
         }
 

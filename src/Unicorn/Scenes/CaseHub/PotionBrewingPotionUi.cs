@@ -75,7 +75,7 @@ namespace Unicorn.Scenes.CaseHub
 		private GameObject _potionParent;
 		private PotionBrewingPopupUi.PotionInfo _potionInfo;
 		private PotionBrewingIngredientUi[] _ingredientUis;
-		private Action<Potion> _onHandlePotionBrewed;
+		private Action<Potion> _onBrewButtonPressed;
 
 		private tk2dBaseSprite _animationSprite;
 		private Renderer _animationSpriteRenderer;
@@ -134,7 +134,7 @@ namespace Unicorn.Scenes.CaseHub
 			}
         }
 
-        public void Init(PotionBrewingPopupUi.PotionInfo potionInfo, Action<Potion> onPotionBrewed)
+        public void Init(PotionBrewingPopupUi.PotionInfo potionInfo, Action<Potion> onBrewButtonPressed)
 		{
 			_potionInfo = potionInfo;
 			// Only the first Init builds the card. After that, only the data, the ingredient
@@ -153,7 +153,7 @@ namespace Unicorn.Scenes.CaseHub
 				// array would throw here.
 				_ingredientUis[i].Init(_potionInfo._ingredients[i], _potionInfo._known, PotionSprites);
 			}
-			_onHandlePotionBrewed = onPotionBrewed;
+			_onBrewButtonPressed = onBrewButtonPressed;
 			// Re-enable before UpdateUi so the button and glow are worked out from a clean state.
 			_buttonEnabled = true;
 
@@ -185,23 +185,23 @@ namespace Unicorn.Scenes.CaseHub
 			float ingredientStart = IngredientPrefab.transform.localPosition.x;
 			float plusStart = PlusPrefab.transform.localPosition.x;
 
-			var ingredients = new GameObject("Ingredients");
-			ingredients.transform.SetParent(IngredientPrefab.transform.parent, false);
+			var ingredientHolder = new GameObject("Ingredients");
+			ingredientHolder.transform.SetParent(IngredientPrefab.transform.parent, false);
 			// Rows are laid out left to right. With prefab x 0, plus x 0.75 and IngredientOffset
 			// 1.5, three ingredients sit at 0, 1.5, 3 and two pluses at 0.75 and 2.25; no plus
 			// follows the last row.
 			for(int i = 0; i < _ingredientUis.Length; ++i)
 			{
 				_ingredientUis[i] = Instantiate(IngredientPrefab);
-				_ingredientUis[i].transform.SetParent(ingredients.transform);
+				_ingredientUis[i].transform.SetParent(ingredientHolder.transform);
 				_ingredientUis[i].transform.localPosition = _ingredientUis[i].transform.localPosition.WithX(ingredientStart);
 
 				// Instantiate a plus sign
 				if (i < _ingredientUis.Length - 1)
 				{
-					tk2dBaseSprite plusSpriteDef = Instantiate(PlusPrefab);
-					plusSpriteDef.transform.SetParent(ingredients.transform);
-					plusSpriteDef.transform.localPosition = plusSpriteDef.transform.localPosition.WithX(plusStart);
+					tk2dBaseSprite plusSprite = Instantiate(PlusPrefab);
+					plusSprite.transform.SetParent(ingredientHolder.transform);
+					plusSprite.transform.localPosition = plusSprite.transform.localPosition.WithX(plusStart);
 				}
 
 				ingredientStart += IngredientOffset;
@@ -266,8 +266,8 @@ namespace Unicorn.Scenes.CaseHub
 		{
 			MainController.Instance.GetUserStatUI().FadeSettingsIcon(false);
 
-			if (_onHandlePotionBrewed != null)
-				_onHandlePotionBrewed(_potionInfo._potion);
+			if (_onBrewButtonPressed != null)
+				_onBrewButtonPressed(_potionInfo._potion);
 		}
 
 		private void HandleInfoButtonClicked()
@@ -386,7 +386,7 @@ namespace Unicorn.Scenes.CaseHub
 			BrewButtonLabel.color = BrewButtonLabel.color.WithA(buttonAlpha);
 			BrewButtonBg.color = BrewButtonBg.color.WithA(buttonAlpha);
 
-			ButtonGlowFX.SetActive((canBrew && ingredientsAvailable || canGet));
+			ButtonGlowFX.SetActive(canBrew && ingredientsAvailable || canGet);
 			if (canGet)
 			{
 				Localiser.LocaliseMesh(BrewButtonLabel, "potion_brewing_get_button");
@@ -465,8 +465,7 @@ namespace Unicorn.Scenes.CaseHub
 			while (true)
 			{
 				currentValue += speed * Time.deltaTime;
-				float alpha = currentValue;
-				alpha = Mathf.Clamp01(alpha);
+				float alpha = Mathf.Clamp01(currentValue);
 				GlowSprite.color = GlowSprite.color.WithA(alpha);
 
 				// Leaves once the raw value passes 0 or 1; the clamped alpha has already been
