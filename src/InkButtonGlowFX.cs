@@ -27,8 +27,8 @@ public class InkButtonGlowFX : MonoBehaviour {
             _buttonFXGO = Instantiate(Resources.Load("ParticleFX/ButtonFX"),
                     transform.position + (Vector3.back * _buttonFXSpawnDistance),
                     Quaternion.identity) as GameObject;
-            _buttonFXGO.transform.parent = this.transform;
-            _buttonFXGO.name = InkButtonGlowFX.kFXName;
+            _buttonFXGO.transform.parent = transform;
+            _buttonFXGO.name = kFXName;
         }
 
         _attachedButtonRenderer = GetComponent<MeshRenderer>();
@@ -91,9 +91,9 @@ public class InkButtonGlowFX : MonoBehaviour {
         TweenBetween(0.4f, 0f);
     }
 
-    void TweenBetween(float alphaMin, float alphaMax)
+    void TweenBetween(float fromAlpha, float toAlpha)
     {
-        LeanTween.value(gameObject, alphaMin, alphaMax, 0.2f).setOnUpdate((
+        LeanTween.value(gameObject, fromAlpha, toAlpha, 0.2f).setOnUpdate((
                     float value) =>
             {
                 _buttonFXSprite.color = new Color(1f, 1f, 1f, value);

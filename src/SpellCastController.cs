@@ -203,7 +203,7 @@ public class SpellCastController : MonoBehaviour {
     void ShowAndHideTryAgain() {
         // Only one retry prompt runs at a time, so repeated failures during the fade do not stack
         // overlapping coroutines.
-        if(_showingTryAgain == false) {
+        if(!_showingTryAgain) {
             StartCoroutine(ShowAndHideTryAgainCoroutine());
         }
     }

@@ -13,7 +13,7 @@ public class SpellTemplate : MonoBehaviour {
         // Throws if no prefab exists at SpellTemplates/<spellId>, since the cast result is used
         // without a check.
         GameObject spellTemplateInstance = Instantiate(Resources.Load("SpellTemplates/" + spellId)) as GameObject;
-        spellTemplateInstance.transform.parent = this.transform;
+        spellTemplateInstance.transform.parent = transform;
         List<Vector3> wayPoints = GetWaypoints(spellTemplateInstance.transform);
         _splinePositions = LineRendererUtils.CreateSplineFromWayPoints(wayPoints);
 
@@ -27,14 +27,14 @@ public class SpellTemplate : MonoBehaviour {
         return _splinePositions;
     }
 
-    public List<Vector3> GetWaypoints(Transform waypointsGameObject) {
+    public List<Vector3> GetWaypoints(Transform templateRoot) {
         // The prefab must contain a child named Waypoints; children are taken in hierarchy order,
         // which sets the tracing direction.
-        Transform waypoints = waypointsGameObject.FindChild("Waypoints");
+        Transform waypointsParent = templateRoot.FindChild("Waypoints");
         List<Vector3> wayPoints = new List<Vector3>();
 
-        for(int i = 0; i < waypoints.childCount; i++) {            
-            wayPoints.Add(waypoints.GetChild(i).position);
+        for(int i = 0; i < waypointsParent.childCount; i++) {            
+            wayPoints.Add(waypointsParent.GetChild(i).position);
         }
         return wayPoints;
     }

@@ -62,7 +62,7 @@ namespace Scenes.CaseSelect
 
         private Case _caseData= null;
         bool _accordion = false;
-        bool _alreadInstantiatedOnce = false;
+        bool _alreadyInitialisedOnce = false;
         List<FacebookFriendMarker> _listMarkers = null;
         const float kClosedTextRotation = 2.30f * Mathf.Deg2Rad;
 
@@ -108,7 +108,7 @@ namespace Scenes.CaseSelect
 
             // instanciate the locked icon
             _lockedIcon = GameObject.Instantiate(cs.LockedIconResource) as GameObject;
-            _lockedIcon.transform.parent = this.transform;
+            _lockedIcon.transform.parent = transform;
             // The locked icon is placed 0.1 in front of the download node, taking its place on
             // locked cases.
             _lockedIcon.transform.position = SerializedFields.DownloadNode.transform.position - Vector3.forward * 0.1f;
@@ -119,7 +119,7 @@ namespace Scenes.CaseSelect
 
             // Setup the tween for the download image
             tk2dUITweenItem tween = _downloadNode.AddComponent<tk2dUITweenItem>();
-            tween.uiItem = _serializedFields.Button.GetComponent<tk2dUIItem>(); ;
+            tween.uiItem = _serializedFields.Button.GetComponent<tk2dUIItem>();
 
 
             _button.OnClick += OnSelection;
@@ -200,7 +200,7 @@ namespace Scenes.CaseSelect
 
             HidePitchIfBeastPresent();
 
-            _alreadInstantiatedOnce = alreadyInitialisedOnce;
+            _alreadyInitialisedOnce = alreadyInitialisedOnce;
             SetupCachedAnimHashesIfNeeded();
 
             // create friend markers that have identified this beast already
@@ -216,15 +216,15 @@ namespace Scenes.CaseSelect
                 {
                     // The counter is decremented before the check, so starting at 6 gives at most
                     // five markers.
-                    int marker = 6;
+                    int markersLeft = 6;
 
                     // The list is copied before iterating and shuffled by a random sort key, so a
                     // different set of friends can be picked each time the screen opens.
                     foreach (FacebookFriend friend in new List<FacebookFriend>(FacebookManager.Instance.ListFriends.Where(friend => friend.BeastsIdentified == caseIndex).OrderBy(friend => UnityEngine.Random.Range(0, 9999))))
                     {
-                        --marker;
+                        --markersLeft;
 
-                        if (marker <= 0)
+                        if (markersLeft <= 0)
                         {
                             break;
                         }
@@ -327,7 +327,7 @@ namespace Scenes.CaseSelect
 
                         // The loop or gold clip is chosen only on repeat visits; on a first visit
                         // _beastState stays at CaseBeastStart so the entering sequence can play.
-                        if (alreadyInitialisedOnce == true && BeastIdentified == true)
+                        if (alreadyInitialisedOnce && BeastIdentified)
                         {
 
                             // set the closed beast has default.
@@ -364,7 +364,7 @@ namespace Scenes.CaseSelect
                         float discoveredDelay = discovered ? kDiscoverDelay : 0f;
 
                         // don't bother with the delay if we've been through this case select screen already eg: if we've been to the beast info page
-                        if (alreadyInitialisedOnce == true)
+                        if (alreadyInitialisedOnce)
                         {
                             autoScrollDelay = 0;
                         }
@@ -395,7 +395,7 @@ namespace Scenes.CaseSelect
 
                         // A case that cannot be played always shows the unidentified beast,
                         // whatever the save data says.
-                        this.BeastIdentified = false;
+                        BeastIdentified = false;
                         StartCoroutine(ApplyBeastState(0));
                     }
                 }
@@ -431,9 +431,9 @@ namespace Scenes.CaseSelect
         {
             // hide the pitch if beast is there!
 
-            if (this.BeastIdentified == true)
+            if (BeastIdentified)
             {
-                var t = this.transform.FindChild("Button");
+                var t = transform.FindChild("Button");
                 
                 if (t != null)
                 {
@@ -463,8 +463,7 @@ namespace Scenes.CaseSelect
                 // The key is the prefix plus the case id, so each case is remembered separately
                 // across sessions.
                 string playerPrefKey = kDiscPrefix + _caseData.Id;
-                bool hasAlreadyPlayed = (PlayerPrefs.GetInt(playerPrefKey, 0) == 1);
-                return hasAlreadyPlayed;
+                return PlayerPrefs.GetInt(playerPrefKey, 0) == 1;
             }
 
             return true;
@@ -539,11 +538,11 @@ namespace Scenes.CaseSelect
             {
                 if (_accordion)
                 {
-                    LeanTween.moveLocal(_listMarkers[i].gameObject, this._facebookMarkerPosition + openOffset * i, 0.5f).setEase(LeanTweenType.easeOutQuart);
+                    LeanTween.moveLocal(_listMarkers[i].gameObject, _facebookMarkerPosition + openOffset * i, 0.5f).setEase(LeanTweenType.easeOutQuart);
                 }
                 else
                 {
-                    LeanTween.moveLocal(_listMarkers[i].gameObject, this._facebookMarkerPosition + closedOffset * i, 0.5f).setEase(LeanTweenType.easeOutQuart);
+                    LeanTween.moveLocal(_listMarkers[i].gameObject, _facebookMarkerPosition + closedOffset * i, 0.5f).setEase(LeanTweenType.easeOutQuart);
                 }
             }
         }
@@ -585,7 +584,7 @@ namespace Scenes.CaseSelect
         /// </summary>
         void OverrideTheFontMaterials(bool caseDownloaded)
         {
-            if (caseDownloaded == true)
+            if (caseDownloaded)
             {
                 SetFontMat(_nameText, _outlinedMaterial);
              }
@@ -614,7 +613,7 @@ namespace Scenes.CaseSelect
 
         void SetupBeastIcons(Quest.QuestTier curTier, int percentage, bool fullyComplete)
         {
-            _completionDisplay.BeastIcons.Init(curTier, percentage, _alreadInstantiatedOnce, fullyComplete);
+            _completionDisplay.BeastIcons.Init(curTier, percentage, _alreadyInitialisedOnce, fullyComplete);
             // The completion text shows for any tier in progress, or for the Complete tier while
             // stars are still missing; it is hidden for None.
             _completionDisplay.BeastQuestCompletionText.gameObject.SetActive(((curTier != Quest.QuestTier.None && curTier != Quest.QuestTier.Complete) || (curTier == Quest.QuestTier.Complete && !fullyComplete)));
@@ -636,7 +635,7 @@ namespace Scenes.CaseSelect
 
                 // Starting a revisited gold beast at normalised time 1 shows its end pose instead
                 // of replaying the clip.
-                if (_alreadInstantiatedOnce == true && _beastState == BeastAnimationState.CaseBeastGold)
+                if (_alreadyInitialisedOnce && _beastState == BeastAnimationState.CaseBeastGold)
                 {
                     _beastAnimator.Play(_cachedAnimationHashes[_beastState], 0, 1f);
                 }
