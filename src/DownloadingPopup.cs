@@ -36,7 +36,7 @@ public class DownloadingPopup : MonoBehaviour
 
 	private bool _destroyOnConfirm;
 
-	public void Init(string title, string message, string confirmLabel, Action OnConfirm)
+	public void Init(string title, string message, string confirmLabel, Action onConfirm)
 	{
 		InstantiateBG();
 
@@ -50,7 +50,7 @@ public class DownloadingPopup : MonoBehaviour
 		Message.text = message;
 		SingleConfirmLabel.text = confirmLabel;
 
-		_onConfirm = OnConfirm;
+		_onConfirm = onConfirm;
 		// Init subscribes each time it runs, so calling it twice makes one press fire the handler
 		// twice.
 		SingleConfirm.OnClick += OnConfirmButtonPressed;
@@ -71,7 +71,7 @@ public class DownloadingPopup : MonoBehaviour
 	{
 		_abstractBackground = MainController.Instance.BackgroundController.CreateInstanceOfAbstractBackground(0f);
 		// Places the background 3 units behind the popup on z so it renders underneath.
-		_abstractBackground.transform.position = new Vector3(_abstractBackground.transform.position.x, _abstractBackground.transform.position.y, base.gameObject.transform.position.z + 3f);
+		_abstractBackground.transform.position = new Vector3(_abstractBackground.transform.position.x, _abstractBackground.transform.position.y, gameObject.transform.position.z + 3f);
 		_abstractBackground.FadeInAbstractBackground(_fadeTime, null, 1f);
 	}
 
@@ -113,8 +113,8 @@ public class DownloadingPopup : MonoBehaviour
 			// though, runs at once, before that.
 			_abstractBackground.FadeOutAbstractBackground(_fadeTime, delegate
 			{
-				UnityEngine.Object.Destroy(_abstractBackground.gameObject);
-				UnityEngine.Object.Destroy(base.gameObject);
+				Destroy(_abstractBackground.gameObject);
+				Destroy(gameObject);
 			}, 0f);
 		}
 

@@ -183,20 +183,20 @@ public class GlobalFXController : MonoBehaviour
         // curve collapses onto a single point.
         Vector3 toDirectionNormalized = (toPosition - fromPosition).normalized;
 
-        float directionMagnitude = Vector3.Distance(fromPosition, toPosition);
+        float distance = Vector3.Distance(fromPosition, toPosition);
 
         // Crossing with Vector3.back gives the in-plane perpendicular, which bows the path
         // sideways by a quarter of the distance; for a distance of 8 the bend is 2 units.
-        Vector3 directionBetweenPositions = Vector3.Cross(toDirectionNormalized,
-                Vector3.back) * (directionMagnitude * 0.25f);
+        Vector3 perpendicularOffset = Vector3.Cross(toDirectionNormalized,
+                Vector3.back) * (distance * 0.25f);
 
         Vector3 fromControlPosition = fromPosition +
-            (toDirectionNormalized * (directionMagnitude * 0.25f)) +
-            directionBetweenPositions;
+            (toDirectionNormalized * (distance * 0.25f)) +
+            perpendicularOffset;
 
         Vector3 toControlPosition = toPosition -
-            (toDirectionNormalized * (directionMagnitude * 0.25f)) +
-            directionBetweenPositions;
+            (toDirectionNormalized * (distance * 0.25f)) +
+            perpendicularOffset;
 
         // LeanTween orders bezier points as start, end control, start control, end, which is why
         // the two control points appear swapped here.

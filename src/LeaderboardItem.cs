@@ -36,7 +36,7 @@ class LeaderboardItem : MonoBehaviour
         Init(place, partner.GetName(), score, partner.GetBakedPortrait(), partner.GetWebPortrait());
 
         _entryToReturnTo = entry;
-        if (MainController.Instance.User.IsTutorialCaseComplete() == true
+        if (MainController.Instance.User.IsTutorialCaseComplete()
                 && partner is FacebookFriend)
         {
             _friendData = partner as FacebookFriend;
@@ -114,7 +114,7 @@ class LeaderboardItem : MonoBehaviour
             }
             else if (Icon != null)
             {
-                if (Icon.gameObject.activeInHierarchy == true)
+                if (Icon.gameObject.activeInHierarchy)
                 {
                     RendererIconSocial.gameObject.SetActive(false);
                 }
@@ -129,7 +129,7 @@ class LeaderboardItem : MonoBehaviour
     }
     void Update()
     {
-        if (_wwwTexture != null && _wwwTexture.isDone == true)
+        if (_wwwTexture != null && _wwwTexture.isDone)
         {
             Texture2D texture = _wwwTexture.texture;
             // A returned texture 8 pixels wide is treated as no image and leaves the baked icon
@@ -144,19 +144,19 @@ class LeaderboardItem : MonoBehaviour
         }
     }
     
-    private void SetButtonEnabled(bool enabled)
+    private void SetButtonEnabled(bool isEnabled)
     {
         if (Button != null)
         {
-            Button.enabled = enabled;
+            Button.enabled = isEnabled;
       
             var boxCollider = Button.GetComponent<BoxCollider>();
             if (boxCollider)
             {
-                boxCollider.enabled = enabled;
+                boxCollider.enabled = isEnabled;
             }
 
-            if (enabled == true)
+            if (isEnabled)
             {
                 // Removing before adding keeps one handler even if Init runs more than once on the
                 // same row.

@@ -109,8 +109,8 @@ public class ProfileDisplayUI : MonoBehaviour
     {
         // Friend view disables mailbox and trophies before calling Init, which passes null for
         // their callbacks so no handlers are attached.
-        MessageCountGO.gameObject.SetActive(false);
-        TrophyCountGO.gameObject.SetActive(false);
+        MessageCountGO.SetActive(false);
+        TrophyCountGO.SetActive(false);
         DisableButtonAndGreyOutImage(ref TrophyButton, ref TrophyImage);
         DisableButtonAndGreyOutImage(ref MailBoxButton, ref MailBoxImage);
 

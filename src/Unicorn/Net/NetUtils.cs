@@ -10,8 +10,8 @@ namespace Unicorn.Net
             // Jittered backoff: a uniform delay in [0, n²·base) ms, e.g. base 500 and 3 retries
             // gives up to 4.5 s. Random.Next throws when the product is negative, so a negative
             // base does too.
-            int num = random.Next(numRetries * numRetries * retryBaseMs);
-            return (float)num / 1000f;
+            int delayMs = random.Next(numRetries * numRetries * retryBaseMs);
+            return delayMs / 1000f;
         }
     }
 }
