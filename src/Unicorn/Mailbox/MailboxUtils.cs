@@ -74,7 +74,7 @@ namespace Unicorn.Mailbox
 
 		public static void HandleMailboxExpiration()
 		{
-			List<MailboxMessage> mailboxMessages = MainController.Instance.User.GetMailboxMessages();
+			List<MailboxMessage> mailboxMessages = MonoBehaviourSingleton<MainController>.Instance.User.GetMailboxMessages();
 			if (mailboxMessages.IsNullOrEmpty())
 			{
 				return;
@@ -83,7 +83,7 @@ namespace Unicorn.Mailbox
 			// Iterates a copy, walking from the end, because DeclineMailboxMessage may change the
 			// user's own list while this loop runs.
 			List<MailboxMessage> list = new List<MailboxMessage>(mailboxMessages);
-			int messageExpiryDays = MainController.Instance.CMSData.MailboxSettings.MessageExpiryDays;
+			int messageExpiryDays = MonoBehaviourSingleton<MainController>.Instance.CMSData.MailboxSettings.MessageExpiryDays;
 			Dictionary<string, List<MailboxMessage>> dictionary = new Dictionary<string, List<MailboxMessage>>();
 			for (int i = list.Count; i > 0; i--)
 			{
@@ -94,18 +94,18 @@ namespace Unicorn.Mailbox
 				// MessageExpiryDays has elapsed; with 7, an age of 7.9 days is kept.
 				if ((DateTime.UtcNow - mailboxMessage.Timestamp).Days > messageExpiryDays)
 				{
-					MainController.Instance.User.DeclineMailboxMessage(mailboxMessage);
+					MonoBehaviourSingleton<MainController>.Instance.User.DeclineMailboxMessage(mailboxMessage);
 					continue;
 				}
 
 				// A sender who is no longer a friend drops the message unless its template is
 				// ADMIN; either way it skips gift grouping. A message whose template is missing is
 				// not ADMIN.
-				if (mailboxMessage.SenderUserId != null && FacebookManager.Instance.FindFriend(mailboxMessage.SenderUserId) == null)
+				if (mailboxMessage.SenderUserId != null && MonoBehaviourSingleton<FacebookManager>.Instance.FindFriend(mailboxMessage.SenderUserId) == null)
 				{
 					if (template == null || template.Type != MailboxMessageType.ADMIN)
 					{
-						MainController.Instance.User.DeclineMailboxMessage(mailboxMessage);
+						MonoBehaviourSingleton<MainController>.Instance.User.DeclineMailboxMessage(mailboxMessage);
 					}
 
 					continue;
@@ -136,7 +136,7 @@ namespace Unicorn.Mailbox
 				item.Value.Sort((MailboxMessage a, MailboxMessage b) => a.Timestamp.CompareTo(b.Timestamp));
 				for (int j = 0; j < count - 1; j++)
 				{
-					MainController.Instance.User.DeclineMailboxMessage(item.Value[j]);
+					MonoBehaviourSingleton<MainController>.Instance.User.DeclineMailboxMessage(item.Value[j]);
 				}
 			}
 		}
